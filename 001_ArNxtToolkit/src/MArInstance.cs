@@ -256,6 +256,40 @@ namespace ArNxtToolkit
 			}
 		}
 
+		public unsafe ArNxtColor Color
+		{
+			get
+			{
+				float * c = stackalloc float[4];
+				NativeMethods.ArObj_GetC((void *)this.m_cptr, "Color", c);
+				return new ArNxtColor(c[0], c[1], c[2], c[3]);
+			}
+			set
+			{
+				CArInstance * ptr = this.m_ptr;
+				if (ptr == null) {
+					throw new ConstException("MArInstance", "setColor");
+				}
+				NativeMethods.ArObj_SetC((void *)ptr, "Color", value.m_r, value.m_g, value.m_b, value.m_a);
+			}
+		}
+
+		/// <summary>
+		/// Places group iRefGroup of doc inside group iGroup (0 = the scene) with matrix; inverse is
+		/// its inverse. Returns 1 when placed, 0 when a group does not exist.
+		/// </summary>
+		public unsafe int Init(MArDoc doc, int iGroup, int iRefGroup, ArNxt4x4fMatrix matrix, ArNxt4x4fMatrix inverse)
+		{
+			CArInstance * ptr = this.m_ptr;
+			if (ptr == null) {
+				throw new ConstException("MArInstance", "Init");
+			}
+			if (doc == null || doc.m_ptr == null) {
+				return 0;
+			}
+			return NativeMethods.ArDoc_AddInstance(doc.m_ptr, iGroup, iRefGroup, matrix.ToArray());
+		}
+
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) 
 		{
 			if (disposing)

@@ -51,7 +51,11 @@ namespace ArNxtToolkit {
             kPtrRoot = 0x0,
             kPtrParent = 0x1,
             kPtrFirstChild = 0x2,
-            kPtrSecondChild = 0x3
+            kPtrSecondChild = 0x3,
+            kRoot = kPtrRoot,
+            kParent = kPtrParent,
+            kLeft = kPtrFirstChild,
+            kRight = kPtrSecondChild
         }
 
         /// <summary>

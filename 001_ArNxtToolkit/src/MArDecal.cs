@@ -1,0 +1,106 @@
+using System;
+using sinter = System.Runtime.InteropServices;
+using MIROZO;
+
+// Native name   : ArDecal
+namespace ArNxtToolkit {
+    
+    /// <summary>
+    /// Managed wrapper over a native decal: an image (Name is its file) projected onto objects from
+    /// Location along the X and Y axes, scaled per axis, with its own material.
+    /// </summary>
+    public class MArDecal : IArDecal, System.IDisposable
+    {
+        internal unsafe CArObject* m_ptr;
+        private MArMaterial m_material = new MArMaterial();
+
+        public unsafe MArDecal() {
+            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
+        }
+
+        public unsafe IntPtr InternalPointer {
+            get { return new System.IntPtr((void*)m_ptr); }
+        }
+
+        private unsafe ArNxtColor GetC(string k) {
+            float* c = stackalloc float[4];
+            NativeMethods.ArObj_GetC(m_ptr, k, c);
+            return new ArNxtColor(c[0], c[1], c[2], c[3]);
+        }
+
+        private unsafe void SetC(string k, float x, float y, float z) { NativeMethods.ArObj_SetC(m_ptr, k, x, y, z, 0f); }
+        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_ptr, k); }
+        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(m_ptr, k, v); }
+        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_ptr, k); }
+        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(m_ptr, k, v); }
+
+        /// <summary>
+        /// Loads the decal's image file; false when it cannot be read (Name is set either way).
+        /// </summary>
+        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        public unsafe bool Init(string path) {
+            return NativeMethods.ArImage_Init(m_ptr, path) != 0;
+        }
+
+        public unsafe string Name { get { return NativeMethods.ArObj_GetS(m_ptr, "Name"); } }
+
+        public int Projection { get { return GetI("Projection"); } set { SetI("Projection", value); } }
+        public int Flags { get { return GetI("Flags"); } set { SetI("Flags", value); } }
+        public float Strength { get { return GetF("Strength"); } set { SetF("Strength", value); } }
+        public float Bump { get { return GetF("Bump"); } set { SetF("Bump", value); } }
+        public float XScale { get { return GetF("XScale"); } set { SetF("XScale", value); } }
+        public float YScale { get { return GetF("YScale"); } set { SetF("YScale", value); } }
+        public float ZScale { get { return GetF("ZScale"); } set { SetF("ZScale", value); } }
+
+        public ArNxt3fPoint Location {
+            get { ArNxtColor c = GetC("Location"); return new ArNxt3fPoint(c.m_r, c.m_g, c.m_b); }
+            set { SetC("Location", value.m_x, value.m_y, value.m_z); }
+        }
+
+        public ArNxt3fVector XAxis {
+            get { ArNxtColor c = GetC("XAxis"); return new ArNxt3fVector(c.m_r, c.m_g, c.m_b); }
+            set { SetC("XAxis", value.m_x, value.m_y, value.m_z); }
+        }
+
+        public ArNxt3fVector YAxis {
+            get { ArNxtColor c = GetC("YAxis"); return new ArNxt3fVector(c.m_r, c.m_g, c.m_b); }
+            set { SetC("YAxis", value.m_x, value.m_y, value.m_z); }
+        }
+
+        /// <summary>
+        /// The decal's own material; it belongs to the decal.
+        /// </summary>
+        public MArMaterial Material { get { return m_material; } }
+
+        /// <summary>
+        /// Copies every setting, the image and the material of src.
+        /// </summary>
+        public unsafe void CopyFrom(MArDecal src) {
+            if (src == null || src == this) {
+                return;
+            }
+            NativeMethods.ArObj_Copy(m_ptr, src.m_ptr);
+            MArMaterial copy = new MArMaterial(src.m_material);
+            m_material.Dispose();
+            m_material = copy;
+        }
+
+        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+            if (disposing && m_material != null) {
+                m_material.Dispose();
+            }
+            m_material = null;
+            NativeMethods.OperatorDelete((void*)m_ptr);
+            m_ptr = null;
+        }
+
+        public void Dispose() {
+            this.Dispose(true);
+            System.GC.SuppressFinalize((object)this);
+        }
+
+        ~MArDecal() {
+            this.Dispose(false);
+        }
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using sinter = System.Runtime.InteropServices;
+using MIROZO;
+
+// Native name   : ArImageMap, ArMaterialImage
+namespace ArNxtToolkit {
+    
+    /// <summary>
+    /// Managed wrapper over a native image map (an image file used as a map or mask). m_ptr is the
+    /// writable pointer and m_cptr the readable one; setters throw MIROZO.ConstException without
+    /// m_ptr. The native object is deleted only when m_bDoDelete is set.
+    /// </summary>
+    public class MArImageMap : IArImageMap, System.IDisposable
+    {
+        internal unsafe CArObject* m_ptr;
+        internal unsafe CArObject* m_cptr;
+        internal object m_pOwnerObject;
+        internal bool m_bDoDelete;
+
+        public unsafe MArImageMap() {
+            m_bDoDelete = true;
+            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
+            m_cptr = m_ptr;
+        }
+
+        internal unsafe MArImageMap(CArObject* ptr, object owner) {
+            m_cptr = ptr;
+            m_ptr = null;
+            m_bDoDelete = false;
+            m_pOwnerObject = owner;
+        }
+
+        internal unsafe MArImageMap(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
+            m_bDoDelete = handleDelete;
+            m_ptr = ptr;
+            m_cptr = ptr;
+            m_pOwnerObject = owner;
+        }
+
+        public unsafe IntPtr InternalPointer {
+            get { return new System.IntPtr((void*)m_cptr); }
+        }
+
+        protected unsafe CArObject* WritePtr(string name) {
+            if (null == m_ptr) {
+                throw new MIROZO.ConstException(GetType().Name, name);
+            }
+            return m_ptr;
+        }
+
+        protected unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
+        protected unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
+        protected unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
+        protected unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
+        protected bool GetB(string k) { return GetI(k) != 0; }
+        protected void SetB(string k, bool v) { SetI(k, v ? 1 : 0); }
+
+        /// <summary>
+        /// Loads the image file at path: Name becomes the path and MapName its file name. False when
+        /// the file cannot be read as an image.
+        /// </summary>
+        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        public unsafe bool Init(string path) {
+            return NativeMethods.ArImage_Init(WritePtr("Init"), path) != 0;
+        }
+
+        public bool IsLoaded { get { return GetB("IsLoaded"); } }
+        public unsafe string Name { get { return NativeMethods.ArObj_GetS(m_cptr, "Name"); } }
+        public unsafe string MapName { get { return NativeMethods.ArObj_GetS(m_cptr, "MapName"); } }
+        public int Height { get { return GetI("Height"); } }
+        public int Width { get { return GetI("Width"); } }
+
+        /// <summary>
+        /// Embedded images travel inside the material; linked ones are read from their file.
+        /// </summary>
+        public bool Embedded { get { return GetB("Embedded"); } set { SetB("Embedded", value); } }
+        public bool Linked { get { return GetB("Linked"); } set { SetB("Linked", value); } }
+
+        public int MaskType { get { return GetI("MaskType"); } }
+        public bool ReverseMaskOn { get { return GetB("ReverseMaskOn"); } }
+        public bool TransparentMaskOn { get { return GetB("TransparentMaskOn"); } }
+        public bool NoColorMaskOn { get { return GetB("NoColorMaskOn"); } }
+        public float MaskSensitivity { get { return GetF("MaskSensitivity"); } }
+        public float MaskBlur { get { return GetF("MaskBlur"); } }
+        public float AlphaMin { get { return GetF("AlphaMin"); } }
+        public float AlphaMax { get { return GetF("AlphaMax"); } }
+
+        public unsafe ArNxtColor MaskColor {
+            get {
+                float* c = stackalloc float[4];
+                NativeMethods.ArObj_GetC(m_cptr, "MaskColor", c);
+                return new ArNxtColor(c[0], c[1], c[2], c[3]);
+            }
+        }
+
+        public unsafe float PixelMask(int x, int y) {
+            return NativeMethods.ArImage_PixelMask(m_cptr, x, y);
+        }
+
+        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+            if (m_ptr != null && m_bDoDelete) {
+                NativeMethods.OperatorDelete((void*)m_ptr);
+            }
+            m_bDoDelete = false;
+            m_ptr = null;
+            m_cptr = null;
+        }
+
+        public void Dispose() {
+            this.Dispose(true);
+            System.GC.SuppressFinalize((object)this);
+        }
+
+        ~MArImageMap() {
+            this.Dispose(false);
+        }
+    }
+
+    /// <summary>
+    /// An image in one slot of a material, with its tiling and the channels it drives.
+    /// </summary>
+    public class MArMaterialImage : MArImageMap, IArMaterialImage
+    {
+        public MArMaterialImage() {
+        }
+
+        /// <summary>
+        /// Copy constructor; reads the source through m_cptr, so a read-only source can be copied.
+        /// </summary>
+        public unsafe MArMaterialImage(MArMaterialImage src) {
+            if (src != null) {
+                NativeMethods.ArObj_Copy(m_ptr, src.m_cptr);
+            }
+        }
+
+        internal unsafe MArMaterialImage(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+            : base(ptr, handleDelete, owner) {
+        }
+
+        public float Strength { get { return GetF("Strength"); } set { SetF("Strength", value); } }
+        public float Bump { get { return GetF("Bump"); } set { SetF("Bump", value); } }
+        public float TileX { get { return GetF("TileX"); } set { SetF("TileX", value); } }
+        public float TileY { get { return GetF("TileY"); } set { SetF("TileY", value); } }
+        public bool MirrorTilesOn { get { return GetB("MirrorTilesOn"); } set { SetB("MirrorTilesOn", value); } }
+        public float Rotation { get { return GetF("Rotation"); } set { SetF("Rotation", value); } }
+        public float OffsetX { get { return GetF("OffsetX"); } set { SetF("OffsetX", value); } }
+        public float OffsetY { get { return GetF("OffsetY"); } set { SetF("OffsetY", value); } }
+        public bool BaseColorChannelOn { get { return GetB("BaseColorChannelOn"); } set { SetB("BaseColorChannelOn", value); } }
+        public bool HighlightColorChannelOn { get { return GetB("HighlightColorChannelOn"); } set { SetB("HighlightColorChannelOn", value); } }
+        public bool HighlightIntensityChannelOn { get { return GetB("HighlightIntensityChannelOn"); } set { SetB("HighlightIntensityChannelOn", value); } }
+        public bool HighlightShininessChannelOn { get { return GetB("HighlightShininessChannelOn"); } set { SetB("HighlightShininessChannelOn", value); } }
+        public bool HighlightShininessYChannelOn { get { return GetB("HighlightShininessYChannelOn"); } set { SetB("HighlightShininessYChannelOn", value); } }
+        public bool TransparencyChannelOn { get { return GetB("TransparencyChannelOn"); } set { SetB("TransparencyChannelOn", value); } }
+        public bool TranslucencyChannelOn { get { return GetB("TranslucencyChannelOn"); } set { SetB("TranslucencyChannelOn", value); } }
+        public bool AttenuationChannelOn { get { return GetB("AttenuationChannelOn"); } set { SetB("AttenuationChannelOn", value); } }
+        public bool TransparencyColorChannelOn { get { return GetB("TransparencyColorChannelOn"); } set { SetB("TransparencyColorChannelOn", value); } }
+        public bool InvertedChannels { get { return GetB("InvertedChannels"); } set { SetB("InvertedChannels", value); } }
+        public bool LockAspectRatio { get { return GetB("LockAspectRatio"); } set { SetB("LockAspectRatio", value); } }
+    }
+}
