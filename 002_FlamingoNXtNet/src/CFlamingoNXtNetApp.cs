@@ -1,0 +1,79 @@
+using System;
+using System.Windows.Forms;
+using MIROZO.Rhino;
+
+namespace FlamingoNXtNet
+{
+  /// <summary>
+  /// The plug-in's application object: its settings, the licence manager and the render plug-in
+  /// switch. One object lives for the session; Util.FlamingoNXt() returns it as well.
+  /// </summary>
+  public class CFlamingoNXtNetApp
+  {
+    private static CFlamingoNXtNetApp m_app;
+
+    public static CFlamingoNXtNetApp App
+    {
+      get
+      {
+        if (null == m_app)
+          m_app = new CFlamingoNXtNetApp();
+        return m_app;
+      }
+    }
+
+    public static FlamingoNXtNetPlugIn PlugIn { get; internal set; }
+
+    /// <summary>The control panel's dock bar, once the plug-in has created it.</summary>
+    public static object DockBar { get; internal set; }
+
+    private readonly CFlamingoNXtAppSettings m_settings = new CFlamingoNXtAppSettings();
+    private readonly CFlamingoNXtLicenseManager m_license = new CFlamingoNXtLicenseManager();
+
+    public CFlamingoNXtAppSettings AppSettings { get { return m_settings; } }
+
+    public CFlamingoNXtLicenseManager LicenseManager { get { return m_license; } }
+
+    /// <summary>Set while a render runs without user interface (farm and batch renders).</summary>
+    public bool InBatchMode { get; set; }
+
+    public bool IsCurrentRenderPlugIn()
+    {
+      return null != PlugIn && RhUtil.RhinoApp().CurrentRenderPlugIn == PlugIn;
+    }
+
+    /// <summary>
+    /// Makes this plug-in the host's current renderer; fails only when the plug-in is not loaded.
+    /// </summary>
+    public bool MakeFlamingoTheCurrentRenderPlugIn()
+    {
+      if (null == PlugIn)
+        return false;
+      RhUtil.RhinoApp().CurrentRenderPlugIn = PlugIn;
+      return true;
+    }
+  }
+
+  /// <summary>
+  /// The plug-in's options, shown on its page of the host's options dialog.
+  /// </summary>
+  public class CFlamingoNXtAppSettings
+  {
+    public bool DrawLightsOnTaggedLightObject { get; set; } = true;
+
+    /// <summary>
+    /// An instance definition referenced at least this often is added to the scene once and
+    /// instanced, instead of once per reference.
+    /// </summary>
+    public int MinInstanceReferenceCount { get; set; } = 2;
+
+    /// <summary>Milliseconds between refreshes of the render window while rendering.</summary>
+    public int RenderDisplayRefreshRate { get; set; } = 500;
+
+    /// <summary>Where the update check asks for the latest version.</summary>
+    public string UpdateCheckUrl { get; set; } = "http://127.0.0.1:8766/latest-version";
+
+    /// <summary>The image editor program; by default the one beside the plug-in.</summary>
+    public string ImageEditorPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(CFlamingoNXtAppSettings).Assembly.Location), "ImageEditor.exe");
+  }
+}

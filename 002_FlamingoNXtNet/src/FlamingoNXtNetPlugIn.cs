@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Forms;
+using MIROZO.Rhino;
+
+namespace FlamingoNXtNet
+{
+  /// <summary>
+  /// The plug-in object the host creates: it starts the application object, adds the menu and
+  /// registers the options page.
+  /// </summary>
+  public class FlamingoNXtNetPlugIn : MRhinoRenderPlugIn
+  {
+    public override string PlugInName()
+    {
+      return "Flamingo nXt";
+    }
+
+    public override int OnLoadPlugIn()
+    {
+      CFlamingoNXtNetApp.PlugIn = this;
+      RhUtil.RhinoApp().AddPlugInMenu(new CFlamingoNXtMenu());
+      RhUtil.RhinoApp().RegisterOptionsPage("FlamingoNXt", () => new FlamingoNXtOptionsPage());
+      return 1;
+    }
+  }
+
+  /// <summary>The plug-in's page of the host's options: the application settings.</summary>
+  public class FlamingoNXtOptionsPage : FlamingoNXtBaseUserControl
+  {
+    public FlamingoNXtOptionsPage()
+    {
+      Text = "Flamingo nXt";
+      Size = new System.Drawing.Size(360, 240);
+      Controls.Add(new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = Util.AppSettings, ToolbarVisible = false });
+    }
+  }
+}
