@@ -34,6 +34,9 @@ namespace FlamingoNXtNet
 
     public CFlamingoNXtLicenseManager LicenseManager { get { return m_license; } }
 
+    /// <summary>The render engine's toolkit: settings and helpers such as the sun's position.</summary>
+    public ArNxtToolkit.MArToolkit Toolkit { get; } = new ArNxtToolkit.MArToolkit();
+
     /// <summary>Set while a render runs without user interface (farm and batch renders).</summary>
     public bool InBatchMode { get; set; }
 

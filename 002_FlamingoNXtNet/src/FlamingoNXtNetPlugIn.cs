@@ -20,6 +20,9 @@ namespace FlamingoNXtNet
       CFlamingoNXtNetApp.PlugIn = this;
       RhUtil.RhinoApp().AddPlugInMenu(new CFlamingoNXtMenu());
       RhUtil.RhinoApp().RegisterOptionsPage("FlamingoNXt", () => new FlamingoNXtOptionsPage());
+      FlamingoNXtDockBar dockBar = new FlamingoNXtDockBar();
+      CFlamingoNXtNetApp.DockBar = dockBar;
+      MIROZO.UI.MRhinoDockBarManager.CreateDockBar(dockBar);
       return 1;
     }
   }
