@@ -51,6 +51,7 @@ namespace MIROZO.WinForms {
             if (m_NumericBuddy != null)
                 m_NumericBuddy.Value = RMAUI_Util.ClampDecimal (RMAUI_Util.RadianToDegree (m_Altitude));
             m_bUpdateBuddy = bSaveUpdateBuddy;
+            Invalidate ();
         }
 
         /// <summary>

@@ -60,6 +60,7 @@ namespace MIROZO.WinForms {
             if (m_NumericBuddy != null)
                 m_NumericBuddy.Value = RMAUI_Util.ClampDecimal (RMAUI_Util.RadianToDegree (m_Azimuth));
             m_bUpdateBuddy = bSaveUpdateBuddy;
+            Invalidate ();
         }
 
         public float ViewStart {
