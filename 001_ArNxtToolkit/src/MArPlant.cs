@@ -228,7 +228,10 @@ namespace ArNxtToolkit {
             NativeMethods.ArObj_SetC(m_ptr, "XAxis", xAxis.m_x, xAxis.m_y, xAxis.m_z, 0f);
         }
 
-        internal unsafe void Generate(out float[] verts, out int[] faces) {
+        /// <summary>
+        /// The plant's mesh at its location and axes: x, y, z per vertex and three vertex indices per triangle.
+        /// </summary>
+        public unsafe void Generate(out float[] verts, out int[] faces) {
             NativeMethods.ArPlant_Generate(m_ptr, m_def.m_cptr, out verts, out faces);
         }
 
