@@ -14,7 +14,8 @@ namespace FlamingoNXtNet.WinForms
   {
     private readonly TreeView m_Tree = new TreeView { Name = "m_Tree", Dock = DockStyle.Fill, HideSelection = false };
     private TreeNode m_default;
-    private readonly Button m_OK = new Button { Name = "m_OK", Text = "OK", DialogResult = DialogResult.OK, Enabled = false };
+    private string[] m_item;
+    private readonly Button m_OK = new Button { Name = "m_OK", Text = UI.Localization.LocalizeString("OK", 1262), DialogResult = DialogResult.OK, Enabled = false };
 
     public LegacyPlantForm()
     {
@@ -28,7 +29,11 @@ namespace FlamingoNXtNet.WinForms
       Controls.Add(buttons);
       AcceptButton = m_OK;
       CancelButton = cancel;
-      m_Tree.AfterSelect += (s, e) => m_OK.Enabled = null != NodeName;
+      m_Tree.AfterSelect += (s, e) =>
+      {
+        m_item = null == e.Node ? null : e.Node.Tag as string[];
+        m_OK.Enabled = null != m_item;
+      };
     }
 
     /// <summary>The selected item's library folder, folder (relative to it) and name; null when no item is selected.</summary>
@@ -38,8 +43,7 @@ namespace FlamingoNXtNet.WinForms
 
     private string Item(int i)
     {
-      string[] item = null == m_Tree.SelectedNode ? null : m_Tree.SelectedNode.Tag as string[];
-      return null == item ? null : item[i];
+      return null == m_item ? null : m_item[i];
     }
 
     /// <summary>Lists the libraries and selects the default item when it is found.</summary>
@@ -57,6 +61,8 @@ namespace FlamingoNXtNet.WinForms
           m_Tree.Nodes.Add(node);
       }
       m_Tree.SelectedNode = m_default;
+      m_item = null == m_default ? null : (string[])m_default.Tag;
+      m_OK.Enabled = null != m_item;
     }
 
     private void AddFolder(TreeNode node, string lib, string folder, string sLib, string sFolder, string sItem)
