@@ -34,13 +34,23 @@ public class PlantTests
     using (MArPlant p = ud.PlantFromUserData(null)) return p.PlantDef.TrunkHeight;
   }
 
-  /// <summary>When the next modal form of type T opens, runs drive on it (which closes it; a failure aborts it).</summary>
+  /// <summary>
+  /// When the next modal form of type T opens, runs drive on it (which closes it; a failure aborts
+  /// it). Any other form still open after 10 s is aborted, so a test fails instead of hanging.
+  /// </summary>
   static void Drive<T>(Action<T> drive) where T : Form
   {
     Timer timer = new Timer { Interval = 50 };
+    DateTime deadline = DateTime.Now.AddSeconds(10);
     timer.Tick += (s, e) =>
     {
       T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+      if (null == form && DateTime.Now > deadline)
+      {
+        timer.Stop();
+        foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList())
+          open.DialogResult = DialogResult.Abort;
+      }
       if (null == form) return;
       timer.Stop();
       try { drive(form); }
