@@ -43,6 +43,9 @@ namespace ArNxtToolkit {
         }
 
         public unsafe string Name { get { return NativeMethods.ArObj_GetS(m_ptr, "Name"); } }
+        public unsafe string MapName { get { return NativeMethods.ArObj_GetS(m_ptr, "MapName"); } }
+        public int Width { get { return GetI("Width"); } }
+        public int Height { get { return GetI("Height"); } }
 
         public int Projection { get { return GetI("Projection"); } set { SetI("Projection", value); } }
         public int Flags { get { return GetI("Flags"); } set { SetI("Flags", value); } }

@@ -171,7 +171,7 @@ namespace FlamingoNXtNet.Commands
       if (add_decal)
       {
         string name = "";
-        if (false == Util.GetBitmapOpenFileDialog(null, ref name))
+        if (false == Util.GetBitmapOpenFileDialog(null, ref name, context.IsInteractive()))
         {
           return result.cancel;
         }
@@ -289,7 +289,7 @@ namespace FlamingoNXtNet.Commands
       {
         MArDecal form_decal = new_decal;
         FlamingoNXtDecalForm dlg = new FlamingoNXtDecalForm(ref form_decal, create_decal);
-        DialogResult dr = dlg.ShowDialog(RhUtil.RhinoApp().MainWnd());
+        DialogResult dr = context.IsInteractive() ? dlg.ShowDialog(RhUtil.RhinoApp().MainWnd()) : dlg.GetFromCommandLine();
         if (dr != DialogResult.OK)
           return result.cancel;
         new_decal.CopyFrom(dlg.Decal);
@@ -310,7 +310,8 @@ namespace FlamingoNXtNet.Commands
           case FlamingoNXtArDecal.kMapping.FLM_SPHERICAL:
             RhUtil.RhinoApp().Print(UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
                                     32));
-            MessageBox.Show(RhUtil.RhinoApp().MainWnd(),UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
+            if (context.IsInteractive())
+              MessageBox.Show(RhUtil.RhinoApp().MainWnd(),UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
                                                                                       33),
                                         UI.Localization.LocalizeString("Place Spherical Decal", 34),
                                         MessageBoxButtons.OK,MessageBoxIcon.Asterisk);
@@ -348,7 +349,8 @@ namespace FlamingoNXtNet.Commands
           case FlamingoNXtArDecal.kMapping.FLM_SPHERICAL:
             RhUtil.RhinoApp().Print(UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
                                                                     35));
-            MessageBox.Show(RhUtil.RhinoApp().MainWnd(),UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
+            if (context.IsInteractive())
+              MessageBox.Show(RhUtil.RhinoApp().MainWnd(),UI.Localization.LocalizeString("Spherical mapping is not supported yet\n",
                                                                                       36),
                                         UI.Localization.LocalizeString("Place Spherical Decal",
                                         37),MessageBoxButtons.OK,MessageBoxIcon.Asterisk);
