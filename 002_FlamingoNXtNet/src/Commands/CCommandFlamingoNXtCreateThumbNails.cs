@@ -38,7 +38,7 @@ namespace FlamingoNXtNet.Commands
 					// The static folder, render time and force flag persist across runs for the
 					// whole session.
 					fbd.SelectedPath = m_sFolder;
-					switch(fbd.ShowDialog(RhUtil.RhinoApp().MainWnd()))
+					switch(Util.ShowFolderDialog(context, fbd))
 					{
 						case DialogResult.Cancel:
 							return IRhinoCommand.result.cancel;
@@ -54,7 +54,7 @@ namespace FlamingoNXtNet.Commands
 				// Lower limit of 3 seconds, which matches the Math.Max(3, ...) in CreateThumbnail.
 				IRhinoCommand.result rc = RhUtil.RhinoGetInteger(FlamingoNXtNet.UI.Localization.LocalizeString("Seconds to render the preview",17), true, 
 																								ref m_iRenderTimeInSeconds, 3); 
-				if(rc != IRhinoCommand.result.success)
+				if(rc != IRhinoCommand.result.success && rc != IRhinoCommand.result.nothing)
 					return rc;
 				
 				MRhinoGetOption go_new = new MRhinoGetOption();

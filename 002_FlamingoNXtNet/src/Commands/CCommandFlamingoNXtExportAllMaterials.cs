@@ -42,7 +42,7 @@ namespace FlamingoNXtNet.Commands
         // Starts in the last folder used during this session, or the user's Documents folder the
         // first time.
         dialog.SelectedPath = m_sFolder; 
-        switch (dialog.ShowDialog(MIROZO.Rhino.RhUtil.RhinoApp().MainWnd()))
+        switch (FlamingoNXtNet.Util.ShowFolderDialog(context, dialog))
         {
           case DialogResult.Cancel:
             return IRhinoCommand.result.cancel;
@@ -66,7 +66,7 @@ namespace FlamingoNXtNet.Commands
         {
           // Yes overwrites the file, No skips only this material, and Cancel stops the loop while
           // keeping files already exported.
-          switch (MessageBox.Show(MIROZO.Rhino.RhUtil.RhinoApp().MainWnd(), 
+          switch (FlamingoNXtNet.Util.ShowMessageBox(context, MIROZO.Rhino.RhUtil.RhinoApp().MainWnd(), 
                   String.Format(UI.Localization.LocalizeString("File {0} exist\n\nDo you want to replace it?", 65), temp), LocalCommandName(),
                   MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
           {

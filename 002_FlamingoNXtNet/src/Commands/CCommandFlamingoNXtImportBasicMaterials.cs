@@ -185,7 +185,7 @@ namespace FlamingoNXtNet.Commands
                     dimension = Math.Max(dimension, (c - z).Length());
 
                     // Height over width sets the tile height so the image keeps its proportions.
-                    float ptup = image.Height / image.Width;
+                    float ptup = (float)image.Height / image.Width;
                     image.TileX = (float)(dimension * scale);
                     image.TileY = (float)(dimension * scale * ptup);
                     mat.PreviewScale = (float)(dimension * scale);

@@ -12,6 +12,8 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using CFlamingoNXtArMaterials;
+using MIROZO.Rhino;
+using CArMaterial = CFlamingoNXtArMaterials.CArMaterial;
 using ArNxtToolkit;
 
 namespace FlamingoNXtNet.Commands
@@ -54,7 +56,7 @@ namespace FlamingoNXtNet.Commands
 					}
 
 					fbd.SelectedPath = m_SourceFolder;
-					DialogResult dr = fbd.ShowDialog(RhUtil.RhinoApp().MainWnd());
+					DialogResult dr = Util.ShowFolderDialog(context, fbd);
 					if(dr == DialogResult.OK)
 					{
 						m_SourceFolder = fbd.SelectedPath;
@@ -68,7 +70,7 @@ namespace FlamingoNXtNet.Commands
 						fbd.SelectedPath = m_OutputFolder;
 						// Cancelling either dialog leaves dr not OK, and the check below cancels
 						// the command.
-						dr = fbd.ShowDialog(RhUtil.RhinoApp().MainWnd());
+						dr = Util.ShowFolderDialog(context, fbd);
 						if(dr == DialogResult.OK)
 						{
 							m_OutputFolder = fbd.SelectedPath;
