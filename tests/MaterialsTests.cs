@@ -64,6 +64,8 @@ public class MaterialsTests
     CArMaterial back = ReadBack(Path.Combine(dir, "Red.ArMaterial"));
     Assert.Equal(red.ID, back.ID);
     Assert.Equal(red.ToXMLString(), back.ToXMLString());
+    TestHost.App.CommandLine.Enqueue(Q(dir) + " Cancel");
+    TestHost.Output(() => Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtExportAllMaterials().FlamingoRunCommand(context)));
   }
 
   [Fact]

@@ -326,7 +326,7 @@ namespace MIROZO.Rhino
 
     public static MRhinoApp RhinoApp() { return m_app; }
 
-    /// <summary>Reads a number from the command line; Enter gives nothing when accepted.</summary>
+    /// <summary>Reads a number from the command line; Enter, when accepted, keeps value and succeeds.</summary>
     public static IRhinoCommand.result RhinoGetInteger(string prompt, bool acceptNothing, ref int value, double lowerLimit)
     {
       MRhinoGetOption go = new MRhinoGetOption();
@@ -335,7 +335,7 @@ namespace MIROZO.Rhino
       go.AcceptNothing(acceptNothing);
       go.AcceptNumber(true);
       IRhinoGet.result r = go.GetOption();
-      if (IRhinoGet.result.nothing == r) return IRhinoCommand.result.nothing;
+      if (IRhinoGet.result.nothing == r) return IRhinoCommand.result.success;
       if (IRhinoGet.result.number != r) return go.CommandResult() == IRhinoCommand.result.success ? IRhinoCommand.result.failure : go.CommandResult();
       value = (int)Math.Max(Math.Round(go.Number()), lowerLimit);
       return IRhinoCommand.result.success;

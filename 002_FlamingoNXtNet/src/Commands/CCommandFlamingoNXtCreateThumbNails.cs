@@ -54,7 +54,7 @@ namespace FlamingoNXtNet.Commands
 				// Lower limit of 3 seconds, which matches the Math.Max(3, ...) in CreateThumbnail.
 				IRhinoCommand.result rc = RhUtil.RhinoGetInteger(FlamingoNXtNet.UI.Localization.LocalizeString("Seconds to render the preview",17), true, 
 																								ref m_iRenderTimeInSeconds, 3); 
-				if(rc != IRhinoCommand.result.success && rc != IRhinoCommand.result.nothing)
+				if(rc != IRhinoCommand.result.success)
 					return rc;
 				
 				MRhinoGetOption go_new = new MRhinoGetOption();
