@@ -38,7 +38,7 @@ namespace FlamingoNXtNet.Commands
 					// The static folder, render time and force flag persist across runs for the
 					// whole session.
 					fbd.SelectedPath = m_sFolder;
-					switch(fbd.ShowDialog(RhUtil.RhinoApp().MainWnd()))
+					switch(Util.ShowFolderDialog(context, fbd))
 					{
 						case DialogResult.Cancel:
 							return IRhinoCommand.result.cancel;
