@@ -42,29 +42,6 @@ namespace FlamingoNXtNet
       return mat.m_textures.FirstOrDefault(t => t.m_type == type && (!bWithFile || !string.IsNullOrEmpty(t.m_filename)));
     }
 
-    /// <summary>
-    /// The file itself when it exists, else the first file of that name in the active document's
-    /// folder or the material library (and their sub folders); null when none is found.
-    /// </summary>
-    public static string FindFile(string sFileName)
-    {
-      if (string.IsNullOrEmpty(sFileName))
-        return null;
-      if (File.Exists(sFileName))
-        return Path.GetFullPath(sFileName);
-      string docPath = RhUtil.RhinoApp().ActiveDoc().GetPathName();
-      string[] dirs = { string.IsNullOrEmpty(docPath) ? null : Path.GetDirectoryName(docPath), CFlamingoNxtNetDirectoryManager.BuildDefaultCommonAppPath("Materials") };
-      foreach (string dir in dirs)
-      {
-        if (string.IsNullOrEmpty(dir) || !Directory.Exists(dir))
-          continue;
-        string[] found = Directory.GetFiles(dir, Path.GetFileName(sFileName), SearchOption.AllDirectories);
-        if (found.Length > 0)
-          return found[0];
-      }
-      return null;
-    }
-
     public static void GarbageCollect(bool bWaitForFinalizers)
     {
       GC.Collect();

@@ -42,7 +42,7 @@ namespace FlamingoNXtNet
 
     /// <summary>
     /// The file itself when it exists, else the first file of that name in the library search
-    /// folders (and their sub folders); null when none is found.
+    /// folders or the material library (and their sub folders); null when none is found.
     /// </summary>
     public static string FindFile(string sFileName)
     {
@@ -51,7 +51,9 @@ namespace FlamingoNXtNet
       if (File.Exists(sFileName))
         return Path.GetFullPath(sFileName);
       string name = Path.GetFileName(sFileName);
-      foreach (string dir in LibrarySearchFolders(RhUtil.RhinoApp().ActiveDoc()))
+      List<string> dirs = LibrarySearchFolders(RhUtil.RhinoApp().ActiveDoc());
+      dirs.Add(CFlamingoNxtNetDirectoryManager.BuildDefaultCommonAppPath("Materials"));
+      foreach (string dir in dirs)
       {
         if (!Directory.Exists(dir))
           continue;
