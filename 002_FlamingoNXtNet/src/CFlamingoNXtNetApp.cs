@@ -76,6 +76,9 @@ namespace FlamingoNXtNet
     /// <summary>Where the update check asks for the latest version.</summary>
     public string UpdateCheckUrl { get; set; } = "http://127.0.0.1:8766/latest-version";
 
+    /// <summary>The online material library: its list is at "materials", uploads go to "upload".</summary>
+    public string MaterialLibraryUrl { get; set; } = "http://127.0.0.1:8767/";
+
     /// <summary>The image editor program; by default the one beside the plug-in.</summary>
     public string ImageEditorPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(CFlamingoNXtAppSettings).Assembly.Location), "ImageEditor.exe");
 

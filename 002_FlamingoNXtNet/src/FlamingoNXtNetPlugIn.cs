@@ -23,6 +23,7 @@ namespace FlamingoNXtNet
       FlamingoNXtDockBar dockBar = new FlamingoNXtDockBar();
       CFlamingoNXtNetApp.DockBar = dockBar;
       MIROZO.UI.MRhinoDockBarManager.CreateDockBar(dockBar);
+      FlamingoNXtLightTaggedObjectDisplayConduit.Instance.Enable();
       return 1;
     }
   }

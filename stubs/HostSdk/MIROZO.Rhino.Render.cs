@@ -40,8 +40,10 @@ namespace MIROZO.Rhino
     public Guid ViewportId() { return m_id; }
     public On3dmView View() { return m_view; }
     public MRhinoDisplayPipeline DisplayPipeline() { return m_pipeline; }
-    public void DrawLine(IOn3dPoint a, IOn3dPoint b) { }
-    public void DrawCircle(OnCircle c) { }
+    /// <summary>Lines and circles drawn so far (nothing is rasterized).</summary>
+    public int DrawCount { get; private set; }
+    public void DrawLine(IOn3dPoint a, IOn3dPoint b) { DrawCount++; }
+    public void DrawCircle(OnCircle c) { DrawCount++; }
   }
 
   /// <summary>A view window: a viewport, a client size and the frame buffer conduits draw into.</summary>
@@ -59,7 +61,7 @@ namespace MIROZO.Rhino
     public MRhinoUiDib FrameBuffer { get { return m_frame; } }
     public MRhinoViewport ActiveViewport() { return m_vp; }
 
-    /// <summary>Redraws: runs every enabled conduit on the post-process frame buffer channel.</summary>
+    /// <summary>Redraws: runs every enabled conduit on the overlay and post-process frame buffer channels.</summary>
     public void Redraw(uint flags = 0)
     {
       RedrawCount++;
@@ -73,6 +75,7 @@ namespace MIROZO.Rhino
 
   public class MSupportChannels
   {
+    public const uint SC_DRAWOVERLAY = 0x00000400;
     public const uint SC_POSTPROCESSFRAMEBUFFER = 0x00400000;
     public const uint SC_ALL_CHANNELS = 0xFFFFFFFF;
 
@@ -102,10 +105,10 @@ namespace MIROZO.Rhino
 
     internal void Run(ref MRhinoDisplayPipeline dp, MRhinoUiDib frame)
     {
-      if (0 == (m_channels.Channels & MSupportChannels.SC_POSTPROCESSFRAMEBUFFER)) return;
       m_pChannelAttrs = new MChannelAttributes { m_pFrameBuffer = frame };
       bool terminate = false;
-      ExecConduit(ref dp, MSupportChannels.SC_POSTPROCESSFRAMEBUFFER, ref terminate);
+      foreach (uint channel in new[] { MSupportChannels.SC_DRAWOVERLAY, MSupportChannels.SC_POSTPROCESSFRAMEBUFFER })
+        if (0 != (m_channels.Channels & channel)) ExecConduit(ref dp, channel, ref terminate);
     }
 
     public void Dispose() { Disable(); }

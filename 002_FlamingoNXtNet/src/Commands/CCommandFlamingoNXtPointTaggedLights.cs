@@ -1,6 +1,7 @@
 using System;
 using FlamingoNXtNet;
 using FlamingoNXtNet.Dev;
+using FlamingoNXtNet.Lighting;
 using FlamingoNXtNet.UI;
 using MIROZO.OpenNURBS;
 using MIROZO.Rhino;
@@ -145,7 +146,7 @@ namespace FlamingoNXtNet.Commands
 
                       // Values of 0 or less, and 180 or more, are rejected here as well as in the
                       // prompt.
-                      if (beam_angle <= 0.0 || beam_angle >= (180.0))
+                      if (beam_angle <= 0.0 || beam_angle >= Util.DegreeToRadian(180.0))
                       {
                         rc = IRhinoCommand.result.failure;
                       }
@@ -461,13 +462,13 @@ namespace FlamingoNXtNet.Commands
                 // angle, from a half-angle.
                 double nBeamAngle = Util.ON_3dVectorAngle(m_DefaultCircle.Normal(), Point() - BasePoint()) * 2.0;
 
-                // Picked angles are compared with 180 as they come from Util.ON_3dVectorAngle,
-                // while typed ones are converted from degrees.
+                // Picked angles come from Util.ON_3dVectorAngle in radians, so they are compared
+                // with 180 degrees in radians; typed ones are checked in degrees.
                 if (nBeamAngle <= 0.0)
                 {
                   RhUtil.RhinoApp().Print(Localization.LocalizeString("Beam angle must be greater than 0.0\n", 94));
                 }
-                else if (nBeamAngle >= (180.0))
+                else if (nBeamAngle >= Util.DegreeToRadian(180.0))
                 {
                   RhUtil.RhinoApp().Print(Localization.LocalizeString("Beam angle must be less than 180.0\n", 95));
                 }
@@ -502,11 +503,10 @@ namespace FlamingoNXtNet.Commands
           SetDefaultString(Util.RadianToDegree(light.Beam).ToString());
         }
 
-        // This fallback of 90 is assigned with no conversion, unlike the radians taken from
-        // light.Beam.
+        // Without a beam the default is 90 degrees, in radians like light.Beam.
         if (m_BeamAngle <= 0.0)
         {
-          m_BeamAngle = 90.0;
+          m_BeamAngle = Util.DegreeToRadian(90.0);
         }
 
         Constrain(m_DefaultCircle.plane);

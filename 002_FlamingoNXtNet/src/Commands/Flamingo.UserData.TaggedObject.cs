@@ -2,6 +2,7 @@ using System;
 using MIROZO.Rhino;
 using MIROZO.OpenNURBS;
 using ArNxtToolkit;
+using FlamingoNXtNet.Lighting;
 using System.Windows.Forms;
 
 namespace FlamingoNXtNet.Commands
