@@ -30,4 +30,10 @@ namespace FlamingoNXtNet
       throw new NotImplementedException("The automated render is not written yet.");
     }
   }
+
+  /// <summary>Set while the automated renderer runs, so a render it starts is not handed back to it.</summary>
+  public static class FlamingoNXtAutomateRenderInAutomation
+  {
+    public static bool On { get; set; }
+  }
 }

@@ -25,6 +25,16 @@ namespace FlamingoNXtNet
       MIROZO.UI.MRhinoDockBarManager.CreateDockBar(dockBar);
       return 1;
     }
+
+    public override IRhinoCommand.result Render(IRhinoCommandContext context, bool bPreview)
+    {
+      return CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(this, context, bPreview);
+    }
+
+    public override IRhinoCommand.result RenderWindow(IRhinoCommandContext context, bool bPreview, MRhinoView view, System.Drawing.Rectangle rect, bool bInWindow)
+    {
+      return CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(this, context, bPreview, view, rect, bInWindow);
+    }
   }
 
   /// <summary>The plug-in's page of the host's options: the application settings.</summary>

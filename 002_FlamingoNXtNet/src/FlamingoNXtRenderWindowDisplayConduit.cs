@@ -6,6 +6,7 @@ using ArNxtToolkit;
 using System.Drawing;
 using System.Windows.Forms;
 using FlamingoNXtNetInteropServices;
+using NativeMethods = FlamingoNXtNetInteropServices.NativeMethods;
 using FlamingoNXtNet.UI;
 
 namespace FlamingoNXtNet
@@ -143,7 +144,7 @@ namespace FlamingoNXtNet
                 RenderParams.FlamingoNXtArDoc.Prep();
                 m_bStartRaytracing = RenderParams.FlamingoNXtArView.StartRaytracing(false) > 0;
 
-                RenderParams.StartRaytracingDateTime = RenderParams.StartRaytracingDateTime;
+                RenderParams.StartRaytracingDateTime = DateTime.Now;
                 CFlamingoNXtRhinoSdkRenderParams.ContinueModal = m_bStartRaytracing;
 
                 if (m_bStartRaytracing)
@@ -297,9 +298,9 @@ namespace FlamingoNXtNet
                 m_l = rWindow.Left;
                 m_r = rWindow.Right;
                 // Top and bottom are flipped because the viewport buffer rows run bottom-up; e.g.
-                // height 600 and rectangle top 100, bottom 300 give rows 299 to 499.
-                m_t = dib.Height() - 1 - rWindow.Bottom;
-                m_b = dib.Height() - 1 - rWindow.Top;
+                // height 600 and rectangle top 100, bottom 300 give rows 300 to 499.
+                m_t = dib.Height() - rWindow.Bottom;
+                m_b = dib.Height() - rWindow.Top;
             }
             private unsafe bool GetDibSectionPixel(int x, int y, out byte r, out byte g, out byte b, out byte a)
             {

@@ -99,7 +99,8 @@ namespace Host
       if (!m_window)
         return plugin.Render(context, m_preview);
       MRhinoView view = RhUtil.RhinoApp().ActiveView();
-      return plugin.RenderWindow(context, m_preview, view, new Rectangle(Point.Empty, view.ClientSize), true);
+      // false: into the view itself (its frame buffer), not into a window of its own.
+      return plugin.RenderWindow(context, m_preview, view, new Rectangle(Point.Empty, view.ClientSize), false);
     }
   }
 

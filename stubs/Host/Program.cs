@@ -24,6 +24,7 @@ namespace Host
       foreach (MRhinoPlugInMenu menu in app.PlugInMenus)
         MenuCommand.ListMenu(menu, "");
       app.CommandLine.ReadLine = ReadLinePumpingWindows;
+      app.CommandLine.PollEnterOrEscape = EnterOrEscapeTyped;
       while (true)
       {
         app.CommandLine.Clear();
@@ -65,13 +66,30 @@ namespace Host
       Console.WriteLine(title + string.Join(" ", names));
     }
 
+    private static Task<string> s_pending;
+
     /// <summary>Reads a line from the console while the plug-in's windows keep repainting.</summary>
     private static string ReadLinePumpingWindows()
     {
-      Task<string> read = Task.Run(() => Console.ReadLine());
+      Task<string> read = s_pending ?? Task.Run(() => Console.ReadLine());
+      s_pending = null;
       while (!read.Wait(15))
         Application.DoEvents();
       return read.Result;
+    }
+
+    /// <summary>True (the line is taken) when the line typed meanwhile is empty or Escape; another line waits for the next read.</summary>
+    private static bool EnterOrEscapeTyped()
+    {
+      if (null == s_pending)
+        s_pending = Task.Run(() => Console.ReadLine());
+      if (!s_pending.IsCompleted || null == s_pending.Result)
+        return false;
+      string t = s_pending.Result.Trim();
+      if (t.Length > 0 && !t.Equals("Escape", StringComparison.OrdinalIgnoreCase))
+        return false;
+      s_pending = null;
+      return true;
     }
   }
 }

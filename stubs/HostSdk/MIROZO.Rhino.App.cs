@@ -205,6 +205,19 @@ namespace MIROZO.Rhino
     }
 
     public void Clear() { m_tokens.Clear(); }
+
+    /// <summary>Asks the host, without waiting, whether Enter or Escape was typed meanwhile (and takes that line).</summary>
+    public Func<bool> PollEnterOrEscape { get; set; }
+
+    /// <summary>True when the next queued token is Enter or Escape (it is taken) or the host reports one typed; never waits.</summary>
+    public bool EnterOrEscapeTyped()
+    {
+      if (0 == m_tokens.Count) return null != PollEnterOrEscape && PollEnterOrEscape();
+      string t = m_tokens.First.Value;
+      if (t.Length > 0 && !string.Equals(t, "Escape", StringComparison.OrdinalIgnoreCase)) return false;
+      m_tokens.RemoveFirst();
+      return true;
+    }
   }
 
   public class MRhinoApp

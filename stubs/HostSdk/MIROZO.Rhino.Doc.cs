@@ -272,7 +272,8 @@ namespace MIROZO.Rhino
 
     public override IOn.object_type ObjectType() { return IOn.object_type.instance_reference; }
     public override bool IsMeshable(IOn.mesh_type mt) { return true; }
-    public override int MeshCount(IOn.mesh_type mt, IOnMeshParameters mp = null) { return 0; }
+    /// <summary>The render meshes of the definition's visible objects.</summary>
+    public override int MeshCount(IOn.mesh_type mt, IOnMeshParameters mp = null) { return ((OnInstanceRef)m_geometry).m_def.m_objects.Where(o => o.IsVisible()).Sum(o => o.MeshCount(mt, mp)); }
     public IOnXform InstanceXform() { return new OnXform(((OnInstanceRef)m_geometry).m_xform); }
     public IRhinoInstanceDefinition InstanceDefinition() { return ((OnInstanceRef)m_geometry).m_def; }
 

@@ -126,7 +126,7 @@ namespace MIROZO.Rhino
 
   /// <summary>
   /// Render driver. Render and RenderWindow gather the scene through the overridable callbacks,
-  /// start the render, then pump messages while RenderContinueModal() is true.
+  /// start the render, then pump messages while RenderContinueModal() is true, then call StopRendering().
   /// </summary>
   public class MRhinoSdkRender : IRhinoSdkRender
   {
@@ -180,13 +180,15 @@ namespace MIROZO.Rhino
       return meshes > 0 || RenderSceneWithNoMeshes();
     }
 
+    /// <summary>Pumps messages while RenderContinueModal(); Enter or Escape typed meanwhile ends it. Then stops the render.</summary>
     private void ModalLoop()
     {
-      while (RenderContinueModal())
+      while (RenderContinueModal() && !RhUtil.RhinoApp().CommandLine.EnterOrEscapeTyped())
       {
         Application.DoEvents();
         Thread.Sleep(10);
       }
+      StopRendering();
     }
 
     public virtual IRhinoSdkRender.RenderReturnCodes Render(IRhinoCommandContext context, Size size, string title)

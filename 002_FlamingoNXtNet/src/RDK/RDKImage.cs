@@ -503,8 +503,8 @@ namespace FlamingoNXtNet.RDK
       if (x >= 0 && x < this.Width &&
           y >= 0 && y < this.Height)
       {
-          // Records whether the bits were locked before this call.
-          bool bNeedUnlock = BitsLocked;
+          // Unlocks at the end only when this call locks the bits.
+          bool bNeedUnlock = !BitsLocked;
           unsafe
           {
               byte* pLockBits = LockBits();
