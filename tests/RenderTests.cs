@@ -64,4 +64,160 @@ public class RenderTests
       Assert.Single(Util.ActiveDoc().SceneLights);
     }
   }
+
+  [Fact]
+  public void RenderWindowFillsTheViewportsFrameBuffer()
+  {
+    MRhinoCommandContext context = Scene();
+    CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
+    CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
+    MRhinoView view = TestHost.App.ActiveView();
+    Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.RenderWindow(context, false, view, view.ClientRectangle, false));
+    float r = 0, g = 0, b = 0;
+    Assert.True(view.FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
+    Assert.Equal(new[] { 1f, 0f, 0f }, new[] { r, g, b });
+    Assert.True(view.FrameBuffer.GetPixel(1, 47, ref r, ref g, ref b));  // the top row too
+    Assert.Equal(0f, r);
+    Assert.False(CFlamingoNXtRhinoSdkRenderParams.ContinueModal);
+  }
+
+  [Fact]
+  public void PreviewRendersAtHalfTheResolution()
+  {
+    using (CFlamingoNXtRenderViewWnd wnd = Render(Scene(), true))
+    {
+      int w = 0, h = 0;
+      wnd.RenderParams.FlamingoNXtArView.Resolution(ref w, ref h);
+      Assert.Equal(new[] { 32, 24 }, new[] { w, h });
+      Assert.Equal(Red.ToArgb(), Pixel(wnd.RenderParams.FlamingoNXtArView, 16, 12).ToArgb());
+    }
+  }
+
+  [Fact]
+  public void ConstraintCommandsSetTheTimeAndPassLimits()
+  {
+    string input = "Time Enabled=Yes Minutes=1 Seconds=5 \"\" Passes Enabled=Yes Passes=3 \"\" \"\"";
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext(input)));
+    Assert.Equal(6, CFlamingoNXtArView.RenderConstraint);
+    Assert.Equal(65000u, CFlamingoNXtArView.RenderConstraintTime);
+    Assert.Equal(3u, CFlamingoNXtArView.RenderConstraintPasses);
+    input = "Passes Enabled=Yes Passes=2 Enabled=No \"\" \"\"";
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtRenderWindowConstraints().FlamingoRunCommand(TestHost.NewContext(input)));
+    Assert.Equal(0, CFlamingoNXtArView.RenderWindowConstraint);
+    Assert.Equal(2u, CFlamingoNXtArView.RenderWindowConstraintPasses);
+    Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext("Time Escape")));
+  }
+
+  [Fact]
+  public void TimeConstraintStopsARenderBeforeItsPassEnds()
+  {
+    MRhinoCommandContext context = Scene(240, 180);
+    for (int i = 0; i < 4; i++)
+      context.m_doc.AddMeshObject(OnMesh.Box(new On3dPoint(i - 2, 2, -1), new On3dVector(0.5, 0.5, 0.5)));
+    CFlamingoNXtArView.RenderConstraint = CFlamingoNXtArView.kTimeConstraint;
+    CFlamingoNXtArView.RenderConstraintTime = 1;
+    using (CFlamingoNXtRenderViewWnd wnd = Render(context))
+    {
+      CFlamingoNXtArView view = wnd.RenderParams.FlamingoNXtArView;
+      Assert.True(view.RenderConstraintReached);
+      Assert.Equal(0, view.Passes);
+      Assert.Equal(0, Pixel(view, 239, 179).A);  // not rendered
+      Assert.Equal(255, Pixel(view, 0, 0).A);
+    }
+  }
+
+  [Fact]
+  public void SavedImageHasTheAlphaChannelWhenTheOptionIsOn()
+  {
+    string file = Path.Combine(Path.GetTempPath(), "RenderTests.png");
+    using (CFlamingoNXtRenderViewWnd wnd = Render(Scene()))
+    {
+      foreach (bool bAlpha in new[] { true, false })
+      {
+        CFlamingoNXtRenderFrame.m_bSaveRenderImageAsIncludeAlpha = bAlpha;
+        Assert.True(wnd.SaveRenderImage(file));
+        using (Bitmap saved = new Bitmap(file))
+          Assert.Equal(bAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb, saved.PixelFormat);
+      }
+    }
+  }
+
+  [Fact]
+  public void InstanceDefinitionsAreSharedOncePlacedOftenEnough()
+  {
+    foreach (int min in new[] { 2, 3 })
+    {
+      MRhinoCommandContext context = Scene();
+      MRhinoDoc doc = context.m_doc;
+      int idef = doc.m_instance_definition_table.AddInstanceDefinition("Block", new[] { new MRhinoMeshObject(OnMesh.Box(new On3dPoint(0, 0, 0), new On3dVector(1, 1, 1))) }, doc);
+      doc.AddInstanceObject(idef, OnXform.Translation(3, 0, 0));
+      doc.AddInstanceObject(idef, OnXform.Translation(-4, 0, 0));
+      CFlamingoNXtNetApp.App.AppSettings.MinInstanceReferenceCount = min;
+      Render(context).Close();
+      CFlamingoNXtNetApp.App.AppSettings.MinInstanceReferenceCount = 2;
+      CFlamingoNXtArDoc arDoc = Util.ActiveDoc();
+      Assert.Equal(2 == min ? 2 : 3, arDoc.NumMeshes);  // the red box, the block once or per reference
+      Assert.Equal(36, arDoc.NumFaces);
+      Assert.Equal(2 == min ? 1 : 0, arDoc.InstanceObjRefList.Count);
+    }
+  }
+
+  [Fact]
+  public void ObjectsThatDoNotRenderAreLeftOut()
+  {
+    MRhinoDoc doc = Scene().m_doc;
+    MRhinoObject point = doc.AddPointObject(new On3dPoint(0, 0, 3));
+    FlamingoNXtGenerateRhinoRenderMeshes meshes = new FlamingoNXtGenerateRhinoRenderMeshes();
+    Assert.Equal(1, meshes.Generate(doc, Util.ActiveDoc()));
+    Assert.DoesNotContain(point, meshes.RenderMeshObjects);
+    Assert.False(Util.ObjectIsRenderable(point));
+    FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.AttachAttributeUserData(point, new CFlamingoNXtPlantOnUserData());
+    meshes = new FlamingoNXtGenerateRhinoRenderMeshes();
+    Assert.Equal(2, meshes.Generate(doc, Util.ActiveDoc()));
+    Assert.Contains(point, meshes.RenderMeshObjects);
+  }
+
+  [Fact]
+  public void ImageChannelsAndHistogramComeFromTheRender()
+  {
+    using (CFlamingoNXtRenderViewWnd wnd = Render(Scene()))
+    using (RDKImage image = new RDKImage(wnd.RenderParams.FlamingoNXtArView, wnd, wnd.RenderParams, false))
+    {
+      float v;
+      Assert.True(image.GetChannelValue(PostProcessPlugIn.PPID_RED, 32, 24, out v));
+      Assert.Equal(1f, v);
+      Assert.True(image.GetChannelValue(PostProcessPlugIn.PPID_GREEN, 32, 24, out v));
+      Assert.Equal(0f, v);
+      Assert.Equal(RDKImage.BufferType.alpha, image.GetBufferTypeFromGUID(IRhRdkRenderWindow.Channel.Alpha));
+      Assert.False(image.ChannelInformationAvailable(PostProcessPlugIn.PPID_ALPHA_TRANSPARENCY));
+      Assert.False(image.ChannelInformationAvailable(PostProcessPlugIn.PPID_OBJECT_IDS));
+      Assert.False(image.GetChannelValue(PostProcessPlugIn.PPID_DISTANCE_FROM_CAMERA, 32, 24, out v));
+      PostProcessPlugIn plugin = new PostProcessPlugIn(image);
+      Assert.Equal(1.0, plugin.GetMaxLuminance());
+      PostProcessHistogramUserControl histogram = new PostProcessHistogramUserControl { Size = new Size(102, 40) };
+      histogram.UpdateFromView(plugin);
+      Assert.True(histogram.GetMaxValue > 64 * 48 / 2);  // the black background, in the first bin
+    }
+  }
+
+  [Fact]
+  public void MenuItemsRunTheRenderAndConstraintCommands()
+  {
+    Scene();
+    CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
+    CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
+    MRhinoPlugInMenu menu = TestHost.App.PlugInMenus.Single(m => m.Title == "Flamingo nXt");
+    int windows = Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count();
+    foreach (string item in new[] { "&Render", "Render &Preview", "Render &Window", "Render Preview Win&dow" })
+      menu.Items.Single(i => i.Text == item).Click();
+    Assert.Equal(windows + 2, Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count());
+    float r = 0, g = 0, b = 0;
+    Assert.True(TestHost.App.ActiveView().FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
+    Assert.Equal(1f, r);
+    MRhinoPlugInMenu constraints = menu.Items.Single(i => i.Text == "Constraints").SubMenu;
+    string output = TestHost.Output(() => { foreach (MRhinoMenuItem i in constraints.Items.Take(2)) i.Click(); });
+    Assert.Equal(2, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
+    foreach (CFlamingoNXtRenderViewWnd wnd in Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().ToList())
+      wnd.Close();
+  }
 }
