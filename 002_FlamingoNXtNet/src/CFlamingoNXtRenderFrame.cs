@@ -146,7 +146,7 @@ namespace FlamingoNXtNet
 
     public FlamingoNXtRenderDisplay()
     {
-      SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true);
+      SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.ResizeRedraw, true);
       BackColor = Color.Black;
     }
 

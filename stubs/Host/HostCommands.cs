@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using MIROZO.OpenNURBS;
 using MIROZO.Rhino;
@@ -120,6 +121,32 @@ namespace Host
         return IRhinoCommand.result.cancel;
       MRhinoObject obj = context.m_doc.AddMeshObject(OnMesh.Box(a, new On3dVector(s.x, s.y, s.z)));
       RhUtil.RhinoApp().Print("Added mesh box " + obj.Attributes().m_uuid + "\n");
+      return IRhinoCommand.result.success;
+    }
+  }
+
+  /// <summary>Color r,g,b: gives the selected objects (none selected: the last one added) a material of that colour.</summary>
+  public class ColorCommand : HostCommand
+  {
+    public ColorCommand() : base("Color") { }
+    public override IRhinoCommand.result RunCommand(IRhinoCommandContext context)
+    {
+      On3dPoint c = ReadPoint("Colour (red,green,blue from 0 to 255)");
+      MRhinoDoc doc = context.m_doc;
+      List<MRhinoObject> objects = doc.Objects.Where(o => o.IsSelected()).ToList();
+      if (0 == objects.Count && doc.Objects.Count > 0)
+        objects.Add(doc.Objects[doc.Objects.Count - 1]);
+      if (c == null || 0 == objects.Count)
+        return IRhinoCommand.result.cancel;
+      OnMaterial m = new OnMaterial { m_material_name = string.Format("Colour {0},{1},{2}", c.x, c.y, c.z) };
+      m.SetDiffuse(Color.FromArgb((int)c.x & 255, (int)c.y & 255, (int)c.z & 255));
+      int index = doc.m_material_table.AddMaterial(m);
+      foreach (MRhinoObject o in objects)
+      {
+        ((MRhinoObjectAttributes)o.Attributes()).m_material_index = index;
+        ((MRhinoObjectAttributes)o.Attributes()).SetMaterialSource(IOn.object_material_source.material_from_object);
+      }
+      RhUtil.RhinoApp().Print(string.Format("Material {0} on {1} objects\n", m.m_material_name, objects.Count));
       return IRhinoCommand.result.success;
     }
   }
