@@ -66,6 +66,30 @@ public class RenderTests
   }
 
   [Fact]
+  public void DecalsShowOnTheirObjectsFaces()
+  {
+    string png = Path.Combine(Path.GetTempPath(), "RenderTestsDecal.png");
+    using (Bitmap green = new Bitmap(4, 4))
+    {
+      using (Graphics g = Graphics.FromImage(green))
+        g.Clear(Color.Lime);
+      green.Save(png, ImageFormat.Png);
+    }
+    MRhinoCommandContext context = Scene();
+    FlamingoNXtArDecal decal = new FlamingoNXtArDecal();
+    Assert.True(decal.Init(png));
+    decal.SetPlanarFrame(new On3dPoint(-1, -1, -1), new On3dVector(1, 0, 0), new On3dVector(0, 0, 2));  // left half of the front
+    CFlamingoNXtDecalOnUserData ud = new CFlamingoNXtDecalOnUserData();
+    ud.Decals.Add(decal);
+    FlamingoNXtOnUserData<CFlamingoNXtDecalOnUserData>.AttachAttributeUserData(context.m_doc.Objects[0], ud);
+    using (CFlamingoNXtRenderViewWnd wnd = Render(context))
+    {
+      Assert.Equal(Color.Lime.ToArgb(), Pixel(wnd.RenderParams.FlamingoNXtArView, 24, 24).ToArgb());
+      Assert.Equal(Red.ToArgb(), Pixel(wnd.RenderParams.FlamingoNXtArView, 40, 24).ToArgb());
+    }
+  }
+
+  [Fact]
   public void RenderWindowFillsTheViewportsFrameBuffer()
   {
     MRhinoCommandContext context = Scene();

@@ -193,6 +193,15 @@ namespace ArNxtToolkit {
             return NativeMethods.ArDoc_AddMesh(local_ptr, iGroup, v, f, material == null ? null : material.m_cptr);
         }
 
+        /// <summary>
+        /// Puts a planar decal on mesh iMesh (an id AddMesh returned): its image shows on the faces
+        /// in its rectangle. Returns 1 when added.
+        /// </summary>
+        public unsafe int AddDecal(int iMesh, MArDecal decal) {
+            CArObject* local_ptr = WritePtr("AddDecal");
+            return decal == null ? 0 : NativeMethods.ArDoc_AddDecal(local_ptr, iMesh, decal.m_ptr);
+        }
+
         public unsafe void RemoveAllGeometry() {
             NativeMethods.ArDoc_RemoveAllGeometry(WritePtr("RemoveAllGeometry"));
         }

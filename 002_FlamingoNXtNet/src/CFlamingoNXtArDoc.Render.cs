@@ -90,8 +90,8 @@ namespace FlamingoNXtNet
     }
 
     /// <summary>
-    /// With vertices and faces, adds that mesh to the group with the render material of mat; with
-    /// an instance, gives the instance that material's colour.
+    /// With vertices and faces, adds that mesh to the group with the render material of mat and
+    /// the object's decals; with an instance, gives the instance that material's colour.
     /// </summary>
     public bool LoadMeshMaterial(IRhinoObject obj, IRhinoObject topobj, IRhinoObject parentobj, ArNxt3fPoint[] verts, ArNxt3i[] faces, MArInstance ari, IRhinoMaterial mat, int iGroup)
     {
@@ -102,7 +102,14 @@ namespace FlamingoNXtNet
           ari.Color = material.Color;
         return true;
       }
-      return null != verts && null != faces && 0 < faces.Length && 0 <= AddMesh(iGroup, verts, faces, material);
+      int iMesh = null == verts || null == faces || 0 == faces.Length ? -1 : AddMesh(iGroup, verts, faces, material);
+      CFlamingoNXtDecalOnUserData decals = 0 > iMesh ? null : FlamingoNXtOnUserData<CFlamingoNXtDecalOnUserData>.GetAttributeUserData(obj);
+      if (null != decals)
+      {
+        foreach (FlamingoNXtArDecal decal in decals.Decals)
+          AddDecal(iMesh, decal);
+      }
+      return 0 <= iMesh;
     }
 
     /// <summary>The render material linked to the host material, else one made from its diffuse colour; one per host material.</summary>

@@ -1,14 +1,19 @@
 // Stand-in for the native render engine (001's wrappers): the scene document (groups of triangle
 // meshes, instances of groups, the sun, background colours), plant mesh generation, and the
-// ray-casting render: one ray per pixel, the hit material's colour, the background elsewhere.
+// ray-casting render: one ray per pixel, the hit material's colour (with the image of a planar
+// decal on the hit face), the background elsewhere.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.Threading;
 
 namespace ArNxtToolkit
 {
-    public class ArMesh { public int Group; public float[] V; public int[] F; public float[] Color; }
+    public class ArMesh { public int Group; public float[] V; public int[] F; public float[] Color; public List<ArDecal> Decals; }
+
+    /// <summary>A planar decal on a mesh: corner, width and height vectors, strength, image (rgba, top row first).</summary>
+    public class ArDecal { public float[] O, X, Y; public float Strength; public int W, H; public float[] Pixels; }
 
     public class ArInstanceRef { public int Group, RefGroup; public float[] M; }
 
@@ -79,6 +84,32 @@ namespace ArNxtToolkit
             return 1;
         }
 
+        /// <summary>Puts a planar decal (its image, frame and strength) on mesh iMesh; 1 when added.</summary>
+        public static int ArDoc_AddDecal(CArObject* p, int iMesh, CArObject* decal)
+        {
+            ArDocState d = ArDoc(p);
+            ArBag b = ArHeap.BagOf(decal);
+            if (d == null || iMesh < 0 || iMesh >= d.Meshes.Count || b.I("Projection") != 0) return 0;
+            var dc = new ArDecal { O = b.C("Location"), X = b.C("XAxis"), Y = b.C("YAxis"), Strength = b.F("Strength") };
+            try
+            {
+                using (var bmp = new Bitmap(b.S("Name")))
+                {
+                    dc.W = bmp.Width; dc.H = bmp.Height; dc.Pixels = new float[dc.W * dc.H * 4];
+                    for (int y = 0; y < dc.H; y++)
+                        for (int x = 0; x < dc.W; x++)
+                        {
+                            Color c = bmp.GetPixel(x, y);
+                            int i = (y * dc.W + x) * 4;
+                            dc.Pixels[i] = c.R / 255f; dc.Pixels[i + 1] = c.G / 255f; dc.Pixels[i + 2] = c.B / 255f; dc.Pixels[i + 3] = c.A / 255f;
+                        }
+                }
+            }
+            catch (Exception) { return 0; }
+            lock (d) (d.Meshes[iMesh].Decals ?? (d.Meshes[iMesh].Decals = new List<ArDecal>())).Add(dc);
+            return 1;
+        }
+
         public static void ArDoc_RemoveAllGeometry(CArObject* p)
         {
             ArDocState d = ArDoc(p);
@@ -111,7 +142,7 @@ namespace ArNxtToolkit
                 var v = new float[m.V.Length];
                 for (int i = 0; i < v.Length; i += 3)
                     for (int r = 0; r < 3; r++) v[i + r] = x[r * 4] * m.V[i] + x[r * 4 + 1] * m.V[i + 1] + x[r * 4 + 2] * m.V[i + 2] + x[r * 4 + 3];
-                list.Add(new ArMesh { Group = g, V = v, F = m.F, Color = m.Color });
+                list.Add(new ArMesh { Group = g, V = v, F = m.F, Color = m.Color, Decals = m.Decals });
             }
             foreach (ArInstanceRef r in d.Instances) if (r.Group == g) Collect(d, r.RefGroup, Mul(x, r.M), list, depth + 1);
         }
@@ -219,7 +250,7 @@ namespace ArNxtToolkit
         static float[] Cast(List<ArMesh> scene, float[] o, float[] r)
         {
             float best = float.MaxValue;
-            float[] hit = null;
+            ArMesh hit = null;
             foreach (ArMesh m in scene)
             {
                 for (int i = 0; i < m.F.Length; i += 3)
@@ -237,10 +268,26 @@ namespace ArNxtToolkit
                     float vv = Dot(r, qv) / det, t = Dot(e2, qv) / det;
                     if (vv < 0 || u + vv > 1 || t <= 1e-6f || t >= best) continue;
                     best = t;
-                    hit = m.Color;
+                    hit = m;
                 }
             }
-            return hit;
+            return hit == null ? null : DecalColor(hit, new[] { o[0] + best * r[0], o[1] + best * r[1], o[2] + best * r[2] });
+        }
+
+        /// <summary>The mesh colour at p, mixed by strength with the image of a decal whose rectangle p lies in.</summary>
+        static float[] DecalColor(ArMesh m, float[] p)
+        {
+            foreach (ArDecal dc in m.Decals ?? new List<ArDecal>())
+            {
+                float[] q = Sub(p, dc.O), n = Unit(Cross(dc.X, dc.Y));
+                float u = Dot(q, dc.X) / Dot(dc.X, dc.X), v = Dot(q, dc.Y) / Dot(dc.Y, dc.Y);
+                if (!(u >= 0 && u <= 1 && v >= 0 && v <= 1) || Math.Abs(Dot(q, n)) > 1e-3f * (float)Math.Sqrt(Dot(dc.X, dc.X) + Dot(dc.Y, dc.Y))) continue;
+                int i = ((int)((1 - v) * (dc.H - 1)) * dc.W + (int)(u * (dc.W - 1))) * 4;
+                var c = (float[])m.Color.Clone();
+                for (int k = 0; k < 3; k++) c[k] += (dc.Pixels[i + k] - c[k]) * dc.Strength;
+                return c;
+            }
+            return m.Color;
         }
 
         /// <summary>Reads the rendered colour (rgba, 0..1) at x, y (0, 0 = top left); 0 when there is none.</summary>
