@@ -78,13 +78,18 @@ namespace Host
       return read.Result;
     }
 
-    /// <summary>True (the line is taken) when the line typed meanwhile is empty or Escape; another line waits for the next read.</summary>
+    /// <summary>
+    /// True when the line typed meanwhile is empty or Escape (it is taken), or the input has ended;
+    /// another line waits for the next read.
+    /// </summary>
     private static bool EnterOrEscapeTyped()
     {
       if (null == s_pending)
         s_pending = Task.Run(() => Console.ReadLine());
-      if (!s_pending.IsCompleted || null == s_pending.Result)
+      if (!s_pending.IsCompleted)
         return false;
+      if (null == s_pending.Result)
+        return true;
       string t = s_pending.Result.Trim();
       if (t.Length > 0 && !t.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return false;
