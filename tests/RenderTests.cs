@@ -66,6 +66,20 @@ public class RenderTests
   }
 
   [Fact]
+  public void ObjectsTaggedAsLightsBringTheirLightsIntoTheScene()
+  {
+    MRhinoCommandContext context = Scene();
+    TestHost.App.CommandLine.Enqueue("All");
+    Assert.Equal(IRhinoCommand.result.success, new FlamingoNXtNet.Commands.CCommandFlamingoNXtTagObjectsAsLights().FlamingoRunCommand(context));
+    using (Render(context))
+    {
+      IOnLight light = Util.ActiveDoc().SceneLights.Single();
+      Assert.Equal(0.0, light.Location().x, 6);
+      Assert.Equal(0.0, light.Location().z, 6);
+    }
+  }
+
+  [Fact]
   public void DecalsShowOnTheirObjectsFaces()
   {
     string png = Path.Combine(Path.GetTempPath(), "RenderTestsDecal.png");

@@ -64,6 +64,11 @@ namespace FlamingoNXtNet
     public bool AddRhinoObjectMesh(IRhinoObject obj, IRhinoObject topobj, IRhinoObject parentobj, IOnMesh[] meshes, IOnXform xform, IRhinoMaterial mat, int iGroup)
     {
       AddRhinoObjectMeshCalled = true;
+      // An object tagged as a light brings its light, placed in world coordinates, so only for
+      // objects that stand in the document themselves.
+      OnLight tagged = obj == topobj ? CFlamingoNXtArLightOnRhinoObject.WorldLight(obj) : null;
+      if (null != tagged)
+        AddLightToScene(new MRhinoLight(tagged));
       OnXform x = null == xform || !xform.IsValid() ? new OnXform() : new OnXform(xform);
       OnXform scale = new OnXform();
       if (GetFlamingoModelTransform(ref scale))
