@@ -55,6 +55,16 @@ namespace FlamingoNXtNet
       RhUtil.RhinoApp().CurrentRenderPlugIn = PlugIn;
       return true;
     }
+
+    /// <summary>Prints the plug-in assembly's name and version and shows them in the About box (not in batch mode).</summary>
+    public void About()
+    {
+      System.Reflection.AssemblyName name = typeof(CFlamingoNXtNetApp).Assembly.GetName();
+      string text = string.Format("{0} {1}", name.Name, name.Version);
+      RhUtil.RhinoApp().Print(text + "\n");
+      if (!InBatchMode)
+        MessageBox.Show(RhUtil.RhinoApp().MainWnd(), text, "About");
+    }
   }
 
   /// <summary>

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using ArNxtToolkit;
 using FlamingoNXtNet.UI;
 using FlamingoNXtNet.Lighting;
-using FlamingoNXtNet.Materials;
 using FlamingoNXtNet.Mapping;
-using FlamingoNXtNet.RenderEngines;
 using MIROZO.OpenNURBS;
 using MIROZO.Rhino;
 
