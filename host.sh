@@ -4,6 +4,6 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build all.sln -v q -nologo >&2
-export MONO_IOMAP=all
+export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$PWD/stubs/Host/bin/eventlog"
 host=stubs/Host/bin/Debug/net48/Host.exe
 if [ -n "${DISPLAY:-}" ]; then exec mono "$host" "$@"; else exec xvfb-run -a mono "$host" "$@"; fi
