@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build all.sln -v q -nologo
-export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$PWD/tests/bin/eventlog"
+export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$PWD/tests/bin/eventlog" XDG_DESKTOP_DIR="$PWD/tests/bin/desktop"
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 log=$(mktemp)
 set +e
