@@ -38,7 +38,10 @@ namespace FlamingoNXtNet
       view.RaytraceNotify += OnRaytraceNotify;
       doc.Prep();
       render_params.StartRaytracingDateTime = DateTime.Now;
-      CFlamingoNXtRhinoSdkRenderParams.ContinueModal = view.StartRaytracing(false) > 0;
+      // Set before the start: a quick raytrace can end (and clear it) before StartRaytracing returns.
+      CFlamingoNXtRhinoSdkRenderParams.ContinueModal = true;
+      if (view.StartRaytracing(false) <= 0)
+        CFlamingoNXtRhinoSdkRenderParams.ContinueModal = false;
     }
 
     public CFlamingoNXtRenderViewWnd RenderViewWnd { get { return m_ViewWnd; } }
