@@ -82,6 +82,9 @@ namespace FlamingoNXtNet
     /// <summary>The image editor program; by default the one beside the plug-in.</summary>
     public string ImageEditorPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(CFlamingoNXtAppSettings).Assembly.Location), "ImageEditor.exe");
 
+    /// <summary>The farm monitor program; by default the one beside the plug-in.</summary>
+    public string FarmMonitorPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(CFlamingoNXtAppSettings).Assembly.Location), "FarmMonitor.exe");
+
     /// <summary>Library folders of version 2 (legacy plants) and of this version (by default the plug-in's Libraries folder).</summary>
     public CFlamingoNXtPathSettings V2Paths { get; set; } = new CFlamingoNXtPathSettings();
     public CFlamingoNXtPathSettings nXtPaths { get; set; } = new CFlamingoNXtPathSettings { LibrariesFolder = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(CFlamingoNXtAppSettings).Assembly.Location), "Libraries") };

@@ -1,11 +1,13 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using MIROZO.Rhino;
 
 namespace FlamingoNXtNet
 {
   /// <summary>
-  /// The document's automated render settings (render script constraints).
+  /// The document's automated render settings (render script constraints): when enabled, renders
+  /// run as automated renders; in farm mode a scripted or automated render becomes a farm job.
   /// </summary>
   public class FlamingoNXtAutomateRender
   {
@@ -19,15 +21,49 @@ namespace FlamingoNXtNet
 
     public RenderMode Mode { get; set; }
 
-    /// <summary>Its dialog and the automated render come with the batch render work.</summary>
+    /// <summary>The name of the farm jobs (the farm adds a number when it is taken).</summary>
+    public string JobName { get; set; } = "Flamingo nXt Automated Render";
+
+    public int Passes { get; set; } = 10;
+
+    /// <summary>Edits the settings in their dialog: success on OK, else cancel.</summary>
     public IRhinoCommand.result ShowDialog(IWin32Window owner)
     {
-      throw new NotImplementedException("The automated render dialog is not written yet.");
+      using (FlamingoNXtAutomateRenderForm form = new FlamingoNXtAutomateRenderForm(this))
+        return form.ShowDialog(owner) == DialogResult.OK ? IRhinoCommand.result.success : IRhinoCommand.result.cancel;
     }
 
+    /// <summary>
+    /// Renders the document of context: in farm mode sends the view as a job that starts now,
+    /// else renders it here. A render started meanwhile is not handed back to this object.
+    /// </summary>
     public IRhinoCommand.result Render(IRhinoCommandContext context)
     {
-      throw new NotImplementedException("The automated render is not written yet.");
+      bool bWasOn = FlamingoNXtAutomateRenderInAutomation.On;
+      FlamingoNXtAutomateRenderInAutomation.On = true;
+      try
+      {
+        if (RenderMode.Farm != Mode)
+        {
+          CFlamingoNXtRhinoSdkRenderParams render_params = null;
+          return CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false, null, Rectangle.Empty, false, ref render_params);
+        }
+        using (FlamingoRenderFarm farm = new FlamingoRenderFarm())
+        {
+          if (!farm.Initialize(context.IsInteractive(), false))
+          {
+            RhUtil.RhinoApp().Print(UI.Localization.LocalizeString("Render Farm not properly initialized", 872) + "\n");
+            return IRhinoCommand.result.failure;
+          }
+          farm.StartMode = FlamingoRenderFarm.StartModeFlag.StartNow;
+          farm.Passes = Passes;
+          return farm.SliceAndSendJob(context.m_doc, context.IsInteractive(), JobName);
+        }
+      }
+      finally
+      {
+        FlamingoNXtAutomateRenderInAutomation.On = bWasOn;
+      }
     }
   }
 

@@ -14,6 +14,12 @@ namespace FlamingoNXtNet.UI
       return Rhino.UI.Localize.MIROZOLocalizeStringInAssembly(typeof(Localization).Assembly, english, contextId);
     }
 
+    /// <summary>The same lookup, for a string of the caller's object.</summary>
+    public static string LocalizeString(string english, object caller, int contextId)
+    {
+      return LocalizeString(english, contextId);
+    }
+
     public static string LocalizeCommandName(string englishCommandName, MRhinoCommand command)
     {
       return Rhino.UI.Localize.RMACOMMANDNAME(englishCommandName);

@@ -1,0 +1,254 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using FlamingoNXtNet;
+using FlamingoNXtNet.Commands;
+using Microsoft.Win32;
+using MIROZO.OpenNURBS;
+using MIROZO.Rhino;
+using Xunit;
+
+public class BatchFarmTests
+{
+  static readonly Color Red = Color.FromArgb(255, 0, 0);
+
+  /// <summary>A fresh document (64 x 48) with a red box in the view; the command line holds input.</summary>
+  static MRhinoCommandContext Scene(string input)
+  {
+    MRhinoCommandContext context = TestHost.NewContext(input);
+    MRhinoDoc doc = context.m_doc;
+    doc.Properties().EditRenderSettings().m_image_width = 64;
+    doc.Properties().EditRenderSettings().m_image_height = 48;
+    OnMaterial red = new OnMaterial { m_material_name = "Red" };
+    red.SetDiffuse(Red);
+    MRhinoObject box = doc.AddMeshObject(OnMesh.Box(new On3dPoint(-1, -1, -1), new On3dVector(2, 2, 2)));
+    ((MRhinoObjectAttributes)box.Attributes()).m_material_index = doc.m_material_table.AddMaterial(red);
+    ((MRhinoObjectAttributes)box.Attributes()).m_material_source = IOn.object_material_source.material_from_object;
+    CFlamingoNXtArView.RenderConstraint = CFlamingoNXtArView.RenderWindowConstraint = 0;
+    return context;
+  }
+
+  static string TempFolder(string name)
+  {
+    string dir = Path.Combine(Path.GetTempPath(), "BatchFarmTests", name);
+    if (Directory.Exists(dir))
+      Directory.Delete(dir, true);
+    Directory.CreateDirectory(dir);
+    return dir;
+  }
+
+  /// <summary>Points the farm's registry value at folder (null: removes it) and puts the old value back on Dispose.</summary>
+  sealed class FarmFolder : IDisposable
+  {
+    readonly string m_key;
+    readonly object m_old;
+
+    public FarmFolder(string folder)
+    {
+      using (FlamingoRenderFarm farm = new FlamingoRenderFarm())
+        m_key = (string)typeof(FlamingoRenderFarm).GetProperty("RegistryKey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(farm);
+      using (RegistryKey k = Registry.CurrentUser.CreateSubKey(m_key))
+      {
+        m_old = k.GetValue("Farm");
+        if (folder == null) k.DeleteValue("Farm", false); else k.SetValue("Farm", folder);
+      }
+    }
+
+    public void Dispose()
+    {
+      using (RegistryKey k = Registry.CurrentUser.CreateSubKey(m_key))
+        if (m_old == null) k.DeleteValue("Farm", false); else k.SetValue("Farm", m_old);
+    }
+  }
+
+  /// <summary>Two items: the view at the document's size into a.png, one from the side at 40 x 30 into b.png.</summary>
+  static void TwoItems(string dir)
+  {
+    FlamingoNXtBatchRender batch = Util.ActiveDoc().BatchRender;
+    batch.Items.Add(new FlamingoNXtBatchRenderItem(TestHost.App.ActiveView().ActiveViewport().View()) { FileName = Path.Combine(dir, "a.png") });
+    On3dmView side = new On3dmView { m_name = "Side", m_camera_location = new On3dPoint(10, 0, 0) };
+    batch.Items.Add(new FlamingoNXtBatchRenderItem(side) { FileName = Path.Combine(dir, "b.png"), UseDocumentRenderSize = false, RenderResolutionSettings = new Size(40, 30), SaveAlpha = true });
+  }
+
+  static string Task(string job, int i) { return File.ReadAllText(Path.Combine(job, "Tasks", string.Format("task_{0:00000}.txt", i))); }
+
+  /// <summary>When the next modal form of type T opens, runs drive on it; any modal form still open after 10 s is aborted.</summary>
+  static void Drive<T>(Action<T> drive) where T : Form
+  {
+    Timer timer = new Timer { Interval = 50 };
+    DateTime deadline = DateTime.Now.AddSeconds(10);
+    timer.Tick += (s, e) =>
+    {
+      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+      if (null == form && DateTime.Now > deadline)
+      {
+        timer.Stop();
+        foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList())
+          open.DialogResult = DialogResult.Abort;
+      }
+      if (null == form) return;
+      timer.Stop();
+      try { drive(form); }
+      catch (Exception ex) { Console.Error.WriteLine(ex); form.DialogResult = DialogResult.Abort; }
+    };
+    timer.Start();
+  }
+
+  [Fact]
+  public void LocalBatchSavesAnImageOfTheRightSizePerItem()
+  {
+    string dir = TempFolder("Local");
+    MRhinoCommandContext context = Scene("LocalRhino");
+    TwoItems(dir);
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+    using (Bitmap a = new Bitmap(Path.Combine(dir, "a.png")))
+    using (Bitmap b = new Bitmap(Path.Combine(dir, "b.png")))
+    {
+      Assert.Equal(new Size(64, 48), a.Size);
+      Assert.Equal(Red.ToArgb(), a.GetPixel(32, 24).ToArgb());
+      Assert.Equal(new Size(40, 30), b.Size);
+      Assert.Equal(Red.ToArgb(), b.GetPixel(20, 15).ToArgb());
+      Assert.Equal(System.Drawing.Imaging.PixelFormat.Format32bppArgb, b.PixelFormat);
+    }
+    Assert.False(CFlamingoNXtNetApp.App.InBatchMode);
+  }
+
+  [Fact]
+  public void BatchFormAddsTheActiveViewAndRendersTheList()
+  {
+    string dir = TempFolder("Form");
+    Scene("");
+    using (FlamingoNXtBatchRenderForm form = new FlamingoNXtBatchRenderForm())
+    {
+      form.AddView(TestHost.App.ActiveView());
+      FlamingoNXtBatchRenderItem item = Util.ActiveDoc().BatchRender.Items.Single();
+      Assert.Same(item, form.ItemSettings.SelectedObject);
+      item.FileName = Path.Combine(dir, "view.png");
+      form.RenderBatch();
+      Assert.Equal(DialogResult.OK, form.DialogResult);
+    }
+    Assert.True(File.Exists(Path.Combine(dir, "view.png")));
+  }
+
+  [Fact]
+  public void BatchFarmJobSendsOneTaskPerItem()
+  {
+    string farm = TempFolder("BatchFarm");
+    using (new FarmFolder(farm))
+    {
+      MRhinoCommandContext context = Scene("RenderFarm Batch1");
+      TwoItems(farm);
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+    }
+    string job = Path.Combine(farm, "Batch1");
+    Assert.True(File.Exists(Path.Combine(job, "0.nXtModel")));
+    Assert.Equal(2, Directory.GetFiles(Path.Combine(job, "Tasks")).Length);
+    Assert.Contains("render 10", Task(job, 0));
+    Assert.Contains("save-png-alpha b.png", Task(job, 1));
+    Assert.Contains("height=\"30\"", File.ReadAllText(Directory.GetFiles(job, "1*.nXtView").Single()));
+    Assert.True(File.Exists(Path.Combine(job, "start.txt")));
+  }
+
+  [Fact]
+  public void FarmJobIsCutIntoPassGroupsOrSlices()
+  {
+    string farm = TempFolder("Farm");
+    using (new FarmFolder(farm))
+    {
+      foreach (int engine in new[] { 1, 0 })
+      {
+        MRhinoCommandContext context = Scene("");
+        Util.ActiveDoc().Engine = engine;
+        Drive<FarmJobForm>(f =>
+        {
+          f.JobNameBox.Text = "Job" + engine;
+          f.PassesBox.Value = 25;
+          (engine == 1 ? f.StartNow : f.StartManually).Checked = true;
+          f.Accept();
+        });
+        Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtRenderFarm().FlamingoRunCommand(context));
+      }
+    }
+    string job = Path.Combine(farm, "Job1");
+    Assert.Contains("<view", File.ReadAllText(Path.Combine(job, "0.nXtModel")));
+    Assert.Equal(3, Directory.GetFiles(Path.Combine(job, "Tasks")).Length);  // 25 passes: 8 + 8 + 9
+    Assert.Equal("read 0.nXtModel\nrender 8\nsave-native 00000.nXtImage\n", Task(job, 0));
+    Assert.Contains("render 9", Task(job, 2));
+    Assert.True(File.Exists(Path.Combine(job, "start.txt")));
+    job = Path.Combine(farm, "Job0");
+    Assert.Equal(2, Directory.GetFiles(Path.Combine(job, "Tasks")).Length);  // 48 rows in slices of 32
+    Assert.Equal("32 16", File.ReadAllText(Path.Combine(job, "slice_00001.txt")));
+    Assert.Equal("2", File.ReadAllText(Path.Combine(job, "slices.txt")));
+    Assert.False(File.Exists(Path.Combine(job, "start.txt")));
+    Assert.Equal(FlamingoRenderFarm.StartModeFlag.StartManually, FarmJobForm.StartMode);
+    FarmJobForm.StartMode = FlamingoRenderFarm.StartModeFlag.StartNow;
+  }
+
+  [Fact]
+  public void AutomatedRenderInFarmModeGoesToTheFarm()
+  {
+    string farm = TempFolder("Automate");
+    MRhinoCommandContext context = Scene("");
+    Drive<FlamingoNXtAutomateRenderForm>(f =>
+    {
+      f.AutomateRenders.Checked = f.Farm.Checked = true;
+      f.JobName.Text = "Auto";
+      f.Accept();
+    });
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtAutomateRender().FlamingoRunCommand(new MRhinoCommandContext(context.m_doc, true)));
+    FlamingoNXtAutomateRender automate = Util.ActiveDoc().AutomateRender;
+    Assert.True(automate.Enabled);
+    using (new FarmFolder(farm))
+      Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+    Assert.Single(Directory.GetFiles(Path.Combine(farm, "Auto", "Tasks")));
+    Assert.False(FlamingoNXtAutomateRenderInAutomation.On);
+    using (new FarmFolder(null))
+      Assert.Equal(IRhinoCommand.result.failure, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+    automate.Enabled = false;
+    automate.Mode = FlamingoNXtAutomateRender.RenderMode.Local;
+  }
+
+  [Fact]
+  public void BatchFailsWithoutItemsAndDoesNothingWithoutAFarmFolder()
+  {
+    Assert.Equal(IRhinoCommand.result.failure, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(Scene("LocalRhino")));
+    using (new FarmFolder(Path.Combine(Path.GetTempPath(), "BatchFarmTests", "missing")))
+      Assert.Equal(IRhinoCommand.result.nothing, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(Scene("RenderFarm Job")));
+  }
+
+  [Fact]
+  public void FarmMonitorListsTheJobsAndTheirState()
+  {
+    string farm = TempFolder("Monitor");
+    using (ArNxtToolkit.MArFarm job = new ArNxtToolkit.MArFarm { FarmFolder = farm })
+    {
+      job.CreateJobFolder("Waiting");
+      job.OpenTask(0);
+      job.CloseTask();
+      job.CreateJobFolder("Running");
+      job.StartJob();
+    }
+    string output;
+    using (new FarmFolder(farm))
+      output = TestHost.Output(() => Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtFarmMonitor().FlamingoRunCommand(TestHost.NewContext())));
+    Assert.Contains("2 job(s)", output);
+    Assert.Contains("Running: 0 task(s), 0 done, started", output);
+    Assert.Contains("Waiting: 1 task(s), 0 done, waiting to be started", output);
+  }
+
+  [Fact]
+  public void MenuItemsReachTheBatchFarmAndAutomateCommands()
+  {
+    MRhinoPlugInMenu menu = TestHost.App.PlugInMenus.Single(m => m.Title == "Flamingo nXt");
+    MRhinoMenuItem[] items = menu.Items.Concat(menu.Items.Where(i => i.SubMenu != null).SelectMany(i => i.SubMenu.Items)).ToArray();
+    string output = TestHost.Output(() =>
+    {
+      foreach (string text in new[] { "Render &Batch", "Render &Farm", "Render Script Constraints...", "Farm Monitor..." })
+        items.Single(i => i.Text == text).Click();
+    });
+    Assert.Equal(4, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
+  }
+}
