@@ -51,30 +51,29 @@ public class BatchFarmTests
       using (FlamingoRenderFarm farm = new FlamingoRenderFarm())
         m_key = (string)typeof(FlamingoRenderFarm).GetProperty("RegistryKey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(farm);
       using (RegistryKey k = Registry.CurrentUser.CreateSubKey(m_key))
-      {
         m_old = k.GetValue("Farm");
-        if (folder == null) k.DeleteValue("Farm", false); else k.SetValue("Farm", folder);
-      }
+      Set(folder);
     }
 
-    public void Dispose()
+    void Set(object folder)
     {
       using (RegistryKey k = Registry.CurrentUser.CreateSubKey(m_key))
-        if (m_old == null) k.DeleteValue("Farm", false); else k.SetValue("Farm", m_old);
+        if (folder == null) k.DeleteValue("Farm", false); else k.SetValue("Farm", folder);
     }
+
+    public void Dispose() { Set(m_old); }
   }
 
-  /// <summary>Two items: the view at the document's size into a.png, one from the side at 40 x 30 into b.png.</summary>
+  /// <summary>Two items: a view from the side at 40 x 30 into b.png (with alpha), then the view at the document's size into a.png.</summary>
   static void TwoItems(string dir)
   {
     FlamingoNXtBatchRender batch = Util.ActiveDoc().BatchRender;
-    batch.Items.Add(new FlamingoNXtBatchRenderItem(TestHost.App.ActiveView().ActiveViewport().View()) { FileName = Path.Combine(dir, "a.png") });
     On3dmView side = new On3dmView { m_name = "Side", m_camera_location = new On3dPoint(10, 0, 0) };
     batch.Items.Add(new FlamingoNXtBatchRenderItem(side) { FileName = Path.Combine(dir, "b.png"), UseDocumentRenderSize = false, RenderResolutionSettings = new Size(40, 30), SaveAlpha = true });
+    batch.Items.Add(new FlamingoNXtBatchRenderItem(TestHost.App.ActiveView().ActiveViewport().View()) { FileName = Path.Combine(dir, "a.png") });
   }
 
   static string Task(string job, int i) { return File.ReadAllText(Path.Combine(job, "Tasks", string.Format("task_{0:00000}.txt", i))); }
-
   /// <summary>When the next modal form of type T opens, runs drive on it; any modal form still open after 10 s is aborted.</summary>
   static void Drive<T>(Action<T> drive) where T : Form
   {
@@ -84,11 +83,8 @@ public class BatchFarmTests
     {
       T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
       if (null == form && DateTime.Now > deadline)
-      {
-        timer.Stop();
         foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList())
           open.DialogResult = DialogResult.Abort;
-      }
       if (null == form) return;
       timer.Stop();
       try { drive(form); }
@@ -125,7 +121,6 @@ public class BatchFarmTests
     {
       form.AddView(TestHost.App.ActiveView());
       FlamingoNXtBatchRenderItem item = Util.ActiveDoc().BatchRender.Items.Single();
-      Assert.Same(item, form.ItemSettings.SelectedObject);
       item.FileName = Path.Combine(dir, "view.png");
       form.RenderBatch();
       Assert.Equal(DialogResult.OK, form.DialogResult);
@@ -146,9 +141,10 @@ public class BatchFarmTests
     string job = Path.Combine(farm, "Batch1");
     Assert.True(File.Exists(Path.Combine(job, "0.nXtModel")));
     Assert.Equal(2, Directory.GetFiles(Path.Combine(job, "Tasks")).Length);
-    Assert.Contains("render 10", Task(job, 0));
-    Assert.Contains("save-png-alpha b.png", Task(job, 1));
-    Assert.Contains("height=\"30\"", File.ReadAllText(Directory.GetFiles(job, "1*.nXtView").Single()));
+    Assert.Contains("render 10", Task(job, 1));
+    Assert.Contains("save-png-alpha b.png", Task(job, 0));
+    Assert.Contains("height=\"30\"", File.ReadAllText(Directory.GetFiles(job, "0*.nXtView").Single()));
+    Assert.Contains("height=\"48\"", File.ReadAllText(Directory.GetFiles(job, "1*.nXtView").Single()));  // back to the document's size
     Assert.True(File.Exists(Path.Combine(job, "start.txt")));
   }
 

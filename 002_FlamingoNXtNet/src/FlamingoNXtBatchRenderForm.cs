@@ -10,16 +10,15 @@ namespace FlamingoNXtNet
   /// </summary>
   public class FlamingoNXtBatchRenderForm : FlamingoNXtBaseForm
   {
-    public readonly ListBox Items = new ListBox { Width = 260, Height = 220 };
-    public readonly PropertyGrid ItemSettings = new PropertyGrid { Width = 300, Height = 220, ToolbarVisible = false, HelpVisible = false };
+    public readonly ListBox Items = new ListBox { Width = 260, Dock = DockStyle.Left };
+    public readonly PropertyGrid ItemSettings = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false };
     public readonly Button OK = new Button { Text = "Render", AutoSize = true };
     private readonly FlamingoNXtBatchRender m_Batch = Util.ActiveDoc().BatchRender;
 
     public FlamingoNXtBatchRenderForm()
     {
       Text = UI.Localization.LocalizeString("Flamingo nXt Batch Render", 951);
-      AutoSize = true;
-      AutoSizeMode = AutoSizeMode.GrowAndShrink;
+      ClientSize = new System.Drawing.Size(600, 280);
       Padding = new Padding(8);
       Button add = new Button { Text = "Add view", AutoSize = true };
       Button remove = new Button { Text = "Remove", AutoSize = true };
@@ -30,12 +29,9 @@ namespace FlamingoNXtNet
       Items.SelectedIndexChanged += (s, e) => ItemSettings.SelectedObject = Items.SelectedItem;
       ItemSettings.PropertyValueChanged += (s, e) => Items.Items[Items.SelectedIndex] = Items.SelectedItem;
       CancelButton = cancel;
-      Controls.Add(new FlowLayoutPanel
-      {
-        FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill,
-        Controls = { new FlowLayoutPanel { AutoSize = true, Controls = { Items, ItemSettings } },
-          new FlowLayoutPanel { AutoSize = true, Controls = { add, remove, OK, cancel } } }
-      });
+      Controls.Add(ItemSettings);
+      Controls.Add(Items);
+      Controls.Add(new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, Controls = { add, remove, OK, cancel } });
       Fill();
     }
 

@@ -909,6 +909,7 @@ namespace FlamingoNXtNet
             if (nError > 0)
             {
               string sStatusStr = Localization.LocalizeString("Batch item {0} of {1}", 944);
+              Size docImageSize = pRenderParams.RenderImageSize;
               // grinding out the tasks...
               int i;
               // Each batch item is one task, with the task index equal to its position in the
@@ -930,8 +931,7 @@ namespace FlamingoNXtNet
                   // from it.
                   pRenderParams.FlamingoNXtArDoc.SetViewToRender(viewToRender);
                   // update the image view size...
-                  if (!pBatch.UseDocumentRenderSize)
-                    pRenderParams.SetRenderImageSize(pBatch.RenderResolutionSettings);
+                  pRenderParams.SetRenderImageSize(pBatch.UseDocumentRenderSize ? docImageSize : pBatch.RenderResolutionSettings);
                   pRenderParams.FlamingoNXtArView = pRenderParams.FlamingoNXtArDoc.NewFlamingoNXtArView(null,
                     viewToRender, pRenderParams.RenderImageSize, false, pRenderParams.RenderRhinoView,
                     pRenderParams.FlamingoNXtArDoc.PerspectiveProjection);

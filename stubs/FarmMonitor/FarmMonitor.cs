@@ -33,16 +33,17 @@ static class FarmMonitor
     foreach (string column in new[] { "Job", "Tasks", "Done", "State" })
       list.Columns.Add(column, column == "State" ? 300 : 90);
     Button refresh = new Button { Text = "Refresh", Dock = DockStyle.Bottom };
-    refresh.Click += (s, e) =>
+    Action fill = () =>
     {
       list.Items.Clear();
       if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
         foreach (string[] job in Jobs(folder))
           list.Items.Add(new ListViewItem(job));
     };
+    refresh.Click += (s, e) => fill();
     form.Controls.Add(list);
     form.Controls.Add(refresh);
-    refresh.PerformClick();
+    fill();
     Application.Run(form);
     return 0;
   }
