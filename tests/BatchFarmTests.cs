@@ -74,24 +74,6 @@ public class BatchFarmTests
   }
 
   static string Task(string job, int i) { return File.ReadAllText(Path.Combine(job, "Tasks", string.Format("task_{0:00000}.txt", i))); }
-  /// <summary>When the next modal form of type T opens, runs drive on it; any modal form still open after 10 s is aborted.</summary>
-  static void Drive<T>(Action<T> drive) where T : Form
-  {
-    Timer timer = new Timer { Interval = 50 };
-    DateTime deadline = DateTime.Now.AddSeconds(10);
-    timer.Tick += (s, e) =>
-    {
-      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-      if (null == form && DateTime.Now > deadline)
-        foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList())
-          open.DialogResult = DialogResult.Abort;
-      if (null == form) return;
-      timer.Stop();
-      try { drive(form); }
-      catch (Exception ex) { Console.Error.WriteLine(ex); form.DialogResult = DialogResult.Abort; }
-    };
-    timer.Start();
-  }
 
   [Fact]
   public void LocalBatchSavesAnImageOfTheRightSizePerItem()
@@ -158,7 +140,7 @@ public class BatchFarmTests
       {
         MRhinoCommandContext context = Scene("");
         Util.ActiveDoc().Engine = engine;
-        Drive<FarmJobForm>(f =>
+        TestHost.Drive<FarmJobForm>(f =>
         {
           f.JobNameBox.Text = "Job" + engine;
           f.PassesBox.Value = 25;
@@ -188,7 +170,7 @@ public class BatchFarmTests
   {
     string farm = TempFolder("Automate");
     MRhinoCommandContext context = Scene("");
-    Drive<FlamingoNXtAutomateRenderForm>(f =>
+    TestHost.Drive<FlamingoNXtAutomateRenderForm>(f =>
     {
       f.AutomateRenders.Checked = f.Farm.Checked = true;
       f.JobName.Text = "Auto";

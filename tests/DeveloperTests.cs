@@ -16,21 +16,6 @@ public class DeveloperTests
 {
   const IRhinoCommand.result Success = IRhinoCommand.result.success;
 
-  /// <summary>When the next modal form of type T opens, runs drive on it; aborts any modal form after 10 s.</summary>
-  static void Drive<T>(Action<T> drive) where T : Form
-  {
-    Timer timer = new Timer { Interval = 50 };
-    DateTime deadline = DateTime.Now.AddSeconds(10);
-    timer.Tick += (s, e) =>
-    {
-      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-      if (null == form && DateTime.Now < deadline) return;
-      timer.Stop();
-      if (null != form) drive(form);
-      else foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.Abort;
-    };
-    timer.Start();
-  }
 
   [Fact]
   public void AboutPrintsThePlugInsNameAndVersion()
@@ -53,11 +38,11 @@ public class DeveloperTests
     TestNewTabForm modeless = Application.OpenForms.OfType<TestNewTabForm>().Single();
     Assert.Single(modeless.Controls.OfType<TabControl>().Single().TabPages);
     modeless.Close();
-    Drive<TestNewTabForm>(f => f.Close());
+    TestHost.Drive<TestNewTabForm>(f => f.Close());
     Assert.Equal(Success, new FlamingoNXtNetTestCommand().FlamingoRunCommand(context));
-    Drive<FlamingoNXtDebugOptionsForm>(f => f.AcceptButton.PerformClick());
+    TestHost.Drive<FlamingoNXtDebugOptionsForm>(f => f.AcceptButton.PerformClick());
     Assert.Equal(Success, new CCommandFlamingoNXtDebugOptions().FlamingoRunCommand(context));
-    Drive<FlamingoNXtDebugOptionsForm>(f => f.CancelButton.PerformClick());
+    TestHost.Drive<FlamingoNXtDebugOptionsForm>(f => f.CancelButton.PerformClick());
     Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtDebugOptions().FlamingoRunCommand(context));
   }
 

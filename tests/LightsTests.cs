@@ -29,21 +29,6 @@ public class LightsTests
     return ud;
   }
 
-  /// <summary>When the next modal form of type T opens, runs drive on it; aborts any modal form after 10 s.</summary>
-  static void Drive<T>(Action<T> drive) where T : Form
-  {
-    Timer timer = new Timer { Interval = 50 };
-    DateTime deadline = DateTime.Now.AddSeconds(10);
-    timer.Tick += (s, e) =>
-    {
-      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-      if (null == form && DateTime.Now < deadline) return;
-      timer.Stop();
-      if (null != form) drive(form);
-      else foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList()) open.DialogResult = DialogResult.Abort;
-    };
-    timer.Start();
-  }
 
   [Fact]
   public void TaggingAttachesADefaultLightToEachPickedRenderableObjectOnce()
@@ -184,7 +169,7 @@ public class LightsTests
     var cmd = new CCommandFlamingoNXtTestUploadMaterial();
     using (new MaterialLibrary.MaterialLibraryServer(prefix, Path.Combine(Path.GetTempPath(), "lights-tests", Guid.NewGuid().ToString("N"))))
     {
-      Drive<FlamingoNXtMaterialBrowserForm>(f =>
+      TestHost.Drive<FlamingoNXtMaterialBrowserForm>(f =>
       {
         f.Controls.OfType<FlamingoNXtMaterialBrowserUserControl>().Single().Items[0].Selected = true;
         f.AcceptButton.PerformClick();
@@ -200,7 +185,7 @@ public class LightsTests
     }
     Assert.False(FlamingoGoogleAppEngine.RequestMaterialListString(out error, out urls));
     Assert.Contains(prefix, error);
-    Drive<FlamingoNXtMaterialBrowserForm>(f => f.CancelButton.PerformClick());
+    TestHost.Drive<FlamingoNXtMaterialBrowserForm>(f => f.CancelButton.PerformClick());
     Assert.Equal(IRhinoCommand.result.cancel, cmd.FlamingoRunCommand(context));
   }
 

@@ -34,32 +34,7 @@ public class PlantTests
     using (MArPlant p = ud.PlantFromUserData(null)) return p.PlantDef.TrunkHeight;
   }
 
-  /// <summary>
-  /// When the next modal form of type T opens, runs drive on it (which closes it; a failure aborts
-  /// it). Any other form still open after 10 s is aborted, so a test fails instead of hanging.
-  /// </summary>
-  static void Drive<T>(Action<T> drive) where T : Form
-  {
-    Timer timer = new Timer { Interval = 50 };
-    DateTime deadline = DateTime.Now.AddSeconds(10);
-    timer.Tick += (s, e) =>
-    {
-      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-      if (null == form && DateTime.Now > deadline)
-      {
-        timer.Stop();
-        foreach (Form open in Application.OpenForms.OfType<Form>().Where(f => f.Modal).ToList())
-          open.DialogResult = DialogResult.Abort;
-      }
-      if (null == form) return;
-      timer.Stop();
-      try { drive(form); }
-      catch (Exception ex) { Console.Error.WriteLine(ex); form.DialogResult = DialogResult.Abort; }
-    };
-    timer.Start();
-  }
 
-  static T Find<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true).Single(); }
 
   [Fact]
   public void InsertPlacesThePlantAtThePointWithItsFileAndRendersIt()
@@ -118,7 +93,7 @@ public class PlantTests
     Assert.NotNull(cp.CreatePlant(Oak, new On3dPoint(5, 6, 0), new On3dVector(0, 1, 0), new On3dVector(0, 0, 1), 7, true));
     Guid old = cp.RhinoMeshObject;
     TestHost.App.CommandLine.Enqueue(old.ToString());
-    Drive<PlantEditorForm>(f => { Find<NumericUpDown>(f, "m_TrunkHeight").Value = 5; Find<Button>(f, "m_OK").PerformClick(); });
+    TestHost.Drive<PlantEditorForm>(f => { TestHost.Find<NumericUpDown>(f, "m_TrunkHeight").Value = 5; TestHost.Find<Button>(f, "m_OK").PerformClick(); });
     Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtEditPlant().FlamingoRunCommand(context));
 
     Assert.Null(context.m_doc.LookupObject(old));
@@ -135,11 +110,11 @@ public class PlantTests
   public void PlantEditorSavesToTheFileItNamesOrCancels()
   {
     string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ArPlant");
-    Drive<PlantEditorForm>(f =>
+    TestHost.Drive<PlantEditorForm>(f =>
     {
-      Find<TextBox>(f, "m_FileName").Text = path;
-      Find<NumericUpDown>(f, "m_TrunkHeight").Value = 4;
-      Find<Button>(f, "m_OK").PerformClick();
+      TestHost.Find<TextBox>(f, "m_FileName").Text = path;
+      TestHost.Find<NumericUpDown>(f, "m_TrunkHeight").Value = 4;
+      TestHost.Find<Button>(f, "m_OK").PerformClick();
     });
     Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtPlantEditor().FlamingoRunCommand(TestHost.NewContext()));
     using (MArPlant p = new MArPlant())
@@ -148,7 +123,7 @@ public class PlantTests
       Assert.Equal(4f, p.PlantDef.TrunkHeight);
     }
 
-    Drive<PlantEditorForm>(f => Find<Button>(f, "m_Cancel").PerformClick());
+    TestHost.Drive<PlantEditorForm>(f => TestHost.Find<Button>(f, "m_Cancel").PerformClick());
     Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtPlantEditor().FlamingoRunCommand(TestHost.NewContext()));
     File.WriteAllText(path, "not a plant");
     Assert.Equal(-1, FlamingoNXtPlants.PlantEditor(false, path));
@@ -198,12 +173,12 @@ public class PlantTests
     Util.AppSettings.V2Paths.LibrariesFolder = lib;
     try
     {
-      Drive<LegacyPlantForm>(f =>
+      TestHost.Drive<LegacyPlantForm>(f =>
       {
-        TreeView tree = Find<TreeView>(f, "m_Tree");
+        TreeView tree = TestHost.Find<TreeView>(f, "m_Tree");
         Assert.Equal(lib, tree.Nodes[0].Text);
         tree.SelectedNode = Nodes(tree.Nodes).Single(n => n.Text == "Birch");
-        Find<Button>(f, "m_OK").PerformClick();
+        TestHost.Find<Button>(f, "m_OK").PerformClick();
       });
       MRhinoCommandContext context = TestHost.NewContext("4,5,6");
       Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNxtOldStylePlant().FlamingoRunCommand(context));

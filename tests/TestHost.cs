@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using FlamingoNXtNet;
 using MIROZO.Rhino;
 
@@ -38,4 +40,28 @@ static class TestHost
     finally { Console.SetOut(old); }
     return sw.ToString();
   }
+
+  /// <summary>
+  /// When the next modal form of type T opens, runs drive on it (which closes it; a failure aborts
+  /// it). Any modal form still open after 10 s is aborted, so a test fails instead of hanging.
+  /// </summary>
+  public static void Drive<T>(Action<T> drive) where T : Form
+  {
+    Timer timer = new Timer { Interval = 50 };
+    DateTime deadline = DateTime.Now.AddSeconds(10);
+    timer.Tick += (s, e) =>
+    {
+      T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+      if (null == form && DateTime.Now < deadline) return;
+      timer.Stop();
+      if (null == form)
+        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = DialogResult.Abort;
+      else
+        try { drive(form); }
+        catch (Exception ex) { Console.Error.WriteLine(ex); form.DialogResult = DialogResult.Abort; }
+    };
+    timer.Start();
+  }
+
+  public static T Find<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true).Single(); }
 }
