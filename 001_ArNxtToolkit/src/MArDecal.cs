@@ -9,30 +9,13 @@ namespace ArNxtToolkit {
     /// Managed wrapper over a native decal: an image (Name is its file) projected onto objects from
     /// Location along the X and Y axes, scaled per axis, with its own material.
     /// </summary>
-    public class MArDecal : IArDecal, System.IDisposable
+    public class MArDecal : MArDisposableObject<CArObject>, IArDecal
     {
-        internal unsafe CArObject* m_ptr;
         private MArMaterial m_material = new MArMaterial();
-
-        public unsafe MArDecal() {
-            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-        }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_ptr); }
         }
-
-        private unsafe ArNxtColor GetC(string k) {
-            float* c = stackalloc float[4];
-            NativeMethods.ArObj_GetC(m_ptr, k, c);
-            return new ArNxtColor(c[0], c[1], c[2], c[3]);
-        }
-
-        private unsafe void SetC(string k, float x, float y, float z) { NativeMethods.ArObj_SetC(m_ptr, k, x, y, z, 0f); }
-        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_ptr, k); }
-        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(m_ptr, k, v); }
-        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_ptr, k); }
-        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(m_ptr, k, v); }
 
         /// <summary>
         /// Loads the decal's image file; false when it cannot be read (Name is set either way).
@@ -42,8 +25,8 @@ namespace ArNxtToolkit {
             return NativeMethods.ArImage_Init(m_ptr, path) != 0;
         }
 
-        public unsafe string Name { get { return NativeMethods.ArObj_GetS(m_ptr, "Name"); } }
-        public unsafe string MapName { get { return NativeMethods.ArObj_GetS(m_ptr, "MapName"); } }
+        public string Name { get { return GetS("Name"); } }
+        public string MapName { get { return GetS("MapName"); } }
         public int Width { get { return GetI("Width"); } }
         public int Height { get { return GetI("Height"); } }
 
@@ -88,22 +71,12 @@ namespace ArNxtToolkit {
             m_material = copy;
         }
 
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
             if (disposing && m_material != null) {
                 m_material.Dispose();
             }
             m_material = null;
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArDecal() {
-            this.Dispose(false);
+            base.Dispose(disposing);
         }
     }
 }

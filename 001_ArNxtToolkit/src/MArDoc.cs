@@ -10,47 +10,21 @@ namespace ArNxtToolkit {
     /// the scene's geometry in groups (group 0 is the scene; other groups are placed into it by
     /// instances). Setters and edits need m_ptr and throw MIROZO.ConstException without it.
     /// </summary>
-    public class MArDoc : IArDoc, IArEngineObject, System.IDisposable
+    public class MArDoc : MArDisposableObject<CArObject>, IArDoc, IArEngineObject
     {
-        internal unsafe CArObject* m_ptr;
-        internal unsafe CArObject* m_cptr;
-        internal object m_pOwnerObject;
-        internal bool m_bDoDelete;
         private MArSun m_sun;
 
         public unsafe MArDoc() {
-            m_bDoDelete = true;
-            CArObject* pMemory = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-            m_ptr = NativeMethods.ArDoc_ArDoc(pMemory);
+            m_ptr = NativeMethods.ArDoc_ArDoc(m_ptr);
             m_cptr = m_ptr;
         }
 
-        internal unsafe MArDoc(CArObject* ptr, object owner) {
-            m_cptr = ptr;
-            m_ptr = null;
-            m_bDoDelete = false;
-            m_pOwnerObject = owner;
+        internal unsafe MArDoc(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_cptr); }
         }
-
-        private unsafe CArObject* WritePtr(string name) {
-            if (null == m_ptr) {
-                throw new MIROZO.ConstException("MArDoc", name);
-            }
-            return m_ptr;
-        }
-
-        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
-        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
-        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
-        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
-        private bool GetB(string k) { return GetI(k) != 0; }
-        private void SetB(string k, bool v) { SetI(k, v ? 1 : 0); }
-        private unsafe string GetS(string k) { return NativeMethods.ArObj_GetS(m_cptr, k); }
-        private unsafe void SetS(string k, string v) { NativeMethods.ArObj_SetS(WritePtr("set" + k), k, v); }
 
         /// <summary>
         /// The document's sun; it belongs to the document (writable when the document is).
@@ -124,10 +98,8 @@ namespace ArNxtToolkit {
         /// Colour Index of background slot iWhich; slot 0, colour 0 is what a render shows where
         /// no object is hit.
         /// </summary>
-        public unsafe void GetBackgroundColor(ref ArNxtColor color, int Index, int iWhich) {
-            float* c = stackalloc float[4];
-            NativeMethods.ArObj_GetC(m_cptr, "BgColor" + iWhich + "_" + Index, c);
-            color = new ArNxtColor(c[0], c[1], c[2], c[3]);
+        public void GetBackgroundColor(ref ArNxtColor color, int Index, int iWhich) {
+            color = GetC("BgColor" + iWhich + "_" + Index);
         }
 
         public unsafe void SetBackgroundColor(ArNxtColor color, int Index, int iWhich) {
@@ -214,23 +186,11 @@ namespace ArNxtToolkit {
             return ToXMLString(true);
         }
 
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
             if (m_ptr != null && m_bDoDelete) {
                 NativeMethods.ArDoc__ArDoc(m_ptr);
-                NativeMethods.OperatorDelete((void*)m_ptr);
             }
-            m_bDoDelete = false;
-            m_ptr = null;
-            m_cptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArDoc() {
-            this.Dispose(false);
+            base.Dispose(disposing);
         }
     }
 }

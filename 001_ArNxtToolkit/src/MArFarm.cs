@@ -9,14 +9,8 @@ namespace ArNxtToolkit {
     /// task OpenTask, the task's steps and CloseTask, and last StartJob. Each call returns 1 on
     /// success and 0 on failure.
     /// </summary>
-    public class MArFarm : System.IDisposable
+    public class MArFarm : MArDisposableObject<CArObject>
     {
-        internal unsafe CArObject* m_ptr;
-
-        public unsafe MArFarm() {
-            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-        }
-
         public unsafe string FarmFolder {
             get { return NativeMethods.ArFarm(m_ptr).FarmFolder; }
             set { NativeMethods.ArFarm(m_ptr).FarmFolder = value ?? ""; }
@@ -66,20 +60,6 @@ namespace ArNxtToolkit {
 
         public unsafe int StartJob(int iYear, int iMonth, int iDay, int iHour, int iMinute) {
             return NativeMethods.ArFarm_StartJob(m_ptr, new DateTime(iYear, iMonth, iDay, iHour, iMinute, 0));
-        }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArFarm() {
-            this.Dispose(false);
         }
     }
 }

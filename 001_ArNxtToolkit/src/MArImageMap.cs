@@ -10,50 +10,21 @@ namespace ArNxtToolkit {
     /// writable pointer and m_cptr the readable one; setters throw MIROZO.ConstException without
     /// m_ptr. The native object is deleted only when m_bDoDelete is set.
     /// </summary>
-    public class MArImageMap : IArImageMap, System.IDisposable
+    public class MArImageMap : MArDisposableObject<CArObject>, IArImageMap
     {
-        internal unsafe CArObject* m_ptr;
-        internal unsafe CArObject* m_cptr;
-        internal object m_pOwnerObject;
-        internal bool m_bDoDelete;
-
-        public unsafe MArImageMap() {
-            m_bDoDelete = true;
-            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-            m_cptr = m_ptr;
+        public MArImageMap() {
         }
 
-        internal unsafe MArImageMap(CArObject* ptr, object owner) {
-            m_cptr = ptr;
-            m_ptr = null;
-            m_bDoDelete = false;
-            m_pOwnerObject = owner;
+        internal unsafe MArImageMap(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArImageMap(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
-            m_bDoDelete = handleDelete;
-            m_ptr = ptr;
-            m_cptr = ptr;
-            m_pOwnerObject = owner;
+        internal unsafe MArImageMap(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+            : base(ptr, handleDelete, owner) {
         }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_cptr); }
         }
-
-        protected unsafe CArObject* WritePtr(string name) {
-            if (null == m_ptr) {
-                throw new MIROZO.ConstException(GetType().Name, name);
-            }
-            return m_ptr;
-        }
-
-        protected unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
-        protected unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
-        protected unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
-        protected unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
-        protected bool GetB(string k) { return GetI(k) != 0; }
-        protected void SetB(string k, bool v) { SetI(k, v ? 1 : 0); }
 
         /// <summary>
         /// Loads the image file at path: Name becomes the path and MapName its file name. False when
@@ -65,8 +36,8 @@ namespace ArNxtToolkit {
         }
 
         public bool IsLoaded { get { return GetB("IsLoaded"); } }
-        public unsafe string Name { get { return NativeMethods.ArObj_GetS(m_cptr, "Name"); } }
-        public unsafe string MapName { get { return NativeMethods.ArObj_GetS(m_cptr, "MapName"); } }
+        public string Name { get { return GetS("Name"); } }
+        public string MapName { get { return GetS("MapName"); } }
         public int Height { get { return GetI("Height"); } }
         public int Width { get { return GetI("Width"); } }
 
@@ -85,34 +56,10 @@ namespace ArNxtToolkit {
         public float AlphaMin { get { return GetF("AlphaMin"); } }
         public float AlphaMax { get { return GetF("AlphaMax"); } }
 
-        public unsafe ArNxtColor MaskColor {
-            get {
-                float* c = stackalloc float[4];
-                NativeMethods.ArObj_GetC(m_cptr, "MaskColor", c);
-                return new ArNxtColor(c[0], c[1], c[2], c[3]);
-            }
-        }
+        public ArNxtColor MaskColor { get { return GetC("MaskColor"); } }
 
         public unsafe float PixelMask(int x, int y) {
             return NativeMethods.ArImage_PixelMask(m_cptr, x, y);
-        }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            if (m_ptr != null && m_bDoDelete) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
-            }
-            m_bDoDelete = false;
-            m_ptr = null;
-            m_cptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArImageMap() {
-            this.Dispose(false);
         }
     }
 

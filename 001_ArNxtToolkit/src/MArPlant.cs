@@ -9,43 +9,18 @@ namespace ArNxtToolkit {
     /// Managed wrapper over a native plant definition: the growth, texture and leaf parameters a
     /// plant is generated from. Setters need m_ptr and throw MIROZO.ConstException without it.
     /// </summary>
-    public class MArPlantDef : IArPlantDef, System.IDisposable
+    public class MArPlantDef : MArDisposableObject<CArObject>, IArPlantDef
     {
-        internal unsafe CArObject* m_ptr;
-        internal unsafe CArObject* m_cptr;
-        internal object m_pOwnerObject;
-        internal bool m_bDoDelete;
-
-        public unsafe MArPlantDef() {
-            m_bDoDelete = true;
-            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-            m_cptr = m_ptr;
+        public MArPlantDef() {
         }
 
-        internal unsafe MArPlantDef(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
-            m_bDoDelete = handleDelete;
-            m_ptr = ptr;
-            m_cptr = ptr;
-            m_pOwnerObject = owner;
+        internal unsafe MArPlantDef(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+            : base(ptr, handleDelete, owner) {
         }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_cptr); }
         }
-
-        private unsafe CArObject* WritePtr(string name) {
-            if (null == m_ptr) {
-                throw new MIROZO.ConstException("MArPlantDef", name);
-            }
-            return m_ptr;
-        }
-
-        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
-        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
-        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
-        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
-        private unsafe string GetS(string k) { return NativeMethods.ArObj_GetS(m_cptr, k); }
-        private unsafe void SetS(string k, string v) { NativeMethods.ArObj_SetS(WritePtr("set" + k), k, v); }
 
         public string Type() { return GetS("Type"); }
         public void SetType(string sType) { SetS("Type", sType); }
@@ -126,37 +101,14 @@ namespace ArNxtToolkit {
         public string ToXMLString() {
             return ToXMLString(true);
         }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            if (m_ptr != null && m_bDoDelete) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
-            }
-            m_bDoDelete = false;
-            m_ptr = null;
-            m_cptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArPlantDef() {
-            this.Dispose(false);
-        }
     }
 
     /// <summary>
     /// A placed plant: its definition, location and axes (normal = up, XAxis), age and topiary flag.
     /// </summary>
-    public class MArPlant : IArPlant, System.IDisposable
+    public class MArPlant : MArDisposableObject<CArObject>, IArPlant
     {
-        internal unsafe CArObject* m_ptr;
         private MArPlantDef m_def;
-
-        public unsafe MArPlant() {
-            m_ptr = (CArObject*)NativeMethods.OperatorNew((uint)sizeof(CArObject));
-        }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_ptr); }
@@ -199,33 +151,26 @@ namespace ArNxtToolkit {
         /// </summary>
         public MArPlantDef PlantDef { get { return m_def; } }
 
-        public unsafe int Age {
-            get { return NativeMethods.ArObj_GetI(m_ptr, "Age"); }
-            set { NativeMethods.ArObj_SetI(m_ptr, "Age", value); }
-        }
+        public int Age { get { return GetI("Age"); } set { SetI("Age", value); } }
 
-        public unsafe bool Topiary {
+        public bool Topiary {
             [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
-            get { return NativeMethods.ArObj_GetI(m_ptr, "Topiary") != 0; }
+            get { return GetB("Topiary"); }
             [param: sinter::MarshalAs(sinter::UnmanagedType.U1)]
-            set { NativeMethods.ArObj_SetI(m_ptr, "Topiary", value ? 1 : 0); }
+            set { SetB("Topiary", value); }
         }
 
-        public unsafe ArNxt3fPoint Location {
-            get {
-                float* c = stackalloc float[4];
-                NativeMethods.ArObj_GetC(m_ptr, "Location", c);
-                return new ArNxt3fPoint(c[0], c[1], c[2]);
-            }
-            set { NativeMethods.ArObj_SetC(m_ptr, "Location", value.m_x, value.m_y, value.m_z, 0f); }
+        public ArNxt3fPoint Location {
+            get { ArNxtColor c = GetC("Location"); return new ArNxt3fPoint(c.m_r, c.m_g, c.m_b); }
+            set { SetC("Location", value.m_x, value.m_y, value.m_z); }
         }
 
         /// <summary>
         /// The plant grows along normal; xAxis turns it about that axis.
         /// </summary>
-        public unsafe void SetAxes(ArNxt3fVector normal, ArNxt3fVector xAxis) {
-            NativeMethods.ArObj_SetC(m_ptr, "Normal", normal.m_x, normal.m_y, normal.m_z, 0f);
-            NativeMethods.ArObj_SetC(m_ptr, "XAxis", xAxis.m_x, xAxis.m_y, xAxis.m_z, 0f);
+        public void SetAxes(ArNxt3fVector normal, ArNxt3fVector xAxis) {
+            SetC("Normal", normal.m_x, normal.m_y, normal.m_z);
+            SetC("XAxis", xAxis.m_x, xAxis.m_y, xAxis.m_z);
         }
 
         /// <summary>
@@ -247,22 +192,12 @@ namespace ArNxtToolkit {
             return ToXMLString(true);
         }
 
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
             if (m_def != null && disposing) {
                 m_def.Dispose();
             }
             m_def = null;
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArPlant() {
-            this.Dispose(false);
+            base.Dispose(disposing);
         }
     }
 }

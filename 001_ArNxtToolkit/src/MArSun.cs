@@ -10,51 +10,27 @@ namespace ArNxtToolkit {
     /// the local clock minutes, Azimuth and Altitude radians. Bit 0 of Flags selects manual
     /// placement. Setters need m_ptr and throw MIROZO.ConstException without it.
     /// </summary>
-    public class MArSun : IArSun
+    public class MArSun : MArEngineObject<CArObject>, IArSun
     {
-        internal unsafe CArObject* m_ptr;
-        internal unsafe CArObject* m_cptr;
-        internal object m_pOwnerObject;
-        internal bool m_bDoDelete;
-
-        internal unsafe MArSun(CArObject* ptr, object owner) {
-            m_cptr = ptr;
-            m_ptr = null;
-            m_bDoDelete = false;
-            m_pOwnerObject = owner;
+        internal unsafe MArSun(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArSun(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
-            m_bDoDelete = handleDelete;
-            m_ptr = ptr;
-            m_cptr = ptr;
-            m_pOwnerObject = owner;
+        internal unsafe MArSun(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+            : base(ptr, handleDelete, owner) {
         }
 
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_cptr); }
         }
 
-        private unsafe CArObject* WritePtr(string name) {
-            if (null == m_ptr) {
-                throw new MIROZO.ConstException("MArSun", name);
-            }
-            return m_ptr;
-        }
-
-        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
-        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
-        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
-        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
-
-        public bool On { get { return GetI("On") != 0; } set { SetI("On", value ? 1 : 0); } }
+        public bool On { get { return GetB("On"); } set { SetB("On", value); } }
         public int Flags { get { return GetI("Flags"); } set { SetI("Flags", value); } }
         public float Latitude { get { return GetF("Latitude"); } set { SetF("Latitude", value); } }
         public float Longitude { get { return GetF("Longitude"); } set { SetF("Longitude", value); } }
         public int Date { get { return GetI("Date"); } set { SetI("Date", value); } }
         public int Time { get { return GetI("Time"); } set { SetI("Time", value); } }
         public float TimeZone { get { return GetF("TimeZone"); } set { SetF("TimeZone", value); } }
-        public bool DaylightTime { get { return GetI("DaylightTime") != 0; } set { SetI("DaylightTime", value ? 1 : 0); } }
+        public bool DaylightTime { get { return GetB("DaylightTime"); } set { SetB("DaylightTime", value); } }
         public float Azimuth { get { return GetF("Azimuth"); } set { SetF("Azimuth", value); } }
         public float Altitude { get { return GetF("Altitude"); } set { SetF("Altitude", value); } }
         public float Cloudiness { get { return GetF("Cloudiness"); } set { SetF("Cloudiness", value); } }

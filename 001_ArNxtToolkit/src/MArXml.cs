@@ -8,14 +8,8 @@ namespace ArNxtToolkit {
     /// <summary>
     /// Writes toolkit objects (materials, plant definitions) as XML, to a file or to memory.
     /// </summary>
-    public class MArXmlWriter : System.IDisposable
+    public class MArXmlWriter : MArDisposableObject<CArXmlWriter>
     {
-        internal unsafe CArXmlWriter* m_ptr;
-
-        public unsafe MArXmlWriter() {
-            m_ptr = (CArXmlWriter*)NativeMethods.OperatorNew((uint)sizeof(CArXmlWriter));
-        }
-
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_ptr); }
         }
@@ -41,33 +35,13 @@ namespace ArNxtToolkit {
         public unsafe byte[] CloseToByteArray() {
             return NativeMethods.ArXmlWriter_CloseToBytes(m_ptr);
         }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArXmlWriter() {
-            this.Dispose(false);
-        }
     }
 
     /// <summary>
     /// Reads XML written by MArXmlWriter, from a file or from bytes.
     /// </summary>
-    public class MArXmlReader : System.IDisposable
+    public class MArXmlReader : MArDisposableObject<CArXmlReader>
     {
-        internal unsafe CArXmlReader* m_ptr;
-
-        public unsafe MArXmlReader() {
-            m_ptr = (CArXmlReader*)NativeMethods.OperatorNew((uint)sizeof(CArXmlReader));
-        }
-
         public unsafe IntPtr InternalPointer {
             get { return new System.IntPtr((void*)m_ptr); }
         }
@@ -96,49 +70,15 @@ namespace ArNxtToolkit {
                 return local_node;
             }
         }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArXmlReader() {
-            this.Dispose(false);
-        }
     }
 
     /// <summary>
     /// An element of a document read by MArXmlReader; the Read methods look below it.
     /// </summary>
-    public class MArXmlNode : System.IDisposable
+    public class MArXmlNode : MArDisposableObject<CArXmlNode>
     {
-        internal unsafe CArXmlNode* m_ptr;
-
-        public unsafe MArXmlNode() {
-            m_ptr = (CArXmlNode*)NativeMethods.OperatorNew((uint)sizeof(CArXmlNode));
-        }
-
         public unsafe string Name {
             get { return NativeMethods.ArXmlNode_Name(m_ptr); }
-        }
-
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
-            NativeMethods.OperatorDelete((void*)m_ptr);
-            m_ptr = null;
-        }
-
-        public void Dispose() {
-            this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
-        }
-
-        ~MArXmlNode() {
-            this.Dispose(false);
         }
     }
 }
