@@ -70,6 +70,15 @@ namespace ArNxtToolkit {
         }
 
         /// <summary>
+        /// m_ptr is the writable pointer and m_cptr the readable one. Getters below read through
+        /// m_cptr and work on read-only wrappers. Setters and edits need m_ptr and throw
+        /// MIROZO.ConstException without it.
+        /// </summary>
+        internal unsafe CArMaterial* m_ptr;
+        internal unsafe CArMaterial* m_cptr;
+        internal object m_pOwnerObject;
+        internal bool m_bDoDelete;
+        /// <summary>
         /// Copy constructor. It reads the source through m_cptr, so a read-only source can be
         /// copied. It uses the same 0x230-byte allocation and the same failure guard as the default
         /// constructor.

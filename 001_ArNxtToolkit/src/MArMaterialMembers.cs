@@ -9,9 +9,36 @@ namespace ArNxtToolkit {
     /// The surface, procedure and image members of MArMaterial. They act on the node at the tree
     /// pointer. Getters read through m_cptr; setters need m_ptr and throw ConstException without it.
     /// </summary>
-    public partial class MArMaterial : MArEngineObject<CArMaterial>
+    public partial class MArMaterial
     {
-        public string Name { get { return GetS("Name"); } set { SetS("Name", value); } }
+        private unsafe CArMaterial* WritePtr(string name) {
+            if (null == m_ptr) {
+                throw new MIROZO.ConstException("MArMaterial", name);
+            }
+            return m_ptr;
+        }
+
+        private unsafe float GetF(string k) { return NativeMethods.ArObj_GetF(m_cptr, k); }
+        private unsafe void SetF(string k, float v) { NativeMethods.ArObj_SetF(WritePtr("set" + k), k, v); }
+        private unsafe int GetI(string k) { return NativeMethods.ArObj_GetI(m_cptr, k); }
+        private unsafe void SetI(string k, int v) { NativeMethods.ArObj_SetI(WritePtr("set" + k), k, v); }
+        private bool GetB(string k) { return GetI(k) != 0; }
+        private void SetB(string k, bool v) { SetI(k, v ? 1 : 0); }
+
+        private unsafe ArNxtColor GetC(string k) {
+            float* c = stackalloc float[4];
+            NativeMethods.ArObj_GetC(m_cptr, k, c);
+            return new ArNxtColor(c[0], c[1], c[2], c[3]);
+        }
+
+        private unsafe void SetC(string k, ArNxtColor v) {
+            NativeMethods.ArObj_SetC(WritePtr("set" + k), k, v.m_r, v.m_g, v.m_b, v.m_a);
+        }
+
+        public unsafe string Name {
+            get { return NativeMethods.ArObj_GetS(m_cptr, "Name"); }
+            set { NativeMethods.ArObj_SetS(WritePtr("setName"), "Name", value); }
+        }
 
         public unsafe bool IsLeaf {
             [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
@@ -64,7 +91,7 @@ namespace ArNxtToolkit {
 
         public ArNxt3fPoint VaryOrigin {
             get { ArNxtColor c = GetC("VaryOrigin"); return new ArNxt3fPoint(c.m_r, c.m_g, c.m_b); }
-            set { SetC("VaryOrigin", value.m_x, value.m_y, value.m_z); }
+            set { SetC("VaryOrigin", new ArNxtColor(value.m_x, value.m_y, value.m_z, 0f)); }
         }
 
         public float Angle(int n) { return GetF("Angle" + n); }
@@ -148,11 +175,16 @@ namespace ArNxtToolkit {
         }
 
         private unsafe void FinalizeNative() {
+            CArMaterial* local_dptr;
             // Only a writable, owning wrapper destroys the object, as MArMapping does.
             if (m_ptr != null && m_bDoDelete) {
-                NativeMethods.ArMaterial__ArMaterial(m_ptr);
+                local_dptr = m_ptr;
+                NativeMethods.ArMaterial__ArMaterial(local_dptr);
+                NativeMethods.OperatorDelete((void*)local_dptr);
             }
-            ReleaseNative();
+            m_bDoDelete = false;
+            m_ptr = null;
+            m_cptr = null;
         }
     }
 }
