@@ -15,21 +15,7 @@ public class BatchFarmTests
 {
   static readonly Color Red = Color.FromArgb(255, 0, 0);
 
-  /// <summary>A fresh document (64 x 48) with a red box in the view; the command line holds input.</summary>
-  static MRhinoCommandContext Scene(string input)
-  {
-    MRhinoCommandContext context = TestHost.NewContext(input);
-    MRhinoDoc doc = context.m_doc;
-    doc.Properties().EditRenderSettings().m_image_width = 64;
-    doc.Properties().EditRenderSettings().m_image_height = 48;
-    OnMaterial red = new OnMaterial { m_material_name = "Red" };
-    red.SetDiffuse(Red);
-    MRhinoObject box = doc.AddMeshObject(OnMesh.Box(new On3dPoint(-1, -1, -1), new On3dVector(2, 2, 2)));
-    ((MRhinoObjectAttributes)box.Attributes()).m_material_index = doc.m_material_table.AddMaterial(red);
-    ((MRhinoObjectAttributes)box.Attributes()).m_material_source = IOn.object_material_source.material_from_object;
-    CFlamingoNXtArView.RenderConstraint = CFlamingoNXtArView.RenderWindowConstraint = 0;
-    return context;
-  }
+  static MRhinoCommandContext Scene(string input) { return RenderTests.Scene(input: input); }
 
   static string TempFolder(string name)
   {

@@ -17,10 +17,10 @@ public class RenderTests
 {
   static readonly Color Red = Color.FromArgb(255, 0, 0);
 
-  /// <summary>A fresh document rendering w x h with a red box (-1..1) in the middle of the perspective view.</summary>
-  static MRhinoCommandContext Scene(int w = 64, int h = 48)
+  /// <summary>A fresh document rendering w x h with a red box (-1..1) in the middle of the perspective view; the command line holds input.</summary>
+  internal static MRhinoCommandContext Scene(int w = 64, int h = 48, string input = "")
   {
-    MRhinoCommandContext context = TestHost.NewContext();
+    MRhinoCommandContext context = TestHost.NewContext(input);
     MRhinoDoc doc = context.m_doc;
     doc.Properties().EditRenderSettings().m_image_width = w;
     doc.Properties().EditRenderSettings().m_image_height = h;
