@@ -77,7 +77,7 @@ namespace FlamingoNXtNet
     public CFlamingoNXtRenderViewWnd(CFlamingoNXtRhinoSdkRenderParams render_params)
     {
       RenderParams = render_params;
-      Text = Localization.LocalizeString("Flamingo nXt Render", 1302);
+      Text = Localization.LocalizeString("Render", 1302);
       RenderDisplay = new FlamingoNXtRenderDisplay { Dock = DockStyle.Fill };
       ToolStrip tools = new ToolStrip { Dock = DockStyle.Top };
       tools.Items.Add(Localization.LocalizeString("Save As...", 1306), null, (s, e) => SaveAs());

@@ -12,7 +12,7 @@ namespace FlamingoNXtNet
     public static FlamingoRenderFarm.StartModeFlag StartMode = FlamingoRenderFarm.StartModeFlag.StartNow;
     public static int Passes = 10;
 
-    public readonly TextBox JobNameBox = new TextBox { Width = 260, Text = "Flamingo nXt Job" };
+    public readonly TextBox JobNameBox = new TextBox { Width = 260, Text = "Render Job" };
     public readonly RadioButton StartNow = new RadioButton { Text = "Start now", AutoSize = true };
     public readonly RadioButton StartManually = new RadioButton { Text = "Start manually", AutoSize = true };
     public readonly RadioButton StartTimer = new RadioButton { Text = "Start at", AutoSize = true };

@@ -22,7 +22,7 @@ namespace FlamingoNXtNet
     public RenderMode Mode { get; set; }
 
     /// <summary>The name of the farm jobs (the farm adds a number when it is taken).</summary>
-    public string JobName { get; set; } = "Flamingo nXt Automated Render";
+    public string JobName { get; set; } = "Automated Render";
 
     public int Passes { get; set; } = 10;
 

@@ -16,7 +16,7 @@ namespace FlamingoNXtNet
 
     public FlamingoNXtMeshingProgressForm()
     {
-      Text = Localization.LocalizeString("Flamingo nXt render meshes", 1301);
+      Text = Localization.LocalizeString("Render meshes", 1301);
       FormBorderStyle = FormBorderStyle.FixedToolWindow;
       StartPosition = FormStartPosition.CenterScreen;
       ShowInTaskbar = false;

@@ -10,11 +10,6 @@ namespace FlamingoNXtNet
   /// </summary>
   public class FlamingoNXtNetPlugIn : MRhinoRenderPlugIn
   {
-    public override string PlugInName()
-    {
-      return "Flamingo nXt";
-    }
-
     public override int OnLoadPlugIn()
     {
       CFlamingoNXtNetApp.PlugIn = this;
@@ -43,7 +38,7 @@ namespace FlamingoNXtNet
   {
     public FlamingoNXtOptionsPage()
     {
-      Text = "Flamingo nXt";
+      Text = "Options";
       Size = new System.Drawing.Size(360, 240);
       Controls.Add(new PropertyGrid { Dock = DockStyle.Fill, SelectedObject = Util.AppSettings, ToolbarVisible = false });
     }

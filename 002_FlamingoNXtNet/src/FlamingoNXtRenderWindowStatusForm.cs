@@ -18,7 +18,7 @@ namespace FlamingoNXtNet
     public FlamingoNXtRenderWindowStatusForm(FlamingoNXtRenderWindowDisplayConduit conduit, CFlamingoNXtRhinoSdkRenderParams render_params)
     {
       m_Conduit = conduit;
-      Text = Localization.LocalizeString("Flamingo nXt Render", 1302);
+      Text = Localization.LocalizeString("Render", 1302);
       FormBorderStyle = FormBorderStyle.FixedToolWindow;
       ShowInTaskbar = false;
       ClientSize = new Size(260, 56);
