@@ -80,6 +80,16 @@ public class RenderTests
   }
 
   [Fact]
+  public void ARenderAfterTheDocumentChangedShowsTheChange()
+  {
+    MRhinoCommandContext context = Scene();
+    using (Render(context)) { }
+    TestHost.App.RunCommandLine("Color 0,0,255", false);
+    using (CFlamingoNXtRenderViewWnd wnd = Render(context))
+      Assert.Equal(Color.Blue.ToArgb(), Pixel(wnd.RenderParams.FlamingoNXtArView, 32, 24).ToArgb());
+  }
+
+  [Fact]
   public void DecalsShowOnTheirObjectsFaces()
   {
     string png = Path.Combine(Path.GetTempPath(), "RenderTestsDecal.png");

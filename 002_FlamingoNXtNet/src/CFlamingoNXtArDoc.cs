@@ -21,6 +21,8 @@ namespace FlamingoNXtNet
     {
       m_rhino_doc = doc;
       AutomateRender = new FlamingoNXtAutomateRender();
+      // A change of the host document's objects or lights makes the next render build its scene again.
+      doc.Changed += (sender, e) => { ModifiedFlags.SetRenderMeshFlags(true); ModifiedFlags.SetLightFlags(true); };
     }
 
     public static CFlamingoNXtArDoc FromRhinoDoc(MRhinoDoc doc)

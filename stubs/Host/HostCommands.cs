@@ -143,8 +143,10 @@ namespace Host
       int index = doc.m_material_table.AddMaterial(m);
       foreach (MRhinoObject o in objects)
       {
-        ((MRhinoObjectAttributes)o.Attributes()).m_material_index = index;
-        ((MRhinoObjectAttributes)o.Attributes()).SetMaterialSource(IOn.object_material_source.material_from_object);
+        MRhinoObjectAttributes a = new MRhinoObjectAttributes(o.Attributes());
+        a.m_material_index = index;
+        a.SetMaterialSource(IOn.object_material_source.material_from_object);
+        doc.ModifyObjectAttributes(new MRhinoObjRef(o), a);
       }
       RhUtil.RhinoApp().Print(string.Format("Material {0} on {1} objects\n", m.m_material_name, objects.Count));
       return IRhinoCommand.result.success;

@@ -456,11 +456,20 @@ namespace MIROZO.Rhino
       o.m_attributes.m_layer_index = m_layer_table.CurrentLayerIndex();
     }
 
+    /// <summary>Raised when objects or lights are added or deleted or attributes change, as the host's document events are.</summary>
+    public event EventHandler Changed;
+
+    private void OnChanged()
+    {
+      m_modified = true;
+      Changed?.Invoke(this, EventArgs.Empty);
+    }
+
     public MRhinoObject AddObject(MRhinoObject o)
     {
       Register(o);
       m_objects.Add(o);
-      m_modified = true;
+      OnChanged();
       return o;
     }
 
@@ -479,11 +488,11 @@ namespace MIROZO.Rhino
       if (null == o || o.m_doc != this || o.m_deleted) return false;
       o.m_deleted = true;
       o.m_selected = false;
-      m_modified = true;
+      OnChanged();
       return true;
     }
 
-    public int AddLight(IOnLight light) { return m_light_table.AddLight(light); }
+    public int AddLight(IOnLight light) { int i = m_light_table.AddLight(light); OnChanged(); return i; }
 
     public MRhinoObject LookupObject(Guid id) { return m_objects.Find(o => !o.IsDeleted() && o.m_attributes.m_uuid == id); }
 
@@ -510,7 +519,7 @@ namespace MIROZO.Rhino
       if (null == o || null == a || o.m_doc != this) return false;
       Guid id = o.m_attributes.m_uuid;
       o.m_attributes = new MRhinoObjectAttributes(a) { m_uuid = id };
-      m_modified = true;
+      OnChanged();
       return true;
     }
 
