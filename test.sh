@@ -8,11 +8,12 @@ export MONO_IOMAP=all MONO_EVENTLOG_TYPE="local:$PWD/tests/bin/eventlog" XDG_DES
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 log=$(mktemp)
 set +e
-# A run whose virtual display dies hangs; it is stopped after 15 minutes and run once more.
+# The tests run in the runner's own application domain (Mono can crash unloading another one).
+# A hung run is stopped after 15 minutes (killed 30 s later if need be) and run once more.
 for try in 1 2; do
-  timeout 900 xvfb-run -a mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -parallel none "$@" 2>&1 | tee "$log"
+  xvfb-run -a timeout -k 30 900 mono "$runner" tests/bin/Debug/net48/Tests.dll -noshadow -noappdomain -parallel none "$@" 2>&1 | tee "$log"
   rc=${PIPESTATUS[0]}
-  [ "$rc" -ne 124 ] && break
+  [ "$rc" -ne 124 ] && [ "$rc" -ne 137 ] && break
 done
 set -e
 summary=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' "$log" | tail -1 | tr -dc '0-9 ')

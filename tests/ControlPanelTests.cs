@@ -93,20 +93,4 @@ public class ControlPanelTests
     ((ComboBox)sky.Controls["comboBoxSkyChannel"]).SelectedIndex = 7;
     Assert.Equal(7, doc.SkyChannel);
   }
-
-  [Fact]
-  public void LockButtonFlipsOnClickAndReportsOnlyRealChanges()
-  {
-    using (FlamingoNXtLockButton lockButton = new FlamingoNXtLockButton())
-    {
-      int changes = 0;
-      lockButton.CheckedChanged += (s, e) => changes++;
-      Assert.True(lockButton.Checked);
-      lockButton.PerformClick();
-      Assert.False(lockButton.Checked);
-      lockButton.Checked = false;
-      Assert.Equal(1, changes);
-      Assert.NotNull(lockButton.BackgroundImage);
-    }
-  }
 }

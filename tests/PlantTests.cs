@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -170,9 +171,22 @@ public class PlantTests
   {
     string lib = Path.GetDirectoryName(Path.GetDirectoryName(PlantFile("Trees/Birch.ArPlant", 2)));
     string old = Util.AppSettings.V2Paths.LibrariesFolder;
-    Util.AppSettings.V2Paths.LibrariesFolder = lib;
     try
     {
+      // The libraries folder is set, and the search folders can be edited, on the options page.
+      Form page = new Form();
+      page.Controls.Add(new FlamingoNXtOptionsPage());
+      page.Show();
+      Application.DoEvents();
+      PropertyGrid grid = (PropertyGrid)page.Controls[0].Controls[0];
+      GridItem root = grid.SelectedGridItem;
+      while (null != root.Parent) root = root.Parent;
+      GridItem v2 = root.GridItems[0].GridItems.Cast<GridItem>().Single(i => i.Label == "V2Paths");
+      PropertyDescriptor folder = v2.GridItems["LibrariesFolder"].PropertyDescriptor;
+      Assert.False(folder.IsReadOnly);
+      folder.SetValue(v2.Value, lib);
+      Assert.Equal("StringCollectionEditor", v2.GridItems["SearchLibFolders"].PropertyDescriptor.GetEditor(typeof(System.Drawing.Design.UITypeEditor)).GetType().Name);
+      page.Close();
       TestHost.Drive<LegacyPlantForm>(f =>
       {
         TreeView tree = TestHost.Find<TreeView>(f, "m_Tree");

@@ -65,10 +65,12 @@ namespace FlamingoNXtNet
     }
   }
 
-  /// <summary>Where one version of the plug-in keeps its libraries.</summary>
+  /// <summary>Where one version of the plug-in keeps its libraries (edited on the options page).</summary>
+  [System.ComponentModel.TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
   public class CFlamingoNXtPathSettings
   {
     public string LibrariesFolder { get; set; }
+    [System.ComponentModel.Editor("System.Windows.Forms.Design.StringCollectionEditor, System.Design, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a", typeof(System.Drawing.Design.UITypeEditor))]
     public List<string> SearchLibFolders { get; set; } = new List<string>();
   }
 }

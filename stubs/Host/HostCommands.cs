@@ -32,18 +32,19 @@ namespace Host
       return gp.GetPoint() == IRhinoGet.result.point ? gp.Point() : null;
     }
 
-    /// <summary>Shows a control in a modal window when a user is there, else only names it.</summary>
+    /// <summary>
+    /// Shows a control in a window that does not block the prompt when a user is there, else only
+    /// names it.
+    /// </summary>
     protected static void ShowPage(string title, Control page, IRhinoCommandContext context)
     {
       RhUtil.RhinoApp().Print("Opened " + title + "\n");
       if (!context.IsInteractive())
         return;
-      using (Form f = new Form { Text = title, ClientSize = page.Size })
-      {
-        page.Dock = DockStyle.Fill;
-        f.Controls.Add(page);
-        f.ShowDialog(RhUtil.RhinoApp().MainWnd());
-      }
+      Form f = new Form { Text = title, ClientSize = page.Size };
+      page.Dock = DockStyle.Fill;
+      f.Controls.Add(page);
+      f.Show(RhUtil.RhinoApp().MainWnd());
     }
   }
 
