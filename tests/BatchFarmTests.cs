@@ -166,11 +166,11 @@ public class BatchFarmTests
     FlamingoNXtAutomateRender automate = Util.ActiveDoc().AutomateRender;
     Assert.True(automate.Enabled);
     using (new FarmFolder(farm))
-      Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+      Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false));
     Assert.Single(Directory.GetFiles(Path.Combine(farm, "Auto", "Tasks")));
     Assert.False(FlamingoNXtAutomateRenderInAutomation.On);
     using (new FarmFolder(null))
-      Assert.Equal(IRhinoCommand.result.failure, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+      Assert.Equal(IRhinoCommand.result.failure, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false));
     automate.Enabled = false;
     automate.Mode = FlamingoNXtAutomateRender.RenderMode.Local;
   }

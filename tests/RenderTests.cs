@@ -37,7 +37,7 @@ public class RenderTests
   /// <summary>Renders into the render window, returns the window (closed when the test ends).</summary>
   static CFlamingoNXtRenderViewWnd Render(MRhinoCommandContext context, bool bPreview = false)
   {
-    Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.Render(context, bPreview));
+    Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, bPreview));
     return Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Last();
   }
 
@@ -120,7 +120,7 @@ public class RenderTests
     CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
     CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
     MRhinoView view = TestHost.App.ActiveView();
-    Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.RenderWindow(context, false, view, view.ClientRectangle, false));
+    Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false, view, view.ClientRectangle, false));
     float r = 0, g = 0, b = 0;
     Assert.True(view.FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
     Assert.Equal(new[] { 1f, 0f, 0f }, new[] { r, g, b });
@@ -249,23 +249,33 @@ public class RenderTests
   }
 
   [Fact]
-  public void MenuItemsRunTheRenderAndConstraintCommands()
+  public void MenuItemsRunTheRenderAndConstraintCommandsBehindTheLicenceCheck()
   {
     Scene();
-    CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
-    CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
     MRhinoPlugInMenu menu = TestHost.App.PlugInMenus.Single(m => m.Title == "Flamingo nXt");
     int windows = Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count();
-    foreach (string item in new[] { "&Render", "Render &Preview", "Render &Window", "Render Preview Win&dow" })
-      menu.Items.Single(i => i.Text == item).Click();
-    Assert.Equal(windows + 2, Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count());
-    float r = 0, g = 0, b = 0;
-    Assert.True(TestHost.App.ActiveView().FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
-    Assert.Equal(1f, r);
     MRhinoPlugInMenu constraints = menu.Items.Single(i => i.Text == "Constraints").SubMenu;
-    string output = TestHost.Output(() => { foreach (MRhinoMenuItem i in constraints.Items.Take(2)) i.Click(); });
-    Assert.Equal(2, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
-    foreach (CFlamingoNXtRenderViewWnd wnd in Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().ToList())
-      wnd.Close();
+    string output = TestHost.Output(() =>
+    {
+      foreach (string item in new[] { "&Render", "Render &Preview", "Render &Window", "Render Preview Win&dow" })
+        menu.Items.Single(i => i.Text == item).Click();
+      foreach (MRhinoMenuItem i in constraints.Items.Take(2)) i.Click();
+    });
+    Assert.Equal(6, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
+    Assert.Equal(windows, Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count());
+  }
+
+  [Fact]
+  public void WithTheDesktopFileOnARenderFirstWritesItsRenderFile()
+  {
+    string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "Flamingo nXt Debug Models");
+    foreach (string answer in new[] { "Yes", "No" })
+    {
+      MRhinoCommandContext context = Scene(input: answer);
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNxtCreateRenderFileOnDesktop().FlamingoRunCommand(context));
+      int before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.nXtModel").Length : 0;
+      Render(context).Close();
+      Assert.Equal(before + ("Yes" == answer ? 1 : 0), Directory.GetFiles(folder, "*.nXtModel").Length);
+    }
   }
 }

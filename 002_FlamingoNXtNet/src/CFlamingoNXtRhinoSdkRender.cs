@@ -142,6 +142,10 @@ namespace FlamingoNXtNet
         /// enum IRhinoCommand.result</returns>
         public static IRhinoCommand.result FlamingoNXtRender(FlamingoNXtNetPlugIn plugin, IRhinoCommandContext context, bool render_preview, MRhinoView render_window_view, Rectangle rect, bool bInWindow, ref CFlamingoNXtRhinoSdkRenderParams render_params)
         {
+			// The render file is written first; its own scene build (archiving) writes none.
+			if (FlamingoNXtNet.Commands.CCommandFlamingoNxtCreateRenderFileOnDesktop.m_bCreateFileOnDesktop && !Util.Toolkit().Archiving)
+				new FlamingoRenderFarm().WriteDebugFileToDesktop(context.m_doc);
+
         	//Automation script running, in RecordAnimation, a Rhino script is running or not interactive? Then check for farm rendering...
         	if (IsRecordAnimationRunning() || IsRhinoScriptCommandRunning(context, context.m_doc) || !context.IsInteractive())
         	{

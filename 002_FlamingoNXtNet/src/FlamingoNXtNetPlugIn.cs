@@ -24,11 +24,15 @@ namespace FlamingoNXtNet
 
     public override IRhinoCommand.result Render(IRhinoCommandContext context, bool bPreview)
     {
+      if (!Util.FlamingoNXt().LicenseManager.Initialize())
+        return IRhinoCommand.result.cancel;
       return CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(this, context, bPreview);
     }
 
     public override IRhinoCommand.result RenderWindow(IRhinoCommandContext context, bool bPreview, MRhinoView view, System.Drawing.Rectangle rect, bool bInWindow)
     {
+      if (!Util.FlamingoNXt().LicenseManager.Initialize())
+        return IRhinoCommand.result.cancel;
       return CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(this, context, bPreview, view, rect, bInWindow);
     }
   }
