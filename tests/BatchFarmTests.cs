@@ -152,6 +152,36 @@ public class BatchFarmTests
   }
 
   [Fact]
+  public void FarmJobStartChoicesAreOneGroup()
+  {
+    using (FarmJobForm f = new FarmJobForm())
+    {
+      f.StartTimer.Checked = true;
+      f.StartManually.Checked = true;
+      f.Accept();
+    }
+    Assert.Equal(FlamingoRenderFarm.StartModeFlag.StartManually, FarmJobForm.StartMode);
+    FarmJobForm.StartMode = FlamingoRenderFarm.StartModeFlag.StartNow;
+  }
+
+  [Fact]
+  public void InFarmModeBatchesSendNoAutomatedRenderJob()
+  {
+    string farm = TempFolder("FarmMode");
+    using (new FarmFolder(farm))
+    {
+      MRhinoCommandContext context = Scene("LocalRhino");
+      Util.ActiveDoc().AutomateRender.Mode = FlamingoNXtAutomateRender.RenderMode.Farm;
+      TwoItems(farm);
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+      Assert.True(File.Exists(Path.Combine(farm, "a.png")));
+      TestHost.App.CommandLine.Enqueue("RenderFarm Batch1");
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+    }
+    Assert.Equal(new[] { "Batch1" }, Directory.GetDirectories(farm).Select(Path.GetFileName));
+  }
+
+  [Fact]
   public void AutomatedRenderInFarmModeGoesToTheFarm()
   {
     string farm = TempFolder("Automate");

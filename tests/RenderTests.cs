@@ -59,7 +59,7 @@ public class RenderTests
       Assert.False(view.IsRaytracing);
       Assert.Equal(1, view.Passes);
       Assert.Equal(Red.ToArgb(), Pixel(view, 32, 24).ToArgb());
-      Assert.Equal(Color.Black.ToArgb(), Pixel(view, 1, 1).ToArgb());
+      Assert.Equal(0, Pixel(view, 1, 1).ToArgb());  // the black background, transparent
       Assert.Equal(Red.ToArgb(), wnd.RenderDisplay.Image.GetPixel(32, 24).ToArgb());
       Assert.Single(Util.ActiveDoc().SceneLights);
     }
@@ -169,8 +169,7 @@ public class RenderTests
       CFlamingoNXtArView view = wnd.RenderParams.FlamingoNXtArView;
       Assert.True(view.RenderConstraintReached);
       Assert.Equal(0, view.Passes);
-      Assert.Equal(0, Pixel(view, 239, 179).A);  // not rendered
-      Assert.Equal(255, Pixel(view, 0, 0).A);
+      Assert.Equal(0, Pixel(view, 120, 90).A);  // the box: not rendered
     }
   }
 
@@ -185,7 +184,10 @@ public class RenderTests
         CFlamingoNXtRenderFrame.m_bSaveRenderImageAsIncludeAlpha = bAlpha;
         Assert.True(wnd.SaveRenderImage(file));
         using (Bitmap saved = new Bitmap(file))
+        {
           Assert.Equal(bAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb, saved.PixelFormat);
+          Assert.Equal(new[] { bAlpha ? 0 : 255, 255 }, new int[] { saved.GetPixel(1, 1).A, saved.GetPixel(32, 24).A });  // background, box
+        }
       }
     }
   }

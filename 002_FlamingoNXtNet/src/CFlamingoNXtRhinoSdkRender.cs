@@ -149,9 +149,10 @@ namespace FlamingoNXtNet
         	//Automation script running, in RecordAnimation, a Rhino script is running or not interactive? Then check for farm rendering...
         	if (IsRecordAnimationRunning() || IsRhinoScriptCommandRunning(context, context.m_doc) || !context.IsInteractive())
         	{
-	        	// When the automated renderer itself is already running, it is not re-entered; the
-	        	// render falls through to the normal path instead.
-	        	if (!FlamingoNXtAutomateRenderInAutomation.On)
+	        	// When the automated renderer itself is already running, or a batch or farm job builds
+	        	// its scene (archiving), it is not re-entered; the render falls through to the normal
+	        	// path instead.
+	        	if (!FlamingoNXtAutomateRenderInAutomation.On && !Util.Toolkit().Archiving)
 	        	{
 					MRhinoDoc rhinoDoc = context.m_doc;
 					CFlamingoNXtArDoc doc = Util.ActiveDoc(ref rhinoDoc);

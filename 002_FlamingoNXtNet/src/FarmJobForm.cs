@@ -16,7 +16,7 @@ namespace FlamingoNXtNet
     public readonly RadioButton StartNow = new RadioButton { Text = "Start now", AutoSize = true };
     public readonly RadioButton StartManually = new RadioButton { Text = "Start manually", AutoSize = true };
     public readonly RadioButton StartTimer = new RadioButton { Text = "Start at", AutoSize = true };
-    public readonly DateTimePicker StartTime = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd HH:mm", Width = 160 };
+    public readonly DateTimePicker StartTime = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd HH:mm", Width = 160, Margin = new Padding(20, 0, 3, 3) };
     public readonly NumericUpDown PassesBox = new NumericUpDown { Minimum = FlamingoRenderFarm.MinimumPasses, Maximum = FlamingoRenderFarm.MaximumPasses };
     public readonly Button OK = new Button { Text = "OK", AutoSize = true };
 
@@ -39,8 +39,7 @@ namespace FlamingoNXtNet
       Controls.Add(new FlowLayoutPanel
       {
         FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill,
-        Controls = { new Label { Text = "Job name", AutoSize = true }, JobNameBox, StartNow, StartManually,
-          new FlowLayoutPanel { AutoSize = true, Controls = { StartTimer, StartTime } },
+        Controls = { new Label { Text = "Job name", AutoSize = true }, JobNameBox, StartNow, StartManually, StartTimer, StartTime,
           new Label { Text = "Passes", AutoSize = true }, PassesBox,
           new FlowLayoutPanel { AutoSize = true, Controls = { OK, cancel } } }
       });

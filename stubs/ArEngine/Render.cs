@@ -1,7 +1,7 @@
 // Stand-in for the native render engine (001's wrappers): the scene document (groups of triangle
 // meshes, instances of groups, the sun, background colours), plant mesh generation, and the
 // ray-casting render: one ray per pixel, the hit material's colour (with the image of a planar
-// decal on the hit face), the background elsewhere.
+// decal on the hit face), the background (transparent) elsewhere.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -215,6 +215,7 @@ namespace ArNxtToolkit
             var px = new float[w * h * 4];
             List<ArMesh> scene = Flatten(d);
             float[] bg = d.Bag.C("BgColor0_0");
+            bg[3] = 0;  // where no object is hit, the image is transparent
             float[] eye = { v->m_eyeX, v->m_eyeY, v->m_eyeZ }, dir = Unit(new[] { v->m_dirX, v->m_dirY, v->m_dirZ });
             float[] right = Unit(Cross(dir, new[] { v->m_upX, v->m_upY, v->m_upZ })), up = Cross(right, dir);
             bool ortho = v->m_iProjection == 4;
