@@ -68,7 +68,7 @@ namespace FlamingoNXtNet
         for (int x = 0; x < Width; x++)
         {
           if (m_view.GetPixel(x, y, ref c, ref lum))
-            bmp.SetPixel(x, y, Color.FromArgb(Byte(c.m_a), Byte(c.m_r), Byte(c.m_g), Byte(c.m_b)));
+            bmp.SetPixel(x, y, Color.FromArgb(Byte(c.m_r), Byte(c.m_g), Byte(c.m_b)));  // opaque: the grey background shows
         }
       }
       return bmp;
