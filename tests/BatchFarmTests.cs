@@ -152,6 +152,36 @@ public class BatchFarmTests
   }
 
   [Fact]
+  public void FarmJobStartChoicesAreOneGroup()
+  {
+    using (FarmJobForm f = new FarmJobForm())
+    {
+      f.StartTimer.Checked = true;
+      f.StartManually.Checked = true;
+      f.Accept();
+    }
+    Assert.Equal(FlamingoRenderFarm.StartModeFlag.StartManually, FarmJobForm.StartMode);
+    FarmJobForm.StartMode = FlamingoRenderFarm.StartModeFlag.StartNow;
+  }
+
+  [Fact]
+  public void InFarmModeBatchesSendNoAutomatedRenderJob()
+  {
+    string farm = TempFolder("FarmMode");
+    using (new FarmFolder(farm))
+    {
+      MRhinoCommandContext context = Scene("LocalRhino");
+      Util.ActiveDoc().AutomateRender.Mode = FlamingoNXtAutomateRender.RenderMode.Farm;
+      TwoItems(farm);
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+      Assert.True(File.Exists(Path.Combine(farm, "a.png")));
+      TestHost.App.CommandLine.Enqueue("RenderFarm Batch1");
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+    }
+    Assert.Equal(new[] { "Batch1" }, Directory.GetDirectories(farm).Select(Path.GetFileName));
+  }
+
+  [Fact]
   public void AutomatedRenderInFarmModeGoesToTheFarm()
   {
     string farm = TempFolder("Automate");
@@ -166,11 +196,11 @@ public class BatchFarmTests
     FlamingoNXtAutomateRender automate = Util.ActiveDoc().AutomateRender;
     Assert.True(automate.Enabled);
     using (new FarmFolder(farm))
-      Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+      Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false));
     Assert.Single(Directory.GetFiles(Path.Combine(farm, "Auto", "Tasks")));
     Assert.False(FlamingoNXtAutomateRenderInAutomation.On);
     using (new FarmFolder(null))
-      Assert.Equal(IRhinoCommand.result.failure, TestHost.App.CurrentRenderPlugIn.Render(context, false));
+      Assert.Equal(IRhinoCommand.result.failure, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false));
     automate.Enabled = false;
     automate.Mode = FlamingoNXtAutomateRender.RenderMode.Local;
   }

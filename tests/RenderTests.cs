@@ -37,7 +37,7 @@ public class RenderTests
   /// <summary>Renders into the render window, returns the window (closed when the test ends).</summary>
   static CFlamingoNXtRenderViewWnd Render(MRhinoCommandContext context, bool bPreview = false)
   {
-    Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.Render(context, bPreview));
+    Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, bPreview));
     return Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Last();
   }
 
@@ -59,7 +59,7 @@ public class RenderTests
       Assert.False(view.IsRaytracing);
       Assert.Equal(1, view.Passes);
       Assert.Equal(Red.ToArgb(), Pixel(view, 32, 24).ToArgb());
-      Assert.Equal(Color.Black.ToArgb(), Pixel(view, 1, 1).ToArgb());
+      Assert.Equal(0, Pixel(view, 1, 1).ToArgb());  // the black background, transparent
       Assert.Equal(Red.ToArgb(), wnd.RenderDisplay.Image.GetPixel(32, 24).ToArgb());
       Assert.Single(Util.ActiveDoc().SceneLights);
     }
@@ -120,7 +120,7 @@ public class RenderTests
     CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
     CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
     MRhinoView view = TestHost.App.ActiveView();
-    Assert.Equal(IRhinoCommand.result.success, TestHost.App.CurrentRenderPlugIn.RenderWindow(context, false, view, view.ClientRectangle, false));
+    Assert.Equal(IRhinoCommand.result.success, CFlamingoNXtRhinoSdkRender.FlamingoNXtRender(CFlamingoNXtNetApp.PlugIn, context, false, view, view.ClientRectangle, false));
     float r = 0, g = 0, b = 0;
     Assert.True(view.FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
     Assert.Equal(new[] { 1f, 0f, 0f }, new[] { r, g, b });
@@ -169,8 +169,7 @@ public class RenderTests
       CFlamingoNXtArView view = wnd.RenderParams.FlamingoNXtArView;
       Assert.True(view.RenderConstraintReached);
       Assert.Equal(0, view.Passes);
-      Assert.Equal(0, Pixel(view, 239, 179).A);  // not rendered
-      Assert.Equal(255, Pixel(view, 0, 0).A);
+      Assert.Equal(0, Pixel(view, 120, 90).A);  // the box: not rendered
     }
   }
 
@@ -185,7 +184,10 @@ public class RenderTests
         CFlamingoNXtRenderFrame.m_bSaveRenderImageAsIncludeAlpha = bAlpha;
         Assert.True(wnd.SaveRenderImage(file));
         using (Bitmap saved = new Bitmap(file))
+        {
           Assert.Equal(bAlpha ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb, saved.PixelFormat);
+          Assert.Equal(new[] { bAlpha ? 0 : 255, 255 }, new int[] { saved.GetPixel(1, 1).A, saved.GetPixel(32, 24).A });  // background, box
+        }
       }
     }
   }
@@ -249,23 +251,33 @@ public class RenderTests
   }
 
   [Fact]
-  public void MenuItemsRunTheRenderAndConstraintCommands()
+  public void MenuItemsRunTheRenderAndConstraintCommandsBehindTheLicenceCheck()
   {
     Scene();
-    CFlamingoNXtArView.RenderWindowConstraint = CFlamingoNXtArView.kPassConstraint;
-    CFlamingoNXtArView.RenderWindowConstraintPasses = 1;
     MRhinoPlugInMenu menu = TestHost.App.PlugInMenus.Single(m => m.Title == "Flamingo nXt");
     int windows = Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count();
-    foreach (string item in new[] { "&Render", "Render &Preview", "Render &Window", "Render Preview Win&dow" })
-      menu.Items.Single(i => i.Text == item).Click();
-    Assert.Equal(windows + 2, Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count());
-    float r = 0, g = 0, b = 0;
-    Assert.True(TestHost.App.ActiveView().FrameBuffer.GetPixel(32, 24, ref r, ref g, ref b));
-    Assert.Equal(1f, r);
     MRhinoPlugInMenu constraints = menu.Items.Single(i => i.Text == "Constraints").SubMenu;
-    string output = TestHost.Output(() => { foreach (MRhinoMenuItem i in constraints.Items.Take(2)) i.Click(); });
-    Assert.Equal(2, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
-    foreach (CFlamingoNXtRenderViewWnd wnd in Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().ToList())
-      wnd.Close();
+    string output = TestHost.Output(() =>
+    {
+      foreach (string item in new[] { "&Render", "Render &Preview", "Render &Window", "Render Preview Win&dow" })
+        menu.Items.Single(i => i.Text == item).Click();
+      foreach (MRhinoMenuItem i in constraints.Items.Take(2)) i.Click();
+    });
+    Assert.Equal(6, output.Split(new[] { "No licence" }, StringSplitOptions.None).Length - 1);
+    Assert.Equal(windows, Application.OpenForms.OfType<CFlamingoNXtRenderViewWnd>().Count());
+  }
+
+  [Fact]
+  public void WithTheDesktopFileOnARenderFirstWritesItsRenderFile()
+  {
+    string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "Flamingo nXt Debug Models");
+    foreach (string answer in new[] { "Yes", "No" })
+    {
+      MRhinoCommandContext context = Scene(input: answer);
+      Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNxtCreateRenderFileOnDesktop().FlamingoRunCommand(context));
+      int before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.nXtModel").Length : 0;
+      Render(context).Close();
+      Assert.Equal(before + ("Yes" == answer ? 1 : 0), Directory.GetFiles(folder, "*.nXtModel").Length);
+    }
   }
 }
