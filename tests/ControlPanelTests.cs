@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ArNxtToolkit;
 using FlamingoNXtNet;
 using FlamingoNXtNet.Commands;
 using MIROZO.Rhino;
 using MIROZO.UI;
+using MIROZO.WinForms;
 using MIROZO.WinForms.RDK;
 using Xunit;
 
@@ -71,6 +73,62 @@ public class ControlPanelTests
     Assert.Equal(10f, sun.TimeZone);
     AssertSunAtComputedPosition(sun);
     Assert.True(sun.Altitude > 0.5f); // a December morning in the southern summer
+  }
+
+  [Fact]
+  public void SkyPageTickedManualStaysManualWhenShownAgain()
+  {
+    CFlamingoNXtArDoc doc;
+    ((CheckBox)NewSkyPage(out doc).Controls["Manual"]).Checked = true;
+    var again = new FlamingoNXtUserControlLightingBackground().Sky;
+    again.InitializeLightingBackground(doc, 0);
+    Assert.True(((CheckBox)again.Controls["Manual"]).Checked);
+  }
+
+  [Fact]
+  public void SkyPageWritesTheAnglesIntoTheSunOnlyWhileManual()
+  {
+    CFlamingoNXtArDoc doc;
+    var sky = NewSkyPage(out doc);
+    var azimuth = (NumericUpDown)sky.Controls["Azimuth"];
+    float computed = doc.Sun.Azimuth;
+    azimuth.Value = 10;
+    Assert.Equal(computed, doc.Sun.Azimuth);
+    ((CheckBox)sky.Controls["Manual"]).Checked = true;
+    azimuth.Value = 100;
+    ((NumericUpDown)sky.Controls["Altitude"]).Value = 20;
+    Assert.Equal(100.0, doc.Sun.Azimuth * 180 / Math.PI, 3);
+    Assert.Equal(20.0, doc.Sun.Altitude * 180 / Math.PI, 3);
+  }
+
+  [Fact]
+  public void SkyPageLoadsTheDaylightSavingBox()
+  {
+    CFlamingoNXtArDoc doc;
+    Assert.True(((CheckBox)NewSkyPage(out doc, sun => sun.DaylightTime = true).Controls["DaylightTime"]).Checked);
+  }
+
+  [Fact]
+  public void SkyPageKeepsATypedLatitudeAndLongitude()
+  {
+    CFlamingoNXtArDoc doc;
+    var sky = NewSkyPage(out doc);
+    ((NumericUpDown)sky.Controls["Latitude"]).Value = 50.5m;
+    ((NumericUpDown)sky.Controls["Longitude"]).Value = -100.25m;
+    Assert.Equal(new[] { 50.5f, -100.25f }, new[] { doc.Sun.Latitude, doc.Sun.Longitude });
+    Assert.Equal(50.5, ((CRhRdkMapCtrl)sky.Controls["mapCtrl"]).Latitude, 3);
+    Assert.Same(CRhRdkCity.FindNearest(50.5, -100.25), ((RhRdkCityComboBox)sky.Controls["comboBoxMap"]).SelectedCity);
+  }
+
+  [Fact]
+  public void SkyPageDialShowsAMorningSunEast()
+  {
+    CFlamingoNXtArDoc doc;
+    var sky = NewSkyPage(out doc, sun => sun.Time = 8 * 60);
+    var dial = new AzDisplayButton { Size = new System.Drawing.Size(60, 60) };
+    // A press on the dial's right (east) edge gives the dial's own angle for east.
+    typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dial, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 59, 30, 0) });
+    Assert.InRange(((AzDisplayButton)sky.Controls["buttonAzimuth"]).Azimuth, dial.Azimuth - 0.8f, dial.Azimuth + 0.8f);
   }
 
   [Fact]

@@ -173,9 +173,9 @@ public class ToolkitTests
         // Equator at the March equinox, local noon on the time-zone meridian: sun near the zenith.
         tk.SolarAngleCalculator(80, 12 * 60, 0, 0f, 0f, 0f, ref az, ref alt);
         Assert.InRange(alt, 1.5f, 1.5708f);
-        // Seattle, 1 July, 9:00 daylight time: morning sun in the east, 30..50 degrees up.
+        // Seattle, 1 July, 9:00 daylight time: morning sun in the east (negative: counter-clockwise from north), 30..50 degrees up.
         tk.SolarAngleCalculator(182, 9 * 60, 1, 47.45f, -122.3f, -8f, ref az, ref alt);
-        Assert.InRange(az * 180 / Math.PI, 80, 120);
+        Assert.InRange(az * 180 / Math.PI, -120, -80);
         Assert.InRange(alt * 180 / Math.PI, 30, 50);
 
         MArSun sun = new MArDoc().Sun;

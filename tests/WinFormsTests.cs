@@ -129,6 +129,18 @@ public class WinFormsTests
     }
 
     [Fact]
+    public void GridListNumberEditorKeepsTheNumberTyped()
+    {
+        var grid = new RMAUIGridListView { Parent = new Form() };
+        grid.Columns.Add("Value");
+        grid.Items.Add("640");
+        grid.GridList_StartEditing(grid.GridList_EditNumericUpDown, grid.Items[0], 0);
+        grid.GridList_EditNumericUpDown.Text = "-3.5";
+        grid.GridList_EndEditing(true);
+        Assert.Equal(-3.5m, decimal.Parse(grid.Items[0].Text));
+    }
+
+    [Fact]
     public void ResourcesLoadUnderTheNamesTheControlsAsk()
     {
         using (var s = RMAUI_Util.GetEmbeddedResourceStream("res.NumericUpDownTrack.cur"))

@@ -158,6 +158,7 @@ namespace FlamingoNXtNet
       this.Azimuth.Minimum = new decimal(new int[] { 180, 0, 0, -2147483648 });
       this.Azimuth.Name = "Azimuth";
       this.Azimuth.Value = new decimal(new int[] { 180, 0, 0, 0 });
+      this.Azimuth.ValueChanged += new System.EventHandler(this.Angle_ValueChanged);
       // 
       // labelAltitude
       // 
@@ -172,6 +173,7 @@ namespace FlamingoNXtNet
       this.Altitude.Minimum = new decimal(new int[] { 90, 0, 0, -2147483648 });
       this.Altitude.Name = "Altitude";
       this.Altitude.Value = new decimal(new int[] { 90, 0, 0, 0 });
+      this.Altitude.ValueChanged += new System.EventHandler(this.Angle_ValueChanged);
       // 
       // label7
       // 
@@ -535,6 +537,7 @@ namespace FlamingoNXtNet
         Latitude.Value = Util.ClampDecimal(m_Latitude);
         Longitude.Value = Util.ClampDecimal(m_Longitude);
         TimeZone.Value = Util.ClampDecimal(m_TimeZone);
+        DaylightTime.Checked = m_Daylight;
 	      SynchMapControls();
 
         // Example: 900 minutes gives hour 15, minute 0. The date part is only a carrier, because
@@ -571,8 +574,13 @@ namespace FlamingoNXtNet
 
     private void SynchMapControls()
     {
+      // The list moves the map to the nearest city; its place-changed handler must not write that
+      // city over the typed position.
+      bool bEnableOnChange = m_bEnableOnChange;
+      m_bEnableOnChange = false;
       comboBoxMap.SelectedCity = CRhRdkCity.FindNearest((double)m_Latitude, (double)m_Longitude);
       mapCtrl.SetLocation((double)m_Latitude, (double)m_Longitude, true);
+      m_bEnableOnChange = bEnableOnChange;
     }
 
     /// <summary>
@@ -642,6 +650,7 @@ namespace FlamingoNXtNet
       Latitude.Value = Util.ClampDecimal(m_Latitude);
       Longitude.Value = Util.ClampDecimal(m_Longitude);
       TimeZone.Value = Util.ClampDecimal(m_TimeZone);
+      DaylightTime.Checked = m_Daylight;
       SynchMapControls();
 
       int min = m_Minutes % 60;
@@ -780,6 +789,11 @@ namespace FlamingoNXtNet
       {
         m_bManual = Manual.Checked;
 
+        // Bit 0 of Sun.Flags is the manual flag (see InitSunControls). It is set first, so the
+        // manual angles written below stay.
+        if (doc.Sun != null)
+          doc.Sun.Flags = m_bManual ? (doc.Sun.Flags | 1) : (doc.Sun.Flags & ~1);
+
         if (m_bManual)
         {
           // On the first switch to manual after a sync request, the manual angles start from the
@@ -804,17 +818,29 @@ namespace FlamingoNXtNet
 
         CalcSunAngles(ref doc);
 
-        // Bit 0 of Sun.Flags is the manual flag (see InitSunControls). It is cleared here when the
-        // sun goes back to computed placement.
-        if (!m_bManual && doc.Sun != null)
+        if (doc.Sun != null)
         {
-          int flags = doc.Sun.Flags;
-          flags &= (~1);
-          doc.Sun.Flags = flags;
-
           doc.Sun.Init();
           doc.SetRhinoDocModifiedFlag(true);
         }
+      }
+    }
+
+    /// <summary>
+    /// The Azimuth and Altitude boxes (and their dials) place the sun only while it is manual.
+    /// </summary>
+    private void Angle_ValueChanged(object sender, EventArgs e)
+    {
+      CFlamingoNXtArDoc doc = OnChangeEnabled();
+
+      if (doc != null && m_bManual && doc.Sun != null)
+      {
+        if (sender == Azimuth)
+          doc.Sun.Azimuth = m_ManualAz = RMAUI_Util.DegreeToRadian(Decimal.ToSingle(Azimuth.Value));
+        else
+          doc.Sun.Altitude = m_ManualAlt = RMAUI_Util.DegreeToRadian(Decimal.ToSingle(Altitude.Value));
+        doc.Sun.Init();
+        doc.SetRhinoDocModifiedFlag(true);
       }
     }
 

@@ -166,7 +166,7 @@ namespace MIROZO.WinForms
 					m_EditNumericUpDown.DecimalPlaces = 5;
 					// Setting Minimum before Maximum matters when narrowing the range, because
 					// NumericUpDown adjusts the other bound to keep Minimum <= Maximum.
-					m_EditNumericUpDown.Minimum = new decimal(1.0f * 1e+12f);
+					m_EditNumericUpDown.Minimum = new decimal(-1.0f * 1e+12f);
 					m_EditNumericUpDown.Maximum = new decimal(1.0f * 1e+12f);
 					
 

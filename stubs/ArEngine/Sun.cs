@@ -9,9 +9,10 @@ namespace ArNxtToolkit
         public static readonly ArBag ToolkitSettings = new ArBag();
 
         /// <summary>
-        /// Sun azimuth (radians clockwise from north, -pi..pi) and altitude (radians above the
-        /// horizon) for a 1-based day of the year, local clock minutes, daylight saving (0/1),
-        /// latitude and longitude (degrees, east positive) and time zone (hours east of UTC).
+        /// Sun azimuth (radians counter-clockwise from north, -pi..pi: the azimuth dial's sense, east
+        /// is -pi/2) and altitude (radians above the horizon) for a 1-based day of the year, local
+        /// clock minutes, daylight saving (0/1), latitude and longitude (degrees, east positive) and
+        /// time zone (hours east of UTC).
         /// </summary>
         public static void ArToolkit_SolarAngles(int iDayOfYear, int iMinutes, int bDaylightTime, float fLatitude, float fLongitude, float fTimeZone, float* fAzimuth, float* fAltitude)
         {
@@ -26,7 +27,7 @@ namespace ArNxtToolkit
             double alt = Math.Asin(Math.Max(-1, Math.Min(1, sinAlt)));
             double az = Math.Atan2(Math.Sin(ha), Math.Cos(ha) * Math.Sin(lat) - Math.Tan(decl) * Math.Cos(lat)) + Math.PI;
             if (az > Math.PI) az -= 2 * Math.PI;
-            *fAzimuth = (float)az;
+            *fAzimuth = (float)-az;
             *fAltitude = (float)alt;
         }
 
