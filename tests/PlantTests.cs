@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ArNxtToolkit;
 using FlamingoNXtNet;
@@ -18,12 +19,13 @@ public class PlantTests
   static readonly string Oak = Path.Combine(Library, "Oak.ArPlant");
   static readonly string Lawn = Path.Combine(Library, "Lawn.ArGroundCover");
 
-  /// <summary>A copy of the oak with the trunk height given, in dir (default: a new folder).</summary>
+  /// <summary>A copy of the oak (the lawn, for a ground cover name) with the trunk height given, in dir (default: a new folder).</summary>
   static string PlantFile(string name, float height, string dir = null)
   {
     string path = Path.Combine(dir ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), name);
     Directory.CreateDirectory(Path.GetDirectoryName(path));
-    File.WriteAllText(path, File.ReadAllText(Oak).Replace("TrunkHeight=\"3\"", "TrunkHeight=\"" + height + "\""));
+    string xml = File.ReadAllText(CFlamingoNXtPlantOnUserData.PlantFileNameIsGroundcover(name) ? Lawn : Oak);
+    File.WriteAllText(path, Regex.Replace(xml, "TrunkHeight=\"[^\"]*\"", "TrunkHeight=\"" + height + "\""));
     return path;
   }
 
@@ -130,6 +132,23 @@ public class PlantTests
   }
 
   [Fact]
+  public void PlantEditorLoadsThePickedFileAndSavesTheChangesBack()
+  {
+    string oak = PlantFile("Oak.ArPlant", 3);
+    TestHost.Drive<PlantEditorForm>(f =>
+    {
+      TestHost.Find<Button>(f, "m_Browse").PerformClick();
+      TestHost.Find<NumericUpDown>(f, "m_Thickness").Value = 0.6m;
+      TestHost.Find<Button>(f, "m_OK").PerformClick();
+    });
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtPlantEditor().FlamingoRunCommand(TestHost.NewContext(oak)));
+    string xml = File.ReadAllText(oak);
+    Assert.Contains("Thickness=\"0.6\"", xml);
+    Assert.Contains("Type=\"Broadleaf\" Age=\"12\"", xml);
+    Assert.Contains("BarkTexture=\"bark\"", xml);
+  }
+
+  [Fact]
   public void UpdateRebuildsOnlyPlantsWhoseFileChanged()
   {
     string a = PlantFile("A.ArPlant", 2), b = PlantFile("B.ArPlant", 2);
@@ -154,6 +173,25 @@ public class PlantTests
 
     TestHost.App.CommandLine.Enqueue("No");
     Assert.Contains("2 Plants found, no plant objects updated", TestHost.Output(() => Assert.Equal(IRhinoCommand.result.nothing, cmd.FlamingoRunCommand(context))));
+  }
+
+  [Fact]
+  public void UpdateKeepsTheGroundCoverObjectWithTheFilesNewDefinition()
+  {
+    string lawn = PlantFile("L.ArGroundCover", 1);
+    MRhinoCommandContext context = TestHost.NewContext();
+    MRhinoMeshObject box = context.m_doc.AddMeshObject(OnMesh.Box(new On3dPoint(0, 0, 0), new On3dVector(1, 1, 1)));
+    TestHost.App.CommandLine.Enqueue(lawn + " " + box.Id() + " On");
+    new CCommandFlamingoNXtPlant().FlamingoRunCommand(context);
+    PlantFile("L.ArGroundCover", 2, Path.GetDirectoryName(lawn));
+
+    TestHost.App.CommandLine.Enqueue("No");
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtUpdateLinkedPlants().FlamingoRunCommand(context));
+    Assert.Same(box, context.m_doc.Objects.Single(o => !o.IsDeleted()));
+    CFlamingoNXtPlantOnUserData ud = Data(box);
+    Assert.True(ud.m_bTopiary);
+    Assert.False(ud.PlantFileCheckSumChanged(lawn));
+    Assert.Equal(2f, Height(ud));
   }
 
   static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)

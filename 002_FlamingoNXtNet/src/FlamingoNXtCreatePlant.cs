@@ -68,40 +68,55 @@ namespace FlamingoNXtNet
       return 0 == files.Length ? null : CreatePlant(files[0], bAddToDocument);
     }
 
-    /// <summary>Adds (or replaces) the plant object at point; null when there is no plant or mesh.</summary>
+    /// <summary>
+    /// Adds (or replaces) the plant object at point; null when there is no plant or mesh. An object
+    /// tagged as a plant (ground cover) that is replaced keeps its geometry and data; only its
+    /// definition and checksum are read again from the file.
+    /// </summary>
     public MRhinoObject CreateRhinoPlantObject(On3dPoint point)
     {
       if (null == m_plant || null == point)
         return null;
-      m_plant.Location = Util.ArNxt3fPointFromOn3dPoint(point);
-      m_plant.SetAxes(Util.ArNxt3fVectorFromOn3dVector(m_Normal), Util.ArNxt3fVectorFromOn3dVector(m_Xaxis));
-      float[] v;
-      int[] f;
-      m_plant.Generate(out v, out f);
-      if (0 == f.Length)
-        return null;
-      OnMesh mesh = new OnMesh();
-      for (int i = 0; i < v.Length / 3; i++)
-        mesh.SetVertex(i, v[i * 3], v[i * 3 + 1], v[i * 3 + 2]);
-      for (int i = 0; i < f.Length / 3; i++)
-        mesh.SetTriangle(i, f[i * 3], f[i * 3 + 1], f[i * 3 + 2]);
-
-      MRhinoDoc doc = RhUtil.RhinoApp().ActiveDoc();
-      MRhinoObject obj = doc.AddMeshObject(mesh);
       IRhinoObject old = null == ReplaceObject ? null : ReplaceObject.Object();
-      if (null != old && null != old.Document())
-      {
-        doc.ModifyObjectAttributes(new MRhinoObjRef(obj), old.Attributes());
-        old.Document().DeleteObject(ReplaceObject);
-      }
-
+      CFlamingoNXtPlantOnUserData tagged = null == old ? null : FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(old);
       CFlamingoNXtPlantOnUserData ud = new CFlamingoNXtPlantOnUserData();
-      ud.m_PlantFileName = m_sPlantFile;
+      MRhinoObject obj = old as MRhinoObject;
+      if (null != tagged && tagged.m_bObjectTaggedAsPlant)
+      {
+        ud.CopyFrom(tagged);
+        ud.m_OnCheckSum = new OnCheckSum();
+        ud.m_bModifiedPlantDefinition = false;
+      }
+      else
+      {
+        m_plant.Location = Util.ArNxt3fPointFromOn3dPoint(point);
+        m_plant.SetAxes(Util.ArNxt3fVectorFromOn3dVector(m_Normal), Util.ArNxt3fVectorFromOn3dVector(m_Xaxis));
+        float[] v;
+        int[] f;
+        m_plant.Generate(out v, out f);
+        if (0 == f.Length)
+          return null;
+        OnMesh mesh = new OnMesh();
+        for (int i = 0; i < v.Length / 3; i++)
+          mesh.SetVertex(i, v[i * 3], v[i * 3 + 1], v[i * 3 + 2]);
+        for (int i = 0; i < f.Length / 3; i++)
+          mesh.SetTriangle(i, f[i * 3], f[i * 3 + 1], f[i * 3 + 2]);
+
+        MRhinoDoc doc = RhUtil.RhinoApp().ActiveDoc();
+        obj = doc.AddMeshObject(mesh);
+        if (null != old && null != old.Document())
+        {
+          doc.ModifyObjectAttributes(new MRhinoObjRef(obj), old.Attributes());
+          old.Document().DeleteObject(ReplaceObject);
+        }
+
+        ud.m_PlantFileName = m_sPlantFile;
+        ud.m_Seed = m_Seed;
+        ud.m_Location = new On3dPoint(point);
+        ud.m_Xaxis = new On3dVector(m_Xaxis);
+        ud.m_Normal = new On3dVector(m_Normal);
+      }
       ud.m_OnCheckSum.SetFileCheckSum(m_sPlantFile);
-      ud.m_Seed = m_Seed;
-      ud.m_Location = new On3dPoint(point);
-      ud.m_Xaxis = new On3dVector(m_Xaxis);
-      ud.m_Normal = new On3dVector(m_Normal);
       MArXmlWriter writer = new MArXmlWriter();
       if (writer.Init("") > 0 && m_plant.PlantDef.Write(writer) > 0)
         ud.m_PlantDefinition = writer.CloseToByteArray();

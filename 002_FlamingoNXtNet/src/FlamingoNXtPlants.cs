@@ -84,7 +84,13 @@ namespace FlamingoNXtNet.WinForms
       AutoSize = true;
       AutoSizeMode = AutoSizeMode.GrowAndShrink;
       TableLayoutPanel t = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(8) };
-      Control[] rows = { m_FileName, m_Type, m_Age, m_TrunkHeight, m_Thickness, m_Fullness, m_Scale };
+      // A plant file named on the shown form, typed or picked by the browse button, is loaded.
+      m_FileName.TextChanged += (s, e) => { if (Visible && File.Exists(m_FileName.Text)) LoadPlant(m_FileName.Text); };
+      Button browse = new Button { Name = "m_Browse", Text = "...", Width = 30 };
+      browse.Click += (s, e) => m_FileName.Text = FlamingoNXtPlants.OpenFileDialog(this, m_FileName.Text) ?? m_FileName.Text;
+      FlowLayoutPanel file = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Margin = Padding.Empty };
+      file.Controls.AddRange(new Control[] { m_FileName, browse });
+      Control[] rows = { file, m_Type, m_Age, m_TrunkHeight, m_Thickness, m_Fullness, m_Scale };
       string[] labels = { "File", "Type", "Age", "Trunk height", "Thickness", "Fullness", "Scale" };
       for (int i = 0; i < rows.Length; i++)
       {

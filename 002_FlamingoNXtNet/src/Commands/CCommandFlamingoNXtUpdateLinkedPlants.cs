@@ -9,7 +9,7 @@ namespace FlamingoNXtNet.Commands
 {
   /// <summary>
   /// Refreshes placed plants whose definition file checksum no longer matches, recreating each one
-  /// in place from its stored location, axis, normal and seed.
+  /// in place from its stored location, axis, normal and seed (ground cover keeps its object).
   /// </summary>
   public class CCommandFlamingoNXtUpdateLinkedPlants : FlamingoCommand
   {
@@ -123,7 +123,7 @@ namespace FlamingoNXtNet.Commands
                 {
                     MRhinoObjRef roor = new MRhinoObjRef(RhObj);
                     // Setting ReplaceObject makes CreatePlant replace this object rather than add
-                    // a new one.
+                    // a new one; an object tagged as a plant is kept and only gets new data.
                     fnxp.ReplaceObject = roor;
 
                     if (fnxp.CreatePlant(FHlpr.m_FoundFileName,
