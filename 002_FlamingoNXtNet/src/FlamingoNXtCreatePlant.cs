@@ -9,7 +9,7 @@ namespace FlamingoNXtNet
   /// <summary>
   /// Reads a plant file into a toolkit plant and makes the host's plant object from it: a mesh
   /// of the generated plant carrying the plant user data. With ReplaceObject set, the new object
-  /// takes the old one's place (and attributes).
+  /// takes the old one's place (and attributes); an old object tagged as a plant is kept instead.
   /// </summary>
   public class FlamingoNXtCreatePlant
   {
