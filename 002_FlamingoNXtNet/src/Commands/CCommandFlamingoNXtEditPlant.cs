@@ -98,39 +98,79 @@ namespace FlamingoNXtNet.Commands
             result = IRhinoCommand.result.cancel;
           else
           {
-            // An untagged plant is rebuilt as a new mesh that replaces it; an object tagged as a
-            // plant keeps its own geometry and only gets the new definition.
-            FlamingoNXtCreatePlant cp = new FlamingoNXtCreatePlant();
-            if ( cp != null )
+            // A tagged object keeps its own geometry and only gets new user data; an untagged one
+            // is regenerated as a new plant mesh that replaces it.
+            if (source.m_bObjectTaggedAsPlant)
             {
-              cp.ReplaceObject = objref;
-              // Reuses the stored location, axes and seed so the rebuilt plant sits in the same
-              // place with the same variation.
-              if (cp.CreatePlant(path, source.m_Location, source.m_Xaxis, source.m_Normal, source.m_Seed, true) == null)
+              CFlamingoNXtPlantOnUserData newud = new CFlamingoNXtPlantOnUserData();
+              newud.CopyFrom(source);
+              newud.m_bModifiedPlantDefinition = true;
+
+              // Placed at the stored location and axes so the re-read definition matches the
+              // object's existing placement.
+              ArNxtToolkit.MArPlant bud = new ArNxtToolkit.MArPlant();
+              MIROZO.OpenNURBS.On3dPoint point = new On3dPoint( source.m_Location );
+              bud.Location = Util.ArNxt3fPointFromOn3dPoint(point);
+              bud.SetAxes(Util.ArNxt3fVectorFromOn3dVector(source.m_Normal), Util.ArNxt3fVectorFromOn3dVector(source.m_Xaxis));
+              if (bud.Init(path) < 1 )
               {
-                MIROZO.Rhino.RhUtil.RhinoApp().Print(String.Format(UI.Localization.LocalizeString("Error generating plant from file \"{0}\"\n", 61), filepath));
+                result = IRhinoCommand.result.failure;
               }
               else
-              {                  
-                MRhinoObject geomObj = context.m_doc.LookupObject(cp.RhinoMeshObject);
-                if (geomObj != null)
+              {
+                ArNxtToolkit.MArXmlWriter writer = new ArNxtToolkit.MArXmlWriter();
+                if (writer != null)
                 {
-                  CFlamingoNXtPlantOnUserData od = CFlamingoNXtPlantOnUserData.GetAttributeUserData(geomObj);  
-                  if (od != null)
+                  // An empty path makes the writer produce bytes in memory, which become the
+                  // stored definition. If any write step fails the copied data is still attached,
+                  // keeping the old definition but flagged as modified.
+                  if (writer.Init("") > 0)
                   {
-                    CFlamingoNXtPlantOnUserData newod = new CFlamingoNXtPlantOnUserData();
-                    newod.CopyFrom(od);
-
-                    newod.m_bModifiedPlantDefinition = true;
-                    // Keeps the original file name on the new mesh's data instead of the temp
-                    // file name it was built from.
-                    newod.m_PlantFileName = filename;
-
-                    CFlamingoNXtPlantOnUserData.AttachAttributeUserData(geomObj, newod);
+                    if (bud.PlantDef.Write(writer) > 0)
+                    {
+                      newud.m_PlantDefinition = writer.CloseToByteArray();
+                    }
                   }
                 }
 
+                FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.AttachAttributeUserData(objref, newud);
                 result = IRhinoCommand.result.success;
+              }
+            }
+            else
+            {
+              FlamingoNXtCreatePlant cp = new FlamingoNXtCreatePlant();
+              if ( cp != null )
+              {
+                cp.ReplaceObject = objref;
+                // Reuses the stored location, axes and seed so the rebuilt plant sits in the same
+                // place with the same variation.
+                if (cp.CreatePlant(path, source.m_Location, source.m_Xaxis, source.m_Normal, source.m_Seed, true) == null)
+                {
+                  MIROZO.Rhino.RhUtil.RhinoApp().Print(String.Format(UI.Localization.LocalizeString("Error generating plant from file \"{0}\"\n", 61), filepath));
+                }
+                else
+                {                  
+                  MRhinoObject geomObj = context.m_doc.LookupObject(cp.RhinoMeshObject);
+                  if (geomObj != null)
+                  {
+                    CFlamingoNXtPlantOnUserData od = CFlamingoNXtPlantOnUserData.GetAttributeUserData(geomObj);  
+                    if (od != null)
+                    {
+                      CFlamingoNXtPlantOnUserData newod = new CFlamingoNXtPlantOnUserData();
+                      newod.CopyFrom(od);
+
+                      newod.m_bModifiedPlantDefinition = true;
+                      // Keeps the original file name on the new mesh's data instead of the temp
+                      // file name it was built from.
+                      newod.m_PlantFileName = filename;
+
+                      CFlamingoNXtPlantOnUserData.AttachAttributeUserData(geomObj, newod);
+                    }
+                  }
+
+                  result = IRhinoCommand.result.success;
+                }
               }
             }
           }
