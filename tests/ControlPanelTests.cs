@@ -23,7 +23,7 @@ public class ControlPanelTests
     Assert.NotNull(TestHost.App);
     Assert.Same(CFlamingoNXtNetApp.DockBar, MRhinoDockBarManager.FindDockBar(FlamingoNXtDockBar.ID()));
     Assert.True(Run("_Show"));
-    Assert.IsType<FlamingoNXtUserControlLightingBackground>(((MRhinoUiDockBar)CFlamingoNXtNetApp.DockBar).Content);
+    Assert.IsType<FlamingoNXtUserControlLightingBackground>(((TabControl)((MRhinoUiDockBar)CFlamingoNXtNetApp.DockBar).Content).TabPages[0].Controls[0]);
     Assert.False(Run("_Toggle"));
     Assert.True(Run("_Toggle"));
     Assert.False(Run("_Hide"));

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ArNxtToolkit;
 using FlamingoNXtNet;
 using FlamingoNXtNet.Commands;
@@ -186,6 +187,35 @@ public class DecalTests
     Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecalModifyList().FlamingoRunCommand(context));
     Assert.Equal(expected, Strengths(box));
     Assert.Equal(IRhinoCommand.result.failure, new CommandFlamingoNXtDecalModifyList().FlamingoRunCommand(context));  // used once
+  }
+
+  /// <summary>Opens the object properties of the selected objects, clicks button on the decals page's decal at index and returns what the page listed.</summary>
+  static string[] ClickOnPage(string button, int index)
+  {
+    Assert.Contains("Opened Object Properties: Decals", TestHost.Output(() => TestHost.App.RunCommandLine("ObjectProperties", true)));
+    using (Form f = Application.OpenForms.Cast<Form>().Last(o => o.Text == "Object Properties"))
+    {
+      ListView list = TestHost.Find<ListView>(f, "m_list");
+      list.Items[index].Selected = true;
+      Assert.Contains("No licence", TestHost.Output(() => TestHost.Find<Button>(f, button).PerformClick()));
+      return list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+    }
+  }
+
+  [Fact]
+  public void ThePropertyPageListsTheDecalsOfTheObjectsAndHandsTheChosenOneToTheCommands()
+  {
+    var context = TestHost.NewContext();
+    var both = new[] { ThreeDecals(context), ThreeDecals(context) };
+    Array.ForEach(both, o => o.Select());
+    Assert.Equal(new[] { "decal.png 10%", "decal.png 20%", "decal.png 30%" }, ClickOnPage("Delete", 1));
+    Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecalModifyList().FlamingoRunCommand(context));
+    Assert.Equal(2, ClickOnPage("Move Up", 1).Length);
+    Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecalModifyList().FlamingoRunCommand(context));
+    ClickOnPage("Edit", 0);
+    TestHost.App.CommandLine.Enqueue("Strength=80 \"\" \"\"");
+    Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecal().FlamingoRunCommand(context));
+    Assert.All(both, o => Assert.Equal(new[] { 0.8f, 0.1f }, Strengths(o)));
   }
 
   [Fact]

@@ -85,6 +85,24 @@ public class LightsTests
   }
 
   [Fact]
+  public void TheLightBrowserListsTaggedObjectsAndPointHandsTheChosenOneToTheCommand()
+  {
+    MRhinoCommandContext context = TestHost.NewContext();
+    MRhinoObject a = Box(context), b = Box(context, 5);
+    Tag(a, CFlamingoNXtArLight.kSpot); Tag(b, CFlamingoNXtArLight.kSpot); Box(context, 10);
+    var browser = TestHost.ControlPanelPage<FlamingoNXtLightBrowser>(context);
+    ListView list = TestHost.Find<ListView>(browser.FindForm(), "m_list");
+    Assert.Equal(new[] { "Spot " + a.Id(), "Spot " + b.Id() }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+    list.Items[1].Selected = true;
+    Assert.Contains("No licence", TestHost.Output(() => TestHost.Find<Button>(browser.FindForm(), "m_point").PerformClick()));
+    TestHost.App.CommandLine.Enqueue("6,9,1 60");
+    Assert.Equal(Success, new CCommandFlamingoNXtPointTaggedLights().FlamingoRunCommand(context));
+    On3dVector dir = FlamingoNXtOnUserData<CFlamingoNXtLightOnUserData>.GetAttributeUserData(b).m_direction;
+    Assert.Equal(0.0, dir.Length() - dir.y, 6);
+    Assert.Null(FlamingoNXtOnUserData<CFlamingoNXtLightOnUserData>.GetAttributeUserData(a));
+  }
+
+  [Fact]
   public void TheWidgetIsTheSpotConeOrTheDirectionLineDrawnWhileTheSettingIsOn()
   {
     MRhinoCommandContext context = TestHost.NewContext();

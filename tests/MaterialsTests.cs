@@ -128,17 +128,14 @@ public class MaterialsTests
       doc.Materials.AddMaterial(a);
       doc.Materials.AddMaterial(new CArMaterial { Name = "A copy", ID = a.ID });
       doc.Materials.AddMaterial(Mat("B", 0f));
-      using (new FlamingoNXtDockBarUserControlMaterials())
-      {
-        FlamingoNXtMaterialBrowserUserControl browser = FlamingoNXtDockBarUserControlMaterials.StaticMaterialBrowser;
-        browser.LoadMaterials(doc);
-        browser.Items.Add(new ListViewItem("Lost") { Tag = Guid.NewGuid() });
-        string output = TestHost.Output(() => Assert.Equal(Success, new CCommandFlamingoNXtAuditMaterials().FlamingoRunCommand(context)));
-        Assert.Contains("1 Materials found with one or more conflicting ID\n", output);
-        Assert.Contains("   2 Materials with ID " + a.ID, output);
-        Assert.Contains("1 Materials found with one or more conflicting ID in the material browser", output);
-        Assert.Contains("does not contain a material ID", output);
-      }
+      TestHost.ControlPanelPage<FlamingoNXtDockBarUserControlMaterials>(context);
+      FlamingoNXtMaterialBrowserUserControl browser = FlamingoNXtDockBarUserControlMaterials.StaticMaterialBrowser;
+      browser.Items.Add(new ListViewItem("Lost") { Tag = Guid.NewGuid() });
+      string output = TestHost.Output(() => Assert.Equal(Success, new CCommandFlamingoNXtAuditMaterials().FlamingoRunCommand(context)));
+      Assert.Contains("1 Materials found with one or more conflicting ID\n", output);
+      Assert.Contains("   2 Materials with ID " + a.ID, output);
+      Assert.Contains("1 Materials found with one or more conflicting ID in the material browser", output);
+      Assert.Contains("does not contain a material ID", output);
       Assert.Single(Directory.GetFiles(desktop, "*.xml", SearchOption.AllDirectories));
     }
     finally { Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", old); }

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FlamingoNXtNet;
+using FlamingoNXtNet.Commands;
 using MIROZO.Rhino;
+using MIROZO.UI;
 
 /// <summary>
 /// Starts the host stand-in once with the plug-in loaded, and runs code with the command line fed
@@ -61,6 +63,17 @@ static class TestHost
         catch (Exception ex) { Console.Error.WriteLine(ex); form.DialogResult = DialogResult.Abort; }
     };
     timer.Start();
+  }
+
+  /// <summary>Shows the control panel (by its command) at its page of type T, shown afresh so it loads the active document.</summary>
+  public static T ControlPanelPage<T>(MRhinoCommandContext context) where T : Control
+  {
+    MRhinoDockBarManager.ShowDockBar(FlamingoNXtDockBar.ID(), false, false);
+    TabControl tabs = (TabControl)((MRhinoUiDockBar)CFlamingoNXtNetApp.DockBar).Content;
+    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Controls[0] is T);
+    App.CommandLine.Enqueue("_Show");
+    new CCommandFlamingoNXtControlPanel().FlamingoRunCommand(context);
+    return (T)tabs.SelectedTab.Controls[0];
   }
 
   public static T Find<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true).Single(); }

@@ -1,11 +1,12 @@
 using System;
+using System.Windows.Forms;
 using MIROZO.UI;
 
 namespace FlamingoNXtNet
 {
   /// <summary>
-  /// The plug-in's control panel: a dock bar holding the lighting page. The plug-in creates it
-  /// once at load and registers it with the dock bar manager.
+  /// The plug-in's control panel: a dock bar holding the lighting, materials and lights pages as
+  /// tabs. The plug-in creates it once at load and registers it with the dock bar manager.
   /// </summary>
   public class FlamingoNXtDockBar : MRhinoUiDockBar
   {
@@ -15,8 +16,17 @@ namespace FlamingoNXtNet
     }
 
     public FlamingoNXtDockBar()
-      : base(ID(), "Flamingo nXt Control Panel", new FlamingoNXtUserControlLightingBackground())
+      : base(ID(), "Flamingo nXt Control Panel", new TabControl { TabPages = {
+          Page("Lighting", new FlamingoNXtUserControlLightingBackground()),
+          Page("Materials", new FlamingoNXtDockBarUserControlMaterials()),
+          Page("Lights", new FlamingoNXtLightBrowser()) } })
     {
+    }
+
+    private static TabPage Page(string text, Control page)
+    {
+      page.Dock = DockStyle.Fill;
+      return new TabPage(text) { Controls = { page } };
     }
   }
 }

@@ -5,7 +5,7 @@ namespace FlamingoNXtNet
 {
   /// <summary>
   /// The control panel's materials page: the material browser of the active document. The last
-  /// page created is StaticMaterialBrowser's owner.
+  /// page created or shown is StaticMaterialBrowser's owner.
   /// </summary>
   public class FlamingoNXtDockBarUserControlMaterials : FlamingoNXtBaseUserControl
   {
@@ -25,7 +25,10 @@ namespace FlamingoNXtNet
     {
       base.OnVisibleChanged(e);
       if (Visible)
+      {
+        StaticMaterialBrowser = m_browser;
         m_browser.LoadMaterials(Util.ActiveDoc());
+      }
     }
 
     protected override void Dispose(bool disposing)

@@ -6,7 +6,7 @@ namespace FlamingoNXtNet
 {
   /// <summary>
   /// The plug-in object the host creates: it starts the application object, adds the menu and
-  /// registers the options page.
+  /// registers the options page and the decals object properties page.
   /// </summary>
   public class FlamingoNXtNetPlugIn : MRhinoRenderPlugIn
   {
@@ -15,6 +15,7 @@ namespace FlamingoNXtNet
       CFlamingoNXtNetApp.PlugIn = this;
       RhUtil.RhinoApp().AddPlugInMenu(new CFlamingoNXtMenu());
       RhUtil.RhinoApp().RegisterOptionsPage("FlamingoNXt", () => new FlamingoNXtOptionsPage());
+      RhUtil.RhinoApp().RegisterObjectPropertiesPage("Decals", objects => new FlamingoNXtDecalsPropertyPage(objects));
       FlamingoNXtDockBar dockBar = new FlamingoNXtDockBar();
       CFlamingoNXtNetApp.DockBar = dockBar;
       MIROZO.UI.MRhinoDockBarManager.CreateDockBar(dockBar);

@@ -83,6 +83,32 @@ namespace Host
     }
   }
 
+  /// <summary>The object properties pages plug-ins registered, for the selected objects, in a window that leaves the prompt free.</summary>
+  public class ObjectPropertiesCommand : HostCommand
+  {
+    public ObjectPropertiesCommand() : base("ObjectProperties") { }
+    public override IRhinoCommand.result RunCommand(IRhinoCommandContext context)
+    {
+      List<IRhinoObject> objects = context.m_doc.Objects.Where(o => o.IsSelected()).ToList<IRhinoObject>();
+      if (0 == objects.Count)
+      {
+        RhUtil.RhinoApp().Print("No objects selected\n");
+        return IRhinoCommand.result.nothing;
+      }
+      TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+      foreach (KeyValuePair<string, Func<List<IRhinoObject>, Control>> page in RhUtil.RhinoApp().ObjectPropertiesPages)
+      {
+        Control c = page.Value(objects);
+        c.Dock = DockStyle.Fill;
+        tabs.TabPages.Add(new TabPage(page.Key) { Controls = { c } });
+        RhUtil.RhinoApp().Print("Opened Object Properties: " + page.Key + "\n");
+      }
+      if (context.IsInteractive())
+        new Form { Text = "Object Properties", ClientSize = new Size(360, 300), Controls = { tabs } }.Show();
+      return IRhinoCommand.result.success;
+    }
+  }
+
   /// <summary>The host's render commands: each calls the current render plug-in.</summary>
   public class RenderCommand : HostCommand
   {

@@ -1,6 +1,6 @@
 // Stand-in for the host CAD program's SDK: the application object (namespace MIROZO.Rhino):
 // commands and their running stack, the command line input queue, plug-ins, plug-in menus,
-// options pages, settings and the RhUtil entry point. Also the SDK namespaces the plug-in
+// options and object properties pages, settings and the RhUtil entry point. Also the SDK namespaces the plug-in
 // imports without using a type from them.
 using System;
 using System.Collections.Generic;
@@ -226,6 +226,7 @@ namespace MIROZO.Rhino
     private readonly List<MRhinoCommand> m_running = new List<MRhinoCommand>();
     private readonly List<MRhinoPlugInMenu> m_menus = new List<MRhinoPlugInMenu>();
     private readonly Dictionary<string, Func<Control>> m_pages = new Dictionary<string, Func<Control>>(StringComparer.OrdinalIgnoreCase);
+    private readonly Dictionary<string, Func<List<IRhinoObject>, Control>> m_object_pages = new Dictionary<string, Func<List<IRhinoObject>, Control>>();
     private readonly MRhinoAppSettings m_settings = new MRhinoAppSettings();
     private MRhinoDoc m_doc;
     private MRhinoView m_view;
@@ -276,6 +277,10 @@ namespace MIROZO.Rhino
 
     public void AddPlugInMenu(MRhinoPlugInMenu m) { m_menus.Add(m); }
     public void RegisterOptionsPage(string name, Func<Control> create) { m_pages[StripPrefix(name)] = create; }
+
+    /// <summary>A page of the object properties: create makes it for the selected objects.</summary>
+    public void RegisterObjectPropertiesPage(string name, Func<List<IRhinoObject>, Control> create) { m_object_pages[name] = create; }
+    public IReadOnlyDictionary<string, Func<List<IRhinoObject>, Control>> ObjectPropertiesPages { get { return m_object_pages; } }
 
     public Func<Control> FindOptionsPage(string name)
     {
