@@ -105,6 +105,8 @@ namespace Host
       }
       if (context.IsInteractive())
         new Form { Text = "Object Properties", ClientSize = new Size(360, 300), Controls = { tabs } }.Show();
+      else
+        tabs.Dispose();
       return IRhinoCommand.result.success;
     }
   }
