@@ -193,7 +193,7 @@ public class DecalTests
   static string[] ClickOnPage(string button, int index)
   {
     Assert.Contains("Opened Object Properties: Decals", TestHost.Output(() => TestHost.App.RunCommandLine("ObjectProperties", true)));
-    using (Form f = Application.OpenForms.Cast<Form>().Last(o => o.Text == "Object Properties"))
+    using (Form f = Application.OpenForms.Cast<Form>().Last(o => o.Text.StartsWith("Object Properties")))
     {
       ListView list = TestHost.Find<ListView>(f, "m_list");
       list.Items[index].Selected = true;

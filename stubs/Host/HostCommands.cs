@@ -34,13 +34,16 @@ namespace Host
 
     /// <summary>
     /// Shows a control in a window that does not block the prompt when a user is there, else only
-    /// names it.
+    /// names it (and disposes it).
     /// </summary>
     protected static void ShowPage(string title, Control page, IRhinoCommandContext context)
     {
       RhUtil.RhinoApp().Print("Opened " + title + "\n");
       if (!context.IsInteractive())
+      {
+        page.Dispose();
         return;
+      }
       Form f = new Form { Text = title, ClientSize = page.Size };
       page.Dock = DockStyle.Fill;
       f.Controls.Add(page);
@@ -96,18 +99,14 @@ namespace Host
         RhUtil.RhinoApp().Print("No objects selected\n");
         return IRhinoCommand.result.nothing;
       }
-      TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+      TabControl tabs = new TabControl { Size = new Size(360, 300) };
       foreach (KeyValuePair<string, Func<List<IRhinoObject>, Control>> page in RhUtil.RhinoApp().ObjectPropertiesPages)
       {
         Control c = page.Value(objects);
         c.Dock = DockStyle.Fill;
         tabs.TabPages.Add(new TabPage(page.Key) { Controls = { c } });
-        RhUtil.RhinoApp().Print("Opened Object Properties: " + page.Key + "\n");
       }
-      if (context.IsInteractive())
-        new Form { Text = "Object Properties", ClientSize = new Size(360, 300), Controls = { tabs } }.Show();
-      else
-        tabs.Dispose();
+      ShowPage("Object Properties: " + string.Join(", ", RhUtil.RhinoApp().ObjectPropertiesPages.Keys), tabs, context);
       return IRhinoCommand.result.success;
     }
   }
