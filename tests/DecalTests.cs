@@ -207,7 +207,8 @@ public class DecalTests
   {
     var context = TestHost.NewContext();
     var both = new[] { ThreeDecals(context), ThreeDecals(context) };
-    Array.ForEach(both, o => o.Select());
+    TestHost.App.RunCommandLine("Select All \"\" Escape", true);
+    Assert.Equal("Escape", TestHost.App.CommandLine.NextToken());  // the empty answer ended the selection
     Assert.Equal(new[] { "decal.png 10%", "decal.png 20%", "decal.png 30%" }, ClickOnPage("Delete", 1));
     Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecalModifyList().FlamingoRunCommand(context));
     Assert.Equal(2, ClickOnPage("Move Up", 1).Length);

@@ -137,6 +137,9 @@ public class MaterialsTests
       Assert.Contains("1 Materials found with one or more conflicting ID in the material browser", output);
       Assert.Contains("does not contain a material ID", output);
       Assert.Single(Directory.GetFiles(desktop, "*.xml", SearchOption.AllDirectories));
+      using (Form f = new Form()) { f.Controls.Add(new FlamingoNXtDockBarUserControlMaterials()); f.Show(); }  // the page shown last is gone
+      using (new FlamingoNXtDockBarUserControlMaterials())  // a page made, never shown
+        Assert.Contains("You must display the material browser", TestHost.Output(() => new CCommandFlamingoNXtAuditMaterials().FlamingoRunCommand(context)));
     }
     finally { Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", old); }
   }

@@ -150,6 +150,20 @@ public class PlantTests
   }
 
   [Fact]
+  public void PlantEditorKeepsTheLoadedPlantWhenTheFileNamedHoldsNone()
+  {
+    string oak = PlantFile("Oak.ArPlant", 3), junk = Path.Combine(Path.GetDirectoryName(oak), "junk.ArPlant");
+    File.WriteAllText(junk, "not a plant");
+    TestHost.Drive<PlantEditorForm>(f =>
+    {
+      TestHost.Find<TextBox>(f, "m_FileName").Text = junk;
+      TestHost.Find<Button>(f, "m_OK").PerformClick();
+    });
+    Assert.Equal(1, FlamingoNXtPlants.PlantEditor(false, oak));
+    Assert.Contains("BarkTexture=\"bark\"", File.ReadAllText(junk));
+  }
+
+  [Fact]
   public void UpdateRebuildsOnlyPlantsWhoseFileChanged()
   {
     string a = PlantFile("A.ArPlant", 2), b = PlantFile("B.ArPlant", 2);

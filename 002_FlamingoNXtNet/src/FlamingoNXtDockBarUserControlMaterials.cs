@@ -5,20 +5,19 @@ namespace FlamingoNXtNet
 {
   /// <summary>
   /// The control panel's materials page: the material browser of the active document. The last
-  /// page created or shown is StaticMaterialBrowser's owner.
+  /// page shown is StaticMaterialBrowser's owner.
   /// </summary>
   public class FlamingoNXtDockBarUserControlMaterials : FlamingoNXtBaseUserControl
   {
     private readonly FlamingoNXtMaterialBrowserUserControl m_browser = new FlamingoNXtMaterialBrowserUserControl();
 
-    /// <summary>The browser of the materials page, null until a page was created.</summary>
+    /// <summary>The browser of the materials page, null until a page was shown.</summary>
     public static FlamingoNXtMaterialBrowserUserControl StaticMaterialBrowser { get; private set; }
 
     public FlamingoNXtDockBarUserControlMaterials()
     {
       m_browser.Dock = DockStyle.Fill;
       Controls.Add(m_browser);
-      StaticMaterialBrowser = m_browser;
     }
 
     protected override void OnVisibleChanged(EventArgs e)

@@ -119,10 +119,11 @@ namespace FlamingoNXtNet.WinForms
       }
       else
       {
-        m_def = new MArPlantDef();
+        MArPlantDef def = new MArPlantDef();
         using (MArXmlReader reader = new MArXmlReader())
-          if (reader.Init(sPlantFile) < 1 || m_def.Read(reader, null) < 1)
+          if (reader.Init(sPlantFile) < 1 || def.Read(reader, null) < 1)
             return false;
+        m_def = def;
       }
       m_Type.Text = m_def.Type();
       m_Age.Value = Math.Min(m_Age.Maximum, Math.Max(0, m_def.Age));

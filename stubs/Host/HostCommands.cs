@@ -18,10 +18,11 @@ namespace Host
     public override string EnglishCommandName() { return m_name; }
     public override Guid CommandUUID() { return new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(m_name))); }
 
-    protected static string ReadWord(string prompt)
+    protected static string ReadWord(string prompt, bool acceptNothing = false)
     {
       MRhinoGetString gs = new MRhinoGetString();
       gs.SetCommandPrompt(prompt);
+      gs.AcceptNothing(acceptNothing);
       return gs.GetString() == IRhinoGet.result.@string ? gs.String() : null;
     }
 
@@ -216,7 +217,7 @@ namespace Host
     public SelectCommand() : base("Select") { }
     public override IRhinoCommand.result RunCommand(IRhinoCommandContext context)
     {
-      for (string w = ReadWord("Objects to select (All, None, ids)"); !string.IsNullOrEmpty(w); w = ReadWord("More objects"))
+      for (string w = ReadWord("Objects to select (All, None, ids)", true); !string.IsNullOrEmpty(w); w = ReadWord("More objects", true))
       {
         Guid id;
         if (w.Equals("None", StringComparison.OrdinalIgnoreCase))
