@@ -269,7 +269,7 @@ namespace ArNxtToolkit
         [return: MarshalAs(UnmanagedType.U1)]
         bool GetBgHdrMirrored(int iWhich);
         [ComVisibleAttribute(true)] 
-        [System.Runtime.InteropServices.DispId(3006)]
+        [System.Runtime.InteropServices.DispId(3065)]
         long RaysCast
         {
             // The ray count is 64-bit so that large totals do not overflow an int.

@@ -124,7 +124,7 @@ namespace ArNxtToolkit
             get;
         }
         [ComVisibleAttribute(true)]
-        [System.Runtime.InteropServices.DispId(14011)]
+        [System.Runtime.InteropServices.DispId(14019)]
         bool TransparencyColorChannelOn
         {
             [return: MarshalAs(UnmanagedType.U1)]

@@ -14,7 +14,7 @@ namespace ArNxtToolkit
     {
         #region Properties
         [ComVisibleAttribute(true)]
-        [System.Runtime.InteropServices.DispId(11002)]
+        [System.Runtime.InteropServices.DispId(11000)]
         string Type();
         [ComVisibleAttribute(true)]
         [System.Runtime.InteropServices.DispId(11001)]

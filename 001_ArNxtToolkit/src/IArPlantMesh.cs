@@ -55,15 +55,15 @@ namespace ArNxtToolkit
         [System.Runtime.InteropServices.DispId(13007)]
         ArNxt3i Face(int iIndex);
         /// <summary>
-        /// Node iIndex reports its radius and v through ref. The point and axis arguments are
-        /// passed by value, so nothing is written back into them.
+        /// Node iIndex reports its point, axes, radius and v through ref into the caller's
+        /// variables.
         /// </summary>
         [ComVisibleAttribute(true)]
         [System.Runtime.InteropServices.DispId(13008)]
-        void Node(int iIndex, ArNxt3fPoint pt,
-           ArNxt3fVector _X,
-           ArNxt3fVector _Y,
-           ArNxt3fVector _Z,
+        void Node(int iIndex, ref ArNxt3fPoint pt,
+           ref ArNxt3fVector _X,
+           ref ArNxt3fVector _Y,
+           ref ArNxt3fVector _Z,
            ref float r, ref float v);
         [ComVisibleAttribute(true)]
         [System.Runtime.InteropServices.DispId(13009)]

@@ -167,5 +167,9 @@ namespace ArNxtToolkit {
             this.Dispose(true);
             System.GC.SuppressFinalize((object)this);
         }
+
+        ~MArSpinlock() {
+            this.Dispose(false);
+        }
     }
 }
