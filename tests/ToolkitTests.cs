@@ -72,6 +72,29 @@ public class ToolkitTests
     }
 
     [Fact]
+    public void ReadOnlyWrappersReadTheNativeValues()
+    {
+        var map = new MArMapping();
+        map.Init((int)MArMapping.kType.kPlanar);
+        map.Origin = new ArNxt3fPoint(1, 2, 3);
+        var ro = MArMapping.WrapNativePointer(map.InternalPointer, true, false);
+        Assert.Equal(2f, ro.Origin.m_y);
+        Assert.Equal(1f, ro.ZAxis.m_z);
+        Assert.Equal(1f, ro.XAxis.m_x);
+        Assert.Equal((int)MArMapping.kType.kPlanar, ro.Type);
+        Assert.False(ro.HasMatrix);
+        var m = new MArMaterial();
+        m.CreateNode((int)MArMaterial.kNodeType.kBlend);
+        Assert.Equal((int)MArMaterial.kNodeType.kBlend, MArMaterial.WrapNativePointer(m.InternalPointer, true, false).NodeType);
+    }
+
+    [Fact]
+    public void CameraFlagsAreDistinctBits()
+    {
+        Assert.Equal(0, (int)MArView.kCameraFlags.kFixedResolution & (int)MArView.kCameraFlags.kFixedAspectRatio);
+    }
+
+    [Fact]
     public void MappingInitSetsTypeAndDefaultFrame()
     {
         var map = new MArMapping();

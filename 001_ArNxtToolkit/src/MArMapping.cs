@@ -233,8 +233,8 @@ namespace ArNxtToolkit {
                 float* local_fptr;
                 ArNxt3fPoint local_ret;
                 local_ret = new ArNxt3fPoint();
-                // Reads through m_ptr, so a read-only wrapper yields a default point.
-                local_fptr = (float*) m_ptr;
+                // Reads through m_cptr, so a read-only wrapper reads the native point too.
+                local_fptr = (float*) m_cptr;
                 if ((local_fptr != null)) {
                     local_ret.m_x = local_fptr[0];
                     local_ret.m_y = local_fptr[1];
@@ -259,8 +259,8 @@ namespace ArNxtToolkit {
                 float* local_fptr;
                 ArNxt3fVector local_ret;
                 local_ret = new ArNxt3fVector();
-                local_fptr = (float*)(((byte*) m_ptr) + 0xc);
-                if ((m_ptr != null)) {
+                local_fptr = (float*)(((byte*) m_cptr) + 0xc);
+                if ((m_cptr != null)) {
                     local_ret.m_x = local_fptr[0];
                     local_ret.m_y = local_fptr[1];
                     local_ret.m_z = local_fptr[2];
@@ -284,8 +284,8 @@ namespace ArNxtToolkit {
                 float* local_fptr;
                 ArNxt3fVector local_ret;
                 local_ret = new ArNxt3fVector();
-                local_fptr = (float*)(((byte*) m_ptr) + 0x18);
-                if ((m_ptr != null)) {
+                local_fptr = (float*)(((byte*) m_cptr) + 0x18);
+                if ((m_cptr != null)) {
                     local_ret.m_x = local_fptr[0];
                     local_ret.m_y = local_fptr[1];
                     local_ret.m_z = local_fptr[2];
@@ -311,7 +311,7 @@ namespace ArNxtToolkit {
             get {
                 int local_ret;
                 CArMapping* local_ptr;
-                local_ptr = m_ptr;
+                local_ptr = m_cptr;
                 local_ret = *(int*)(((byte*) local_ptr) + 0x30);
                 return local_ret;
             }
@@ -330,7 +330,7 @@ namespace ArNxtToolkit {
             get {
                 bool local_ret;
                 CArMapping* local_ptr;
-                local_ptr = m_ptr;
+                local_ptr = m_cptr;
                 // True only when the int at 0x34 is positive. Zero and negative values read as
                 // false.
                 local_ret = *(int*)(((byte*) local_ptr) + 0x34) > 0;

@@ -239,7 +239,7 @@ namespace ArNxtToolkit {
         public unsafe int NodeType {
             get {
                 int local_return;
-                local_return = NativeMethods.ArMaterial_iGetNodeType(m_ptr);
+                local_return = NativeMethods.ArMaterial_iGetNodeType(m_cptr);
                 return local_return;
             }
         }

@@ -104,7 +104,7 @@ namespace ArNxtToolkit
 		{
 			kFixedResolution = 1,
 
-			kFixedAspectRatio = 1,
+			kFixedAspectRatio = 2,
 		}
 	
 		internal unsafe CArView * m_ptr;
