@@ -141,6 +141,62 @@ public class WinFormsTests
     }
 
     [Fact]
+    public void GridListEditorsEndOnEscapeReleasedNotOnEight()
+    {
+        var grid = new RMAUIGridListView { Parent = new Form() };
+        grid.Columns.Add("Value");
+        grid.Items.Add("640");
+        grid.GridList_EditComboBox.Items.AddRange(new object[] { "640", "720" });
+        foreach (Control editor in new Control[] { grid.GridList_EditTextBox, grid.GridList_EditComboBox, grid.GridList_EditNumericUpDown })
+        {
+            // Releasing 8 (scan code 0x09) leaves the edit open; releasing Escape (0x01) discards it.
+            grid.GridList_StartEditing(editor, grid.Items[0], 0);
+            editor.Text = "720";
+            KeyUp(editor, 0xC0090001);
+            KeyUp(editor, 0xC0010001);
+            grid.GridList_EndEditing(true);
+            Assert.Equal("640", grid.Items[0].Text);
+
+            grid.GridList_StartEditing(editor, grid.Items[0], 0);
+            editor.Text = "720";
+            KeyUp(editor, 0xC0090001);
+            grid.GridList_EndEditing(true);
+            Assert.Equal(720m, decimal.Parse(grid.Items[0].Text));
+            grid.Items[0].Text = "640";
+        }
+    }
+
+    static void KeyUp(Control c, long lParam)
+    {
+        var m = Message.Create(c.Handle, 0x0101, IntPtr.Zero, new IntPtr(lParam));
+        typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { m });
+    }
+
+    [Fact]
+    public void ExpandablePanelCaptionClickCollapsesAfterAResize()
+    {
+        var tab = new ClickableTab { Height = 200 };
+        tab.RMAUI_Expanded = false;
+        tab.RMAUI_Expanded = true;
+        tab.Height = 150;
+        tab.ClickCaption();
+        Assert.False(tab.RMAUI_Expanded);
+        Assert.Equal(tab.TabCaptionRectangle.Height, tab.Height);
+        tab.ClickCaption();
+        Assert.True(tab.RMAUI_Expanded);
+    }
+
+    class ClickableTab : RMAUIExpandableTabCtrlPanelTab
+    {
+        public void ClickCaption()
+        {
+            var e = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+            OnMouseDown(e);
+            OnMouseUp(e);
+        }
+    }
+
+    [Fact]
     public void ResourcesLoadUnderTheNamesTheControlsAsk()
     {
         using (var s = RMAUI_Util.GetEmbeddedResourceStream("res.NumericUpDownTrack.cur"))

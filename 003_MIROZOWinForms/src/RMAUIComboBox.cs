@@ -25,8 +25,7 @@ namespace MIROZO.WinForms
             try
             {
                 // 0x08 is WM_KILLFOCUS; 0x0100 and 0x0101 are WM_KEYDOWN and WM_KEYUP. Any
-                // exception from the LParam conversion or a handler is discarded by the catch
-                // below.
+                // exception from a handler is discarded by the catch below.
                 switch( m.Msg )
                 {
                     case 0x08:
@@ -40,9 +39,9 @@ namespace MIROZO.WinForms
 
                         // LParam is a bit field that contains information about the key that was pressed
                         // bits 24 - 31 and 0 - 15 are of interest to us (1st byte for Down info, 2nd byte for count)
-                        switch( (UInt32)(int)m.LParam )
+                        switch( (UInt32)m.LParam.ToInt64() )
                         {
-                            case 0xC0090001: // Escape
+                            case 0xC0010001: // Escape
                                 if( null != RMAUI_SpecialKeyDown )
                                 {
                                     RMAUI_SpecialKeyDown( this, new KeyEventArgs( Keys.Escape ) );

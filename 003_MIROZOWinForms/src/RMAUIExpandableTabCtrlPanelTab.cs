@@ -293,6 +293,7 @@ namespace MIROZO.WinForms
                 brushBackground = GetBackgroundBrush( rectTab );
                 g.FillPath( brushBackground, gp );
                 brushBackground.Dispose();
+                gp.Dispose();
 
                 var rectText = Rectangle.Empty;
 
@@ -325,6 +326,7 @@ namespace MIROZO.WinForms
                         sf );
                     brush.Dispose();
                     brush = null;
+                    sf.Dispose();
                 }
 
                 // Draw the state arrow
@@ -519,10 +521,8 @@ namespace MIROZO.WinForms
                 // Was it over our caption?
                 if( TabCaptionRectangle.Contains( e.Location ) )
                 {
-                    // Expands when the panel is shorter than the stored expanded height, otherwise
-                    // collapses. Before the first collapse the stored height is 0, so a click
-                    // collapses.
-                    RMAUI_Expanded = ( Height < m_ExpandedHeight );
+                    // Toggles: an expanded panel collapses, a collapsed one expands.
+                    RMAUI_Expanded = !RMAUI_Expanded;
                 }
             }
         }

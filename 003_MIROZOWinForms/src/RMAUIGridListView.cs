@@ -217,7 +217,7 @@ namespace MIROZO.WinForms
             {
                 // Only the horizontal extent matters here, so any row will do. This needs at least
                 // one item in the list.
-                m_EditingControl.Bounds = GridList_GetSubItemBounds((SelectedItems.Count >0)? SelectedItems[0]:Items[0], e.ColumnIndex);
+                m_EditingControl.Bounds = GridList_GetSubItemBounds((SelectedItems.Count >0)? SelectedItems[0]:Items[0], m_EditSubItem);
             }
         }
 
@@ -226,7 +226,7 @@ namespace MIROZO.WinForms
             base.OnColumnWidthChanging(e);
             if (m_EditingControl != null)
             {
-                m_EditingControl.Width = GridList_GetSubItemBounds((SelectedItems.Count > 0) ? SelectedItems[0] : Items[0], e.ColumnIndex).Width;
+                m_EditingControl.Width = GridList_GetSubItemBounds((SelectedItems.Count > 0) ? SelectedItems[0] : Items[0], m_EditSubItem).Width;
             }
         }
 

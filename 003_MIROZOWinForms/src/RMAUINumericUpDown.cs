@@ -85,12 +85,12 @@ namespace MIROZO.WinForms
 				}
 				else
 				{
-					WrapMouseCursorAroundScreen();
 					targetCursor = TrackUpDownCursor;
 					// Dragging up raises the value. For example, moving 10 pixels up with
 					// Increment 0.5 adds 5, clamped to Minimum..Maximum.
 					int delta = m_TrackingY - e.Y;
 					m_TrackingY = e.Y;
+					WrapMouseCursorAroundScreen();
 					if(0 != delta)
 					{
 						Value = Math.Max(Minimum, Math.Min(Maximum, Value + ((decimal)delta) * Increment));
@@ -202,7 +202,7 @@ namespace MIROZO.WinForms
 					case 257: // WM_KEYUP
 						// Compares the whole LParam against fixed values; the labels name the keys
 						// they are used for.
-						uint key = (uint)(Int32)m.LParam;
+						uint key = (uint)m.LParam.ToInt64();
 						switch(key)
 						{
 							case 3221291009:  // ESC UP

@@ -37,9 +37,9 @@ namespace MIROZO.WinForms
                     case 0x0101:
                         // LParam is a bit field that contains information about the key that was pressed
                         // bits 24 - 31 and 0 - 15 are of interest to us (1st byte for Down info, 2nd byte for count)
-                        switch( (UInt32)(int)m.LParam )
+                        switch( (UInt32)m.LParam.ToInt64() )
                         {
-                            case 0xC0090001: // Escape
+                            case 0xC0010001: // Escape
                                 if( null != RMAUI_SpecialKeyDown )
                                 {
                                     RMAUI_SpecialKeyDown( this, new KeyEventArgs( Keys.Escape ) );
