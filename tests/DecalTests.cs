@@ -125,7 +125,9 @@ public class DecalTests
     MRhinoObject box;
     var context = BoxContext($"\"{gif}\" \"\" 0,0,0 1,0,0 \"\" \"\"", out box);
     Assert.Equal(IRhinoCommand.result.success, new CommandFlamingoNXtDecal().FlamingoRunCommand(context));
-    Assert.Equal(Path.Combine(Folder, "low_ConvertedByFlamingo.gif"), Decals(box).Single().Name);
+    Assert.Equal(Path.Combine(Folder, "low_ConvertedByFlamingo.png"), Decals(box).Single().Name);
+    using (System.Drawing.Image copy = System.Drawing.Image.FromFile(Decals(box).Single().Name))
+      Assert.Equal(24, System.Drawing.Image.GetPixelFormatSize(copy.PixelFormat));
   }
 
   [Fact]

@@ -85,6 +85,19 @@ public class LightsTests
   }
 
   [Fact]
+  public void EnterAtTheBeamPromptOfASpotWithoutABeamGivesNinetyDegrees()
+  {
+    MRhinoCommandContext context = TestHost.NewContext();
+    MRhinoObject box = Box(context);
+    Assert.True(Util.AttachUserData(new MRhinoObjRef(box), new CFlamingoNXtLightUserData
+      { FlamingoNXtArLight = new CFlamingoNXtArLightOnRhinoObject { Name = "Spot", Distribution = CFlamingoNXtArLight.kSpot, Beam = 0f } }));
+    CCommandFlamingoNXtPointTaggedLights.m_object_serial_number = box.RuntimeSerialNumber();
+    TestHost.App.CommandLine.Enqueue("9,1,1 \"\"");
+    Assert.Equal(Success, new CCommandFlamingoNXtPointTaggedLights().FlamingoRunCommand(context));
+    Assert.Equal(90.0, Util.RadianToDegree(Util.GetLightUserData(box).FlamingoNXtArLight.Beam), 3);
+  }
+
+  [Fact]
   public void TheLightBrowserListsTaggedObjectsAndPointHandsTheChosenOneToTheCommand()
   {
     MRhinoCommandContext context = TestHost.NewContext();

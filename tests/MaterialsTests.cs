@@ -69,6 +69,16 @@ public class MaterialsTests
   }
 
   [Fact]
+  public void ExportNamesTheFileOfAMaterialWithASlashInsideTheChosenFolder()
+  {
+    string dir = TempDir();
+    MRhinoCommandContext context = TestHost.NewContext(Q(dir));
+    Util.ActiveDoc().Materials.AddMaterial(Mat("Red/Dark", 1f));
+    TestHost.Output(() => Assert.Equal(Success, new CCommandFlamingoNXtExportAllMaterials().FlamingoRunCommand(context)));
+    Assert.Equal(new[] { "Red_Dark.ArMaterial" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+  }
+
+  [Fact]
   public void ImportMakesRenderMaterialsOfLayerAndTexturedObjectMaterials()
   {
     MRhinoCommandContext context = TestHost.NewContext("PreviewRenderTime=0 UVMapTextures=Yes \"\"");

@@ -145,11 +145,12 @@ namespace FlamingoNXtNet
       // Cleanup
       try
       {
-        // The preview render is stopped before the control is dropped, so no render is left
+        // The preview render is stopped before the control is released, so no render is left
         // running.
         if (null != m_PreviewControl)
         {
           m_PreviewControl.Stop();
+          m_PreviewControl.Dispose();
           m_PreviewControl = null;
         }
         if (null != hook)
@@ -226,7 +227,7 @@ namespace FlamingoNXtNet
       System.GC.Collect();
       System.GC.WaitForPendingFinalizers();
 
-      return (true);
+      return (bSucess);
     }
   }
 }

@@ -68,8 +68,12 @@ namespace FlamingoNXtNet
 				{
 				  // One file per material, named after it, e.g. folder C:\Out and material Glass
 				  // give C:\Out\Glass.ArMaterial; two materials with the same name map to the same
-				  // file.
-				  string sPath = m_sFolder + @"\" + ((IArMaterial)pMaterial).Name + ".ArMaterial";
+				  // file. Characters a file name cannot hold, "\" and "/" among them, become "_", so
+				  // the file stays in the chosen folder.
+				  string sName = ((IArMaterial)pMaterial).Name.Replace('\\', '_');
+				  foreach(char c in System.IO.Path.GetInvalidFileNameChars())
+					sName = sName.Replace(c, '_');
+				  string sPath = m_sFolder + @"\" + sName + ".ArMaterial";
 
 				  if(System.IO.File.Exists(sPath))
 				  {

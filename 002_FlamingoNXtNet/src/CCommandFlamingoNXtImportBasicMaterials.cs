@@ -86,7 +86,7 @@ namespace FlamingoNXtNet
             }
 
             CFlamingoNXtArDoc doc = Util.ActiveDoc();
-            double doc_scale = doc.GetRhinoDocScale(true);
+            double doc_scale = (doc != null) ? doc.GetRhinoDocScale(true) : 1.0;
             OnBoundingBox bbox = new OnBoundingBox();
 
             if (doc != null)
@@ -214,7 +214,7 @@ namespace FlamingoNXtNet
                                         lenx = Math.Max(lenx, (bp - bpy).Length());
                                         lenx = Math.Max(lenx, (bp - bpz).Length());
 
-                                        float propHW = texture.Height / texture.Width;
+                                        float propHW = (float)texture.Height / texture.Width;
 
                                         texture.TileX = (float)(lenx * scale);
                                         // TileY follows the image's height-to-width ratio so the
@@ -313,7 +313,10 @@ namespace FlamingoNXtNet
             FlamingoNXtMaterialPreviewControl preview = new FlamingoNXtMaterialPreviewControl();
             preview.Size = new Size(200, 200);
             if (!preview.Init(ref mat))
+            {
+                preview.Dispose();
                 return false;
+            }
 
             preview.Start();
             // The preview renders for at least three seconds, even if a shorter time was
@@ -322,6 +325,7 @@ namespace FlamingoNXtNet
             preview.Stop();
 
             mat.ThumbnailImage = preview.GetPreviewBitmap();            
+            preview.Dispose();
 
             return MaterialHasThumbnail(ref mat);
         }

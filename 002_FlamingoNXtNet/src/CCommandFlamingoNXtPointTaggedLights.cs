@@ -113,9 +113,9 @@ namespace FlamingoNXtNet
                     if (rc == IRhinoCommand.result.success)
                     {
                       dDegree = gpSpot.BeamAngle;
-                      // Angles outside the open range (0, 180) fail the whole command, and nothing
-                      // is written back.
-                      if (dDegree <= 0 || dDegree >= 180)
+                      // Angles outside the open range (0, 180) degrees, held in radians, fail the
+                      // whole command, and nothing is written back.
+                      if (dDegree <= 0 || dDegree >= Util.DegreeToRadian(180))
                           rc = IRhinoCommand.result.failure;
                     }
                   }
@@ -377,15 +377,15 @@ namespace FlamingoNXtNet
               break;
           case IRhinoGet.result.point:
               // The angle between the axis and the line to the point is a half-angle, so it is
-              // doubled to give the full cone angle. It is compared against degree limits and
-              // stored without conversion, unlike the typed number.
+              // doubled to give the full cone angle. It is already in radians, so it is compared
+              // with 180 degrees in radians and stored without conversion, unlike the typed number.
               dAngle = Util.ON_3dVectorAngle(m_DefaultCircle.Normal(), Point() - BasePoint()) * 2.0;
               if (dAngle <= 0.0)
               {
                   RhUtil.RhinoApp().Print(Rhino.UI.Localize.MIROZOLocalizeString("Beam angle must be greater than 0.0\n", 94));
                   continue;
               }
-              else if (dAngle >= 180.0)
+              else if (dAngle >= Util.DegreeToRadian(180.0))
               {
                   RhUtil.RhinoApp().Print(Rhino.UI.Localize.MIROZOLocalizeString("Beam angle must be less than 180.0\n", 95));
                   continue;
@@ -422,9 +422,10 @@ namespace FlamingoNXtNet
           SetDefaultString(Util.RadianToDegree(FlamingoNXtArLight.Beam).ToString());
         }
 
-        // With no usable beam, 90 is used as the start value, so Enter alone does not repeat.
+        // With no usable beam, 90 degrees, in radians like the light's Beam, is used as the start
+        // value, so Enter alone does not repeat.
         if (m_BeamAngle <= 0.0)
-            m_BeamAngle = 90.0;
+            m_BeamAngle = Util.DegreeToRadian(90.0);
 
         // Constrain point to the plane of the default circle
         Constrain(m_DefaultCircle.plane);

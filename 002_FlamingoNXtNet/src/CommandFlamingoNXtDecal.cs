@@ -206,9 +206,15 @@ namespace FlamingoNXtNet
 
 										string converted_file_name_root = Rhino.UI.Localize.MIROZOLocalizeString("_ConvertedByFlamingo",1275);
 
+										// A GIF holds at most 256 colours, so the copy of a GIF is written as a
+										// PNG; other images keep their format.
+										bool gif = ImageFormat.Gif.Equals( bm.RawFormat );
+										ImageFormat converted_format = gif ? ImageFormat.Png : bm.RawFormat;
+										string converted_extension = gif ? ".png" : Path.GetExtension( bitmap_file_name );
+
 										string converted_file_name = Path.GetDirectoryName(bitmap_file_name) + Path.DirectorySeparatorChar
 											+ Path.GetFileNameWithoutExtension( bitmap_file_name )
-											+ converted_file_name_root + Path.GetExtension( bitmap_file_name );
+											+ converted_file_name_root + converted_extension;
 
 										if ( File.Exists( converted_file_name ) )
 										{
@@ -218,7 +224,7 @@ namespace FlamingoNXtNet
 										{
 											try
 											{
-												new_bitmap.Save( converted_file_name, bm.RawFormat );
+												new_bitmap.Save( converted_file_name, converted_format );
 												bitmap_file_name = converted_file_name;
 											}
 											catch
@@ -243,9 +249,9 @@ namespace FlamingoNXtNet
 													}
 													converted_file_name = local + Path.DirectorySeparatorChar 
 														+ Path.GetFileNameWithoutExtension( bitmap_file_name )
-														+ converted_file_name_root + Path.GetExtension( bitmap_file_name );
+														+ converted_file_name_root + converted_extension;
 
-													new_bitmap.Save( converted_file_name, bm.RawFormat );
+													new_bitmap.Save( converted_file_name, converted_format );
 													bitmap_file_name = converted_file_name;
 												}
 												catch

@@ -137,6 +137,7 @@ namespace FlamingoNXtNet.Commands
 				if(m_PreviewControl != null)
 				{
 					m_PreviewControl.Stop();
+					m_PreviewControl.Dispose();
 					m_PreviewControl = null;
 				}
 
@@ -214,8 +215,8 @@ namespace FlamingoNXtNet.Commands
 			System.GC.Collect();
 			System.GC.WaitForPendingFinalizers();
 
-			// Returns true even when no thumbnail was produced, once Init has succeeded.
-			return true;
+			// Returns false when no thumbnail was produced, so the caller reports the error.
+			return bHasThumbnail;
 		}	
 		#endregion
 

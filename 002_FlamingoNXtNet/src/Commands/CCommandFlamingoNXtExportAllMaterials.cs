@@ -61,7 +61,12 @@ namespace FlamingoNXtNet.Commands
         if ( mat == null || string.IsNullOrEmpty(mat.Name))
           continue;
 
-        temp = folder + @"\" + mat.Name + @".ArMaterial";
+        // Characters a file name cannot hold, "\" and "/" among them, become "_", so the file
+        // stays in the chosen folder.
+        string name = mat.Name.Replace('\\', '_');
+        foreach (char c in System.IO.Path.GetInvalidFileNameChars())
+          name = name.Replace(c, '_');
+        temp = folder + @"\" + name + @".ArMaterial";
         if (System.IO.File.Exists(temp))
         {
           // Yes overwrites the file, No skips only this material, and Cancel stops the loop while

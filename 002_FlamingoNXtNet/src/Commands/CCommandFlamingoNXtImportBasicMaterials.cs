@@ -288,6 +288,7 @@ namespace FlamingoNXtNet.Commands
               }
           }
 
+      control.Dispose();
       return bReturn;
     }
   }  // CCommandFlamingoNXtImportBasicMaterials

@@ -208,7 +208,12 @@ namespace FlamingoNXtNet.Commands
                   newBitmapGraphics = null;
 
                   string s = UI.Localization.LocalizeString ("_ConvertedByFlamingo",1275);
-                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + Path.GetExtension(name);
+                  // A GIF holds at most 256 colours, so the copy of a GIF is written as a PNG;
+                  // other images keep their format.
+                  bool gif = ImageFormat.Gif.Equals(bitmap.RawFormat);
+                  ImageFormat format = gif ? ImageFormat.Png : bitmap.RawFormat;
+                  string extension = gif ? ".png" : Path.GetExtension(name);
+                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
                   // An earlier converted file with the same name is reused as is and not written
                   // again.
                   if (File.Exists(newname))
@@ -220,7 +225,7 @@ namespace FlamingoNXtNet.Commands
                     // attempt to write out converted bitmap
                     try
                     {
-                      newBitmap.Save(newname, bitmap.RawFormat);
+                      newBitmap.Save(newname, format);
                       name = newname;
                     }
                     catch
@@ -246,8 +251,8 @@ namespace FlamingoNXtNet.Commands
                         {
                           Directory.CreateDirectory(ieorfolder);
                         }
-                        newname = ieorfolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + Path.GetExtension(name);
-                        newBitmap.Save(newname, bitmap.RawFormat);
+                        newname = ieorfolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                        newBitmap.Save(newname, format);
                         name = newname;
                       }
                       catch

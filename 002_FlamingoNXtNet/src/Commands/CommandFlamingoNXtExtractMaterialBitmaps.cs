@@ -197,7 +197,6 @@ namespace FlamingoNXtNet.Commands
 				{
 					if(material.ImageExists(i))
 					{
-						bRet = true;
 						using(MArMaterialImage materialImage = material.GetImage(i))
 						{
 							if(this.ExtractImageMap(materialImage))
@@ -256,7 +255,7 @@ namespace FlamingoNXtNet.Commands
 						{
 							// Files with the same name from different materials overwrite each
 							// other in the output folder, because Copy overwrites.
-							新しいリソースファイルの名前 = m_OutputFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(imap.Name);
+							新しいリソースファイルの名前 = m_OutputFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(リソースファイルの名前);
 							System.IO.File.Copy(リソースファイルの名前, 新しいリソースファイルの名前, true);
 							// Marks the map linked before Init so that it points at the copied
 							// file.
@@ -265,7 +264,7 @@ namespace FlamingoNXtNet.Commands
 							imap.Init(新しいリソースファイルの名前);
 							return true;
 						}
-						else if ((!String.IsNullOrEmpty(リソースファイルの名前)) && String.IsNullOrEmpty(imap.Name))
+						else
 						{
 							RhUtil.RhinoApp().Print("Error resolving image map, Name:\"" + imap.Name + "MapName: \"" + imap.MapName + "\"" +"\n");
 						}
