@@ -154,6 +154,9 @@ public class RenderTests
     Assert.Equal(0, CFlamingoNXtArView.RenderWindowConstraint);
     Assert.Equal(2u, CFlamingoNXtArView.RenderWindowConstraintPasses);
     Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext("Time Escape")));
+    // 2000 hours is more milliseconds than the limit holds: the longest limit, not a wrapped short one.
+    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext("Time Hours=2000 \"\" \"\"")));
+    Assert.Equal(uint.MaxValue, CFlamingoNXtArView.RenderConstraintTime);
   }
 
   [Fact]

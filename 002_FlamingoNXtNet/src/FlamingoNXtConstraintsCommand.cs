@@ -111,29 +111,29 @@ namespace FlamingoNXtNet
                     {
                         // The total is rebuilt from all three current parts every time one of them
                         // changes. For example, 1 h 2 min 3 s gives (3600 + 120 + 3) * 1000 =
-                        // 3723000 ms. The sum is unsigned 32-bit arithmetic, so with the allowed
-                        // 10000 hours the multiply by 1000 wraps.
+                        // 3723000 ms. A total past the largest 32-bit count (about 1193 h, within
+                        // the allowed 10000 hours) is kept at that largest limit, not wrapped.
                         nTotalHrs = (uint)go.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000); 
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue); 
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000);
+                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue);
                     }
                     else if (go.Option().m_option_index == minutes)
                     {
                         nTotalMinutes = (uint)go.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000); 
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue); 
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000);
+                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue);
                     }
                     else if (go.Option().m_option_index == seconds)
                     {
                         nTotalSeconds = (uint)go.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000); 
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue); 
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000);
+                            CFlamingoNXtArView.RenderConstraintTime = (UInt32)Math.Min((nTotalHrs * 3600 + nTotalMinutes * 60 + nTotalSeconds) * 1000UL, UInt32.MaxValue);
                     }
                 }
                 else if (IRhinoGet.result.nothing == go.GetResult())

@@ -169,28 +169,29 @@ namespace FlamingoNXtNet.Commands
                     {
                         // Every part change rebuilds the total from all three parts; msc is not
                         // included, so any millisecond remainder is dropped. Example: 1 h, 30 min,
-                        // 15 s gives (3600 + 1800 + 15) * 1000 = 5415000.
+                        // 15 s gives (3600 + 1800 + 15) * 1000 = 5415000. A total past the largest
+                        // 32-bit count (about 1193 h) is kept at that largest limit, not wrapped.
                         hrs = (UInt32)getOption.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                     }
                     else if (getOption.Option().m_option_index == option_minInt)
                     {
                         min = (UInt32)getOption.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                     }
                     else if (getOption.Option().m_option_index == option_secInt)
                     {
                         sec = (UInt32)getOption.Number();
                         if (m_bRenderWindow)
-                            CFlamingoNXtArView.RenderWindowConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderWindowConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                         else
-                            CFlamingoNXtArView.RenderConstraintTime = (hrs * 3600 + min * 60 + sec) * 1000;
+                            CFlamingoNXtArView.RenderConstraintTime = (uint)Math.Min((hrs * 3600 + min * 60 + sec) * 1000UL, uint.MaxValue);
                     }
                 }
                 else if (IRhinoGet.result.@return == getOption.GetResult())
