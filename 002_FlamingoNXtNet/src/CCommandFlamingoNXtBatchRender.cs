@@ -40,10 +40,12 @@ namespace FlamingoNXtNet
       // runs take their choices as command-line options instead.
       if (context.IsInteractive())
       {
-        FlamingoNXtBatchRenderForm dialog = new FlamingoNXtBatchRenderForm();
-        if (dialog.ShowDialog(RhUtil.RhinoApp().MainWnd()) != DialogResult.OK)
+        using (FlamingoNXtBatchRenderForm dialog = new FlamingoNXtBatchRenderForm())
         {
-          rc = IRhinoCommand.result.cancel;
+          if (dialog.ShowDialog(RhUtil.RhinoApp().MainWnd()) != DialogResult.OK)
+          {
+            rc = IRhinoCommand.result.cancel;
+          }
         }
       }
       else

@@ -38,7 +38,10 @@ namespace FlamingoNXtNet
         return IRhinoCommand.result.failure;
 
       if(DialogResult.OK != form.ShowDialog(RhUtil.RhinoApp().MainWnd()))
+      {
+        form.Dispose();
         return IRhinoCommand.result.cancel;
+      }
 
       IRhinoCommand.result res;
       // Stays failure if Initialize fails, so the command reports failure without sending.

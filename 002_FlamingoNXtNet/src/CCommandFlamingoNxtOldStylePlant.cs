@@ -46,18 +46,19 @@ namespace FlamingoNXtNet
 
       try
       {
-        FlamingoNXtNet.WinForms.LegacyPlantForm form = new FlamingoNXtNet.WinForms.LegacyPlantForm();
-        if (null == form)
-          return IRhinoCommand.result.failure;
-        // Without V2 path settings the command returns nothing.
-        if (null == Util.AppSettings.V2Paths)
-          return IRhinoCommand.result.nothing;
-        List<string> lstLibDirs = new List<string>();
-        // You would think that torching the settings file would revert to the default folders, but it doesn't
-        // so I need to manually check to make sure that the directory isn't blank
-        // If it is, it will just defult to the top folder
-        if (!string.IsNullOrEmpty(Util.AppSettings.V2Paths.LibrariesFolder))
-          lstLibDirs.Add(Util.AppSettings.V2Paths.LibrariesFolder);
+        using (FlamingoNXtNet.WinForms.LegacyPlantForm form = new FlamingoNXtNet.WinForms.LegacyPlantForm())
+        {
+          if (null == form)
+            return IRhinoCommand.result.failure;
+          // Without V2 path settings the command returns nothing.
+          if (null == Util.AppSettings.V2Paths)
+            return IRhinoCommand.result.nothing;
+          List<string> lstLibDirs = new List<string>();
+          // You would think that torching the settings file would revert to the default folders, but it doesn't
+          // so I need to manually check to make sure that the directory isn't blank
+          // If it is, it will just defult to the top folder
+          if (!string.IsNullOrEmpty(Util.AppSettings.V2Paths.LibrariesFolder))
+            lstLibDirs.Add(Util.AppSettings.V2Paths.LibrariesFolder);
           // Search order: V2 library folder, V2 search folders, nXt library folder, the document's
           // folder, then the current directory.
           if (null != Util.AppSettings.V2Paths.SearchLibFolders)
@@ -118,6 +119,7 @@ namespace FlamingoNXtNet
                   }
               }
           }
+        }
       }
       catch (Exception ex)
       {

@@ -31,9 +31,11 @@ namespace FlamingoNXtNet.Commands
 
 			if(context.IsInteractive())
 			{
-				FlamingoNXtBatchRenderForm batch_render_form = new FlamingoNXtBatchRenderForm();
-				if(batch_render_form.ShowDialog(RhUtil.RhinoApp().MainWnd()) != DialogResult.OK)
-					return IRhinoCommand.result.cancel;
+				using (FlamingoNXtBatchRenderForm batch_render_form = new FlamingoNXtBatchRenderForm())
+				{
+					if(batch_render_form.ShowDialog(RhUtil.RhinoApp().MainWnd()) != DialogResult.OK)
+						return IRhinoCommand.result.cancel;
+				}
 			}
 			else
 			{

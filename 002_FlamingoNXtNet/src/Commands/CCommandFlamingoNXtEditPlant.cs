@@ -118,8 +118,7 @@ namespace FlamingoNXtNet.Commands
               }
               else
               {
-                ArNxtToolkit.MArXmlWriter writer = new ArNxtToolkit.MArXmlWriter();
-                if (writer != null)
+                using (ArNxtToolkit.MArXmlWriter writer = new ArNxtToolkit.MArXmlWriter())
                 {
                   // An empty path makes the writer produce bytes in memory, which become the
                   // stored definition. If any write step fails the copied data is still attached,
