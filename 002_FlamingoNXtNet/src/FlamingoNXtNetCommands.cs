@@ -152,9 +152,8 @@ namespace FlamingoNXtNet
                           FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.AttachAttributeUserData(new_rhino_obj, plant_data);
                         }
                       }
-                      // This is the only successful exit, and it returns before the cleanup below
-                      // runs, so the temporary copy stays on disk after a plant has been
-                      // regenerated from it.
+                      // This is the only successful exit; the cleanup below still deletes the
+                      // temporary copy once the plant has been regenerated from it.
                       return MIROZO.Rhino.IRhinoCommand.result.success; // only place we end up on successful completion
                     }
                   }
@@ -171,14 +170,16 @@ namespace FlamingoNXtNet
       {
         Util.PrintExceptionMessage(e, Rhino.UI.Localize.MIROZOLocalizeString("FlamingoNXtEditPlant general exception", 62));
       }
-
-      // cleanup temporary file
-      try
+      finally
       {
-        if (!string.IsNullOrEmpty(str_rep_temp_file) && System.IO.File.Exists(str_rep_temp_file))
-          System.IO.File.Delete(str_rep_temp_file);
+        // cleanup temporary file, on every return above too
+        try
+        {
+          if (!string.IsNullOrEmpty(str_rep_temp_file) && System.IO.File.Exists(str_rep_temp_file))
+            System.IO.File.Delete(str_rep_temp_file);
+        }
+        catch { }
       }
-      catch { }
 
       return MIROZO.Rhino.IRhinoCommand.result.failure;
     }
@@ -559,6 +560,7 @@ namespace FlamingoNXtNet
     {
       XmlWriter w = null;
       BinaryReader b = null;
+      bool bWritten = false;
 
       String strFilename = "C:\\Users\\testuser\\Desktop\\test.xml";
       String strRenderFilename = "C:\\Users\\testuser\\Desktop\\2001-07-02 022.jpg";
@@ -614,9 +616,12 @@ namespace FlamingoNXtNet
         w.WriteEndElement();
 
         w.WriteEndElement();
+        bWritten = true;
       }
-      catch
-      { }
+      catch (System.Exception e)
+      {
+        Util.PrintExceptionMessage(e);
+      }
 
       if (null != b)
         b.Close();
@@ -630,7 +635,7 @@ namespace FlamingoNXtNet
 
       // see what happened - test reading back...
       XmlReader r = null;
-      if (System.IO.File.Exists(strFilename))
+      if (bWritten && System.IO.File.Exists(strFilename))
       {
         try
         {

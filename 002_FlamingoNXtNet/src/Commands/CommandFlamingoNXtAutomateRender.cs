@@ -129,9 +129,10 @@ namespace FlamingoNXtNet.Commands
 				else
 					res = this.RunScript(context);
 			}
-			catch(System.Exception)
+			catch(System.Exception e)
 			{
-				res = IRhinoCommand.result.cancel;
+				Util.PrintExceptionMessage(e);
+				res = IRhinoCommand.result.failure;
 			}
 
 			return res;

@@ -81,7 +81,7 @@ namespace FlamingoNXtNet.Commands
       {
          XmlWriter xmlWrite = null;
          BinaryReader readerFile = null;
-
+         bool bWritten = false;
 
          string sDesktop = "C:\\Users\\zenrorex\\Desktop\\";
          string xmlFilePath = sDesktop + @"test.xml";
@@ -145,9 +145,11 @@ namespace FlamingoNXtNet.Commands
             readerFile.Close();
             xmlWrite.WriteEndElement();
             xmlWrite.WriteEndElement();
+            bWritten = true;
          }
-         catch
+         catch (Exception e)
          {
+            Util.PrintExceptionMessage(e);
          }
 
          if (readerFile != null)
@@ -164,7 +166,7 @@ namespace FlamingoNXtNet.Commands
 
 
          XmlReader xmlRead = null;
-         if (File.Exists(xmlFilePath))
+         if (bWritten && File.Exists(xmlFilePath))
          {
             try
             {
