@@ -117,6 +117,20 @@ public class BatchFarmTests
   }
 
   [Fact]
+  public void BatchFarmJobWithAFailedItemIsNotStarted()
+  {
+    string farm = TempFolder("BatchFarmFailed");
+    using (new FarmFolder(farm))
+    {
+      MRhinoCommandContext context = Scene("RenderFarm Batch1");
+      TwoItems(farm);
+      Util.ActiveDoc().BatchRender.Items[0].RenderResolutionSettings = new Size(0, 30);  // no view can be made
+      Assert.Equal(IRhinoCommand.result.failure, new CCommandFlamingoNXtBatchRender().FlamingoRunCommand(context));
+    }
+    Assert.False(File.Exists(Path.Combine(farm, "Batch1", "start.txt")));
+  }
+
+  [Fact]
   public void FarmJobIsCutIntoPassGroupsOrSlices()
   {
     string farm = TempFolder("Farm");

@@ -109,6 +109,18 @@ public class ControlPanelTests
   }
 
   [Fact]
+  public void SkyPageKeepsADateAfterFebruaryOfALeapYear()
+  {
+    CFlamingoNXtArDoc doc;
+    ((DateTimePicker)NewSkyPage(out doc).Controls["Date"]).Value = new DateTime(2024, 3, 1);
+    Assert.Equal(59, doc.Sun.Date);
+    var again = new FlamingoNXtUserControlLightingBackground().Sky;
+    again.InitializeLightingBackground(doc, 0);
+    DateTime date = ((DateTimePicker)again.Controls["Date"]).Value;
+    Assert.Equal(new[] { 3, 1 }, new[] { date.Month, date.Day });
+  }
+
+  [Fact]
   public void SkyPageKeepsATypedLatitudeAndLongitude()
   {
     CFlamingoNXtArDoc doc;

@@ -56,6 +56,7 @@ namespace FlamingoNXtNet
         public int Generate(MRhinoDoc doc, CFlamingoNXtArDoc ar_doc)
         {
             bool autosave = false;
+            bool bFailed = false;
             MRhinoAppFileSettings saveFileSettings = null;
             MRhinoAppFileSettings fileSettings = null;
             autosave = RhUtil.RhinoApp().AppSettings().FileSettings().m_autosave;
@@ -109,18 +110,16 @@ namespace FlamingoNXtNet
             catch (Exception ex)
             {
                 Util.DisplayExceptionMessageBox(ex, null, Localization.LocalizeString("Flamingo generate render meshes general exception", 637));
-                // On this early return autosave stays disabled and the hook stays enabled.
+                // A worker that has not finished is cancelled; -200 is returned below, once the
+                // hook is disabled and autosave restored.
                 if (false == m_bThreadProcDone)
                 {
                     CancelAsync();
-                    return -200;
+                    bFailed = true;
                 }
-                else
+                if (null != m_EscapeKeyDownHook)
                 {
-                    if (null != m_EscapeKeyDownHook)
-                    {
-                        m_EscapeKeyDownHook.Disable();
-                    }
+                    m_EscapeKeyDownHook.Disable();
                 }
             }
 
@@ -133,6 +132,7 @@ namespace FlamingoNXtNet
                 fileSettings = null;
             }
 
+            if (bFailed) return -200;
             // EscapeKeyPressed also becomes true when the user closes the progress form before the
             // worker is done.
             if (false == EscapeKeyPressed) return m_RenderMeshObjects.Count;

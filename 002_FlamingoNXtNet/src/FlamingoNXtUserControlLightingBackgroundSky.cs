@@ -804,8 +804,11 @@ namespace FlamingoNXtNet
             m_ManualAz = m_Azimuth;
             m_ManualAlt = m_Altitude;
 
-            doc.Sun.Azimuth = m_Azimuth;
-            doc.Sun.Altitude = m_Altitude;
+            if (doc.Sun != null)
+            {
+              doc.Sun.Azimuth = m_Azimuth;
+              doc.Sun.Altitude = m_Altitude;
+            }
 
             doc.SyncManualSunSettings = false;
           }
@@ -852,8 +855,9 @@ namespace FlamingoNXtNet
       {
         DateTime dt = Date.Value;
 
-        // Day 366 of a leap year is stored as 365, because the month table has no day 366.
-        m_DayOfYear = Math.Min(365, dt.DayOfYear);
+        // The day is counted as in the non-leap month table that DayOfYear_To_MMDD reads back, so
+        // in a leap year a day after February counts one less; day 366 is then stored as 365.
+        m_DayOfYear = Math.Min(365, dt.DayOfYear - ((DateTime.IsLeapYear(dt.Year) && dt.Month > 2) ? 1 : 0));
 
         if (doc.Sun != null)
         {

@@ -684,14 +684,14 @@ namespace FlamingoNXtNet
                     // render...
                     nRet = Farm.TaskRender(nTaskPasses);
                     // save the file...
-                    if (OutputToPng)
+                    if ((nRet > 0) && OutputToPng)
                     {
                       // A single-task job names its PNG after the job; multiple tasks add a
                       // 5-digit index, for example Job_00002.png.
                       sTaskFile = ((nMaxTaskCount > 1) ? sJobName + string.Format("_{0:d5}", i) : sJobName) + ".png";
                       nRet = Farm.TaskSavePng(sTaskFile, PngIncludesAlpha);
                     }
-                    else
+                    else if (nRet > 0)
                     {
                       // Native outputs are named by index only, for example 00002.nXtImage.
                       sTaskFile = string.Format("{0:d5}.nXtImage", i);
@@ -700,10 +700,10 @@ namespace FlamingoNXtNet
                     // check...
                     if ((!string.IsNullOrEmpty(sTaskFile)) && (nRet > 0))
                       m_SliceFiles.Add(sOutputDir + sTaskFile);
-                    // close task - increment output num...
-                    if (Farm.CloseTask() < 1)
-                      nRet = 0;
                   }
+                  // close task - increment output num...
+                  if (Farm.CloseTask() < 1)
+                    nRet = 0;
                 }
               }
               // i is the number of tasks attempted, which is less than the total when the loop
@@ -913,8 +913,9 @@ namespace FlamingoNXtNet
               // grinding out the tasks...
               int i;
               // Each batch item is one task, with the task index equal to its position in the
-              // list.
-              for (i = 0; i < batch_list.Count; i++)
+              // list. The loop stops at the first failing step; i then counts the tasks that were
+              // attempted.
+              for (i = 0; (nError > 0) && (i < batch_list.Count); i++)
               {
                 FlamingoNXtBatchRenderItem pBatch = batch_list[i];
                 SetCommandPromptUpdateMessage(pUpdate, bInteractive, pBatch, string.Format(sStatusStr, i + 1, batch_list.Count));
