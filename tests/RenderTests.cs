@@ -251,6 +251,47 @@ public class RenderTests
   }
 
   [Fact]
+  public unsafe void ImagePixelsReadTopDownAndKeepTheLockStateFound()
+  {
+    using (CFlamingoNXtRenderViewWnd wnd = Render(Scene()))
+    using (RDKImage image = new RDKImage(wnd.RenderParams.FlamingoNXtArView, wnd, wnd.RenderParams, false))
+    {
+      Bitmap bitmap = new Bitmap(2, 2, PixelFormat.Format24bppRgb);
+      bitmap.SetPixel(0, 0, Red);  // the top row red, the bottom row black
+      bitmap.SetPixel(1, 0, Red);
+      image.Attach(bitmap);
+      Guid[] ids = { PostProcessPlugIn.PPID_RED };
+      float[] values = new float[1];
+      float v;
+      Assert.True(image.GetChannelValue(PostProcessPlugIn.PPID_RED, 0, 0, out v));
+      Assert.True(image.GetChannelValues(ref ids, 0, 0, ref values, 1));
+      Assert.Equal(new[] { 1f, 1f }, new[] { v, values[0] });
+      Assert.False(image.BitsLocked);
+      image.LockBits();
+      Assert.True(image.GetChannelValues(ref ids, 0, 1, ref values, 1));
+      Assert.Equal(0f, values[0]);
+      Assert.True(image.BitsLocked);  // the caller's lock stays
+      image.UnlockBits();
+      Assert.Equal(RDKImage.BufferType.background_luminance_red, image.GetBufferTypeFromGUID(IRhRdkRenderWindow.Channel.BackgroundLuminanceRed));
+    }
+  }
+
+  [Fact]
+  public void HistogramPaintsAfterItsControlShrinks()
+  {
+    using (CFlamingoNXtRenderViewWnd wnd = Render(Scene()))
+    using (RDKImage image = new RDKImage(wnd.RenderParams.FlamingoNXtArView, wnd, wnd.RenderParams, false))
+    using (PostProcessHistogramUserControl histogram = new PostProcessHistogramUserControl { Size = new Size(102, 40) })
+    using (Bitmap bitmap = new Bitmap(52, 40))
+    {
+      histogram.UpdateFromView(new PostProcessPlugIn(image));
+      histogram.Size = new Size(52, 40);
+      histogram.DrawToBitmap(bitmap, new Rectangle(0, 0, 52, 40));
+      Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(44, 1).ToArgb());  // the white point line, drawn last
+    }
+  }
+
+  [Fact]
   public void MenuItemsRunTheRenderAndConstraintCommandsBehindTheLicenceCheck()
   {
     Scene();

@@ -201,6 +201,7 @@ namespace FlamingoNXtNet
       pe.Graphics.FillEllipse(Brushes.DarkGray, AltitudeRectangle);
       pe.Graphics.Clip = OldRegion;
       regionVA.Dispose();
+      OldRegion.Dispose();
 
       pe.Graphics.DrawEllipse(OutlinePen, AltitudeRectangle);
       pe.Graphics.DrawArc(ArrowPen, AltitudeRectangle, -90f, 180f);

@@ -219,6 +219,7 @@ namespace FlamingoNXtNet
 				// earlier render cannot keep the new modal loop running.
 				CFlamingoNXtRhinoSdkRenderParams.ContinueModal = false;
 				CFlamingoNXtRhinoSdkRender sdkrender = null;
+				IRhinoCommand.result result = IRhinoCommand.result.success;
 				
 				// Without a render window view we instantiate a generic CFlamingonXtRhinoSdkRenderCommand object
 				if (null == render_window_view)
@@ -247,7 +248,7 @@ namespace FlamingoNXtNet
 				{
 					// The image size comes from the params built in the constructor, not from the
 					// caller's rect.
-					sdkrender.Render(context, sdkrender.RenderParams.RenderImageSize, "Flamingo nXt");
+					result = sdkrender.RenderResult(context, sdkrender.Render(context, sdkrender.RenderParams.RenderImageSize, "Flamingo nXt"));
 					
 					// When archiving, the params are handed to the caller and detached from the
 					// render object. Render already keeps them alive in this case, so they are not
@@ -260,7 +261,7 @@ namespace FlamingoNXtNet
 					
 					sdkrender = null;
 				}
-				return IRhinoCommand.result.success;
+				return result;
 			}
 			catch (Exception e)
 			{
@@ -314,15 +315,17 @@ namespace FlamingoNXtNet
 			// pass through the matching AfterSloppyCall.
 			OnUtil.ON_FPU_BeforeSloppyCall();
 			
-			// Both early returns here leave the FPU in sloppy mode, because AfterSloppyCall is
-			// only reached further down.
+			// Both early returns here restore the FPU mode themselves, because the AfterSloppyCall
+			// further down is not reached.
 			if (null == RenderParams || null == RenderParams.RenderRhinoView)
 			{
+				OnUtil.ON_FPU_AfterSloppyCall();
 				return IRhinoSdkRender.RenderReturnCodes.render_no_active_view;
 			}
 			
 			//Bail on do pre-render if no data necessary...
 			if (!DoPreRender()) {
+				OnUtil.ON_FPU_AfterSloppyCall();
 				return IRhinoSdkRender.RenderReturnCodes.render_cancel;
 			}
 			

@@ -99,17 +99,16 @@ namespace FlamingoNXtNet
 
             int iMaxHeight = r.Height;
 
-            // The scale is taken before the 10 pixel strip is removed, so in colour mode the
-            // tallest bar can reach 10 pixels above the inner height. Example: height 100 and max
-            // count 50 give 2 pixels per count.
-            double dScale = (double)iMaxHeight / (double)GetMaxValue;
-
             if (!m_bPhotometric)
             {
                 // Reserves 10 pixels at the bottom for the grey gradient strip (2 pixels gap plus
                 // an 8 pixel strip).
                 iMaxHeight -= 10;
             }
+
+            // The scale is taken after the strip is removed, so the tallest bar fills the height
+            // left above it. Example: 100 pixels left and max count 50 give 2 pixels per count.
+            double dScale = (double)iMaxHeight / (double)GetMaxValue;
 
             for (int i = 0; i < m_aValues.Count; i++)
             {
@@ -119,8 +118,9 @@ namespace FlamingoNXtNet
 
                 if (!m_bPhotometric)
                 {
-                    // Grey level for this column: column 100 of a 200 wide area gives 127.
-                    int iValue = (int)((double)i / (double)r.Width * 255.0);
+                    // Grey level for this bin: bin 100 of 200 bins gives 127. The bin count, not
+                    // the present width, is used, as the control may have been resized since.
+                    int iValue = (int)((double)i / (double)m_aValues.Count * 255.0);
 
                     using (Brush sb = new SolidBrush(Color.FromArgb(255, iValue, iValue, iValue)))
                     {

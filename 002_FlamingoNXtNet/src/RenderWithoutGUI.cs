@@ -101,7 +101,7 @@ namespace FlamingoNXtNet
 
                         RenderParams.FlamingoNXtArView.RaytraceNotify += new CFlamingoNXtArView.RatraceNotifyEvent(FlamingoNXtArView_RaytraceNotify);
 
-                        CFlamingoNXtRhinoSdkRenderParams.ContinueModal = StartRendering(inScriptMode);
+                        CFlamingoNXtRhinoSdkRenderParams.ContinueModal = bRaytraceOK = StartRendering(inScriptMode);
 
                         // The status form is shown only when no one subscribed to RaytraceNotify
                         // and no form is already open; script callers that subscribe get no

@@ -10,7 +10,7 @@ namespace FlamingoNXtNet.RDK
     {
         /// <summary>
         /// These GUIDs identify channels shared with the host renderer, so their values must stay
-        /// exactly as they are.
+        /// exactly as they are. Each channel has its own GUID.
         /// </summary>
         public static class Channel
         {
@@ -39,13 +39,13 @@ namespace FlamingoNXtNet.RDK
             public static readonly Guid LuminanceBlue = new Guid("db0f49f9-ee0a-4dd0-93ee-616e77ad9d3f");
 
             /// <summary>Computed Red Background Luminance Channel.</summary>
-            public static readonly Guid BackgroundLuminanceRed = new Guid("5b79c5d2-aafe-4ef6-92c7-21cd8d423cd7");
+            public static readonly Guid BackgroundLuminanceRed = new Guid("555dcd66-3a12-4fb4-92e8-63b1ba7aa5cf");
 
             /// <summary>Computed Green Background Luminance Channel.</summary>
-            public static readonly Guid BackgroundLuminanceGreen = new Guid("40265210-8a80-41c5-bbf1-987fcee18f60");
+            public static readonly Guid BackgroundLuminanceGreen = new Guid("79286af7-a4af-4185-91f1-875a54cd5ecc");
 
             /// <summary>Computed Blue Background Luminance Channel.</summary>
-            public static readonly Guid BackgroundLuminanceBlue = new Guid("db0f49f9-ee0a-4dd0-93ee-616e77ad9d3f");
+            public static readonly Guid BackgroundLuminanceBlue = new Guid("fc881b41-45ed-436d-a013-6790d9a75ea1");
 
             /// <summary>Distance from camera channel.</summary>
             public static readonly Guid DistanceFromCamera = new Guid("b752ce0b-c219-4bdd-b134-26425e1c4331");

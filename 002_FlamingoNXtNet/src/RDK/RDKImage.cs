@@ -132,7 +132,7 @@ namespace FlamingoNXtNet.RDK
     }
 
     /// <summary>
-    /// Used only by Clone, so the view, window and render parameters start out null.
+    /// Used only by Clone, so the view, window and render parameters start out null until CopyFrom.
     /// </summary>
     private RDKImage()
     {
@@ -189,8 +189,8 @@ namespace FlamingoNXtNet.RDK
     /// <returns>New image is success; othrewise null.</returns>
     public RDKImage Clone()
     {
-      // Only the bitmap and the view are copied. The render window and render parameters of the
-      // clone stay null.
+      // Only the bitmap, the view and the render parameters are copied. The render window of the
+      // clone stays null.
       RDKImage newImage = null;
 
       try
@@ -198,7 +198,7 @@ namespace FlamingoNXtNet.RDK
         newImage = new RDKImage();
         newImage.CopyFrom(this);
       }
-      catch {} // do not react or print message; just return null;
+      catch { newImage = null; } // do not react or print message; just return null;
 
       return newImage;
     }
@@ -216,6 +216,7 @@ namespace FlamingoNXtNet.RDK
                                         src.m_Bitmap.PixelFormat);
 
         m_View = src.m_View;
+        m_RenderParams = src.m_RenderParams;
       }
     }
 
@@ -513,9 +514,10 @@ namespace FlamingoNXtNet.RDK
               int iByteDepth = bpp / 8;
               if (iByteDepth >= 3)
               {
-                  // With a positive stride the row is flipped, so y counts from the bottom row.
-                  // Example: height 100 and y 0 read row 99.
-                  int iLine = (Inverted ? y : (Height - y - 1));
+                  // With a positive stride the rows run top-down, as Bitmap.GetPixel counts them;
+                  // only an inverted stride counts y from the bottom row.
+                  // Example: height 100 and y 0 read row 0, or row 99 when inverted.
+                  int iLine = (Inverted ? (Height - y - 1) : y);
 
                   byte* p = pLockBits + (iLine * iLineLength + iByteDepth * x);
                   // GDI+ stores 24 and 32 bit pixels as blue, green, red, alpha, so red is at
@@ -693,7 +695,7 @@ namespace FlamingoNXtNet.RDK
               return false;
             }
             // Converts the distance to document units.
-            fValueOut *= (float)FlamingoViewWnd.RenderParams.ToDocScale;
+            fValueOut *= (float)RenderParams.ToDocScale;
           } break;
 
         case RDKImage.BufferType.material:
