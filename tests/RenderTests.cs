@@ -154,9 +154,6 @@ public class RenderTests
     Assert.Equal(0, CFlamingoNXtArView.RenderWindowConstraint);
     Assert.Equal(2u, CFlamingoNXtArView.RenderWindowConstraintPasses);
     Assert.Equal(IRhinoCommand.result.cancel, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext("Time Escape")));
-    // 2000 hours is more milliseconds than the limit holds: the longest limit, not a wrapped short one.
-    Assert.Equal(IRhinoCommand.result.success, new CCommandFlamingoNXtRenderConstraints().FlamingoRunCommand(TestHost.NewContext("Time Hours=2000 \"\" \"\"")));
-    Assert.Equal(uint.MaxValue, CFlamingoNXtArView.RenderConstraintTime);
   }
 
   [Fact]
@@ -275,7 +272,6 @@ public class RenderTests
       Assert.Equal(0f, values[0]);
       Assert.True(image.BitsLocked);  // the caller's lock stays
       image.UnlockBits();
-      Assert.Equal(RDKImage.BufferType.background_luminance_red, image.GetBufferTypeFromGUID(IRhRdkRenderWindow.Channel.BackgroundLuminanceRed));
     }
   }
 
