@@ -180,7 +180,7 @@ namespace MIROZO.WinForms
 
       if (m_bGotFocus)
       {
-        ControlPaint.DrawFocusRectangle(pevent.Graphics, new Rectangle(xpos + 4, ypos + 4, width - 8, height - 8));
+        ControlPaint.DrawFocusRectangle(pevent.Graphics, new Rectangle(4, 4, m_btn.Width - 8, m_btn.Height - 8));
       }
 
       return true;

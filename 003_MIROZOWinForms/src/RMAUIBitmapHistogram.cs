@@ -348,6 +348,10 @@ namespace MIROZO.WinForms
 				if(components != null) {
 					components.Dispose();
 				}
+				if(m_ScaleBitmap != null) {
+					m_ScaleBitmap.Dispose();
+					m_ScaleBitmap = null;
+				}
 			}
 			base.Dispose(disposing);
 		}

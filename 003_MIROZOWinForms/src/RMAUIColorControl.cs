@@ -125,7 +125,11 @@ namespace MIROZO.WinForms
 		/// </summary>
 		public void SetRGB(float r, float g, float b)
 		{
+			// The guard is cleared so the wheel's own change event adds no second notification.
+			bool bTemp = m_bDoChanged;
+			m_bDoChanged = false;
 			colorWheel.SetRGB(r, g, b);
+			m_bDoChanged = bTemp;
 			SynchControlsWithColorWheel();
 			FireColorControlColorChangedEvent();
 		}
