@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using MIROZO.WinForms;
 using MIROZO.WinForms.RDK;
@@ -98,6 +99,9 @@ public class WinFormsTests
         Assert.StartsWith("Seattle", CRhRdkCity.FindNearest(47.5, -122.0).Name);
         Assert.StartsWith("London", CRhRdkCity.FindNearest(51.4, 0.0).Name);
         Assert.StartsWith("Sydney", CRhRdkCity.FindNearest(-33.9, 151.0).Name);
+        CRhRdkCity harare = CRhRdkCity.FindNearest(-17.8, 31.0);
+        Assert.StartsWith("Harare", harare.Name);
+        Assert.Equal(2.0, harare.TimeZone);
     }
 
     [Fact]
@@ -162,5 +166,81 @@ public class WinFormsTests
         Assert.Equal(new[] { "B:", "G:", "H:", "R:", "S:", "V:" }, table.Controls.OfType<Label>().Select(l => l.Text).OrderBy(t => t));
         color.SetRGB(1f, 0f, 0f);
         Assert.Equal(Color.Red.ToArgb(), color.GetColor().ToArgb());
+    }
+
+    static Bitmap Paint(Control c)
+    {
+        var bmp = new Bitmap(c.Width, c.Height);
+        c.DrawToBitmap(bmp, new Rectangle(Point.Empty, c.Size));
+        return bmp;
+    }
+
+    [Fact]
+    public void AzimuthDialShadesTheViewConeBetweenItsLines()
+    {
+        // Without the Y axis as base, angles turn clockwise: the cone from 0 to PI/2 is the upper right quarter.
+        var az = new AzDisplayButton { Size = new Size(100, 100), DrawGrid = false, UseYAxisAsBase = false, Azimuth = (float)Math.PI };
+        az.ViewStart = 0;
+        az.ViewEnd = (float)Math.PI / 2;
+        using (Bitmap bmp = Paint(az))
+            Assert.True(bmp.GetPixel(79, 21).R > bmp.GetPixel(21, 21).R + 10);
+    }
+
+    class DraggedImage : RMAUIBackgroundImageUserControl
+    {
+        public void Drag(int x0, int y0, int x1, int y1)
+        {
+            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
+            OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, y1, 0));
+        }
+    }
+
+    [Fact]
+    public void BackgroundImageIsPaintedDraggedAndTiled()
+    {
+        // The scene is the middle third of a 301 x 301 control: 100 to 200 both ways.
+        var blue = new Bitmap(100, 100);
+        using (Graphics g = Graphics.FromImage(blue))
+            g.Clear(Color.Blue);
+        var image = new DraggedImage { Size = new Size(301, 301), BitmapToPlace = blue };
+        using (Bitmap bmp = Paint(image))
+            Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(150, 150).ToArgb());
+
+        image.Drag(150, 200, 150, 230);  // the bottom border, 30 pixels down
+        Assert.Equal(new[] { 100f, 230f }, new[] { image.ImageRectangle.Top, image.ImageRectangle.Bottom });
+
+        // A one pixel tall control gives an empty picture; painting its tiles must still end.
+        var tiles = new Thread(() => Paint(new RMAUIBackgroundImageUserControl { Size = new Size(100, 1), TileImage = true }).Dispose()) { IsBackground = true };
+        tiles.Start();
+        Assert.True(tiles.Join(10000));
+    }
+
+    class DraggedWidth : ImageWidthButton
+    {
+        public void Drag(int x0, int y0, int x1, int y1)
+        {
+            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
+            OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, y1, 0));
+        }
+    }
+
+    [Fact]
+    public void ImageWidthFlagsCanBeDragged()
+    {
+        // Dial centre (55, 55); the start flag sits half the width angle clockwise from the top,
+        // its triangle centred near (80, 13). Dragging it to 1 radian widens the angle to 1.5.
+        var width = new DraggedWidth { Padding = Padding.Empty, Size = new Size(110, 110), WidthAngle = 1.0f };
+        width.Drag(80, 13, 89, 33);
+        Assert.InRange(width.WidthAngle, 1.4f, 1.6f);
+    }
+
+    [Fact]
+    public void ColorWheelShrunkToNoWidthStillTakesAColor()
+    {
+        var wheel = new RMAUIColorWheel { Size = new Size(50, 50) };
+        wheel.CreateControl();
+        wheel.Width = 0;
+        wheel.SetRGB(1.0, 0.0, 0.0);
+        Assert.Equal(Color.Red.ToArgb(), wheel.GetColor().ToArgb());
     }
 }

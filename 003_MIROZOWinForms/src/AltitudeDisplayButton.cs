@@ -213,10 +213,8 @@ namespace MIROZO.WinForms {
             ln = (float)Math.Cos (Altitude) * radius;
             lg = -(float)Math.Sin (Altitude) * radius;
 
-            // The tip is placed relative to X 0 and a pivot Y of radius+AlBorder instead of ptLC.
-            // This matches ptLC only when the square sits at the client origin, which holds for
-            // the X but assumes the height comes out as 2*(radius+AlBorder).
-            PointF ptTracking = new PointF (ln, lg+radius+AlBorder);
+            // The tip is placed relative to the pivot ptLC.
+            PointF ptTracking = new PointF (ptLC.X + ln, ptLC.Y + lg);
 
             g.DrawLine (pen, ptLC, ptTracking);
 
@@ -229,9 +227,7 @@ namespace MIROZO.WinForms {
             lv.Rotate (Math.PI / 2);
             lv.Unitize ();
             PointF pt2 = (lv * HotSpotRadius).PlusPoint (pt1);
-            // pt3 is one unit, not HotSpotRadius, from the base midpoint, so the triangle is
-            // lopsided toward pt2.
-            PointF pt3 = (-lv).PlusPoint (pt1);
+            PointF pt3 = (-lv * HotSpotRadius).PlusPoint (pt1);
 
             using (GraphicsPath gp = new GraphicsPath ()) {
                 gp.AddLine (ptLC, pt2);
@@ -281,9 +277,9 @@ namespace MIROZO.WinForms {
 
             clientSize = MakeClientRectSquare (ClientRectangle);
             zeroX = 0;
-            // The pivot is at X 0 and half the computed rectangle's height. Screen Y is flipped so
-            // that above the pivot gives a positive angle.
-            zeroY = RMAUI_Util.Round (clientSize.Height) >> 1;
+            // The pivot is at X 0 and the middle of the computed rectangle, as painted. Screen Y is
+            // flipped so that above the pivot gives a positive angle.
+            zeroY = RMAUI_Util.Round (clientSize.Top) + (RMAUI_Util.Round (clientSize.Height) >> 1);
             sx = e.X - zeroX;
             sy = zeroY - e.Y;
             // Atan2 gives (-PI, PI]; SetAltitude then clamps it, so a point left of the pivot

@@ -123,8 +123,8 @@ namespace MIROZO.WinForms {
         }
 
         /// <summary>
-        /// When true, angles run clockwise from the top of the dial; when false they run
-        /// counter-clockwise.
+        /// When true, angles run counter-clockwise from the top of the dial; when false they run
+        /// clockwise.
         /// </summary>
         public bool UseYAxisAsBase {
             get { return m_bUseYAxisAsBase; }
@@ -277,9 +277,7 @@ namespace MIROZO.WinForms {
                     lv.Rotate (Math.PI / 2);
                     lv.Unitize ();
                     PointF pt2 = (lv * HotSpotRadius).PlusPoint (pt1);
-                    // pt3 is offset by one unit instead of HotSpotRadius, so the arrowhead is not
-                    // symmetric.
-                    PointF pt3 = (-lv).PlusPoint (pt1);
+                    PointF pt3 = (-lv * HotSpotRadius).PlusPoint (pt1);
 
                     using (GraphicsPath gp = new GraphicsPath ()) {
                         gp.AddLine (ptCenter, pt2);
@@ -359,8 +357,8 @@ namespace MIROZO.WinForms {
                 PointF ptEnd = (aLine2 * radius).PlusPoint (ptCenter);
 
                 gp.AddLine (ptCenter, ptStart);
-                float startArcAngle = ComputeDrawArcAngle (ViewStart);
-                float endArcAngle = ComputeDrawArcAngle (ViewEnd);
+                float startArcAngle = ComputeDrawArcAngle (UseYAxisAsBase ? ViewStart : -ViewStart);
+                float endArcAngle = ComputeDrawArcAngle (UseYAxisAsBase ? ViewEnd : -ViewEnd);
                 // GDI+ arcs start at the +X axis and run clockwise. The arc runs from the end
                 // angle through (start - end) to meet the lines to ptStart and ptEnd.
                 gp.AddArc (r, RMAUI_Util.RadianToDegree (endArcAngle), RMAUI_Util.RadianToDegree (startArcAngle - endArcAngle));
@@ -375,8 +373,8 @@ namespace MIROZO.WinForms {
         }
 
         /// <summary>
-        /// Converts an angle measured clockwise from the top into a GDI+ arc angle: 1.5*PI - f. For
-        /// example, 0 gives 270 degrees, which is straight up.
+        /// Converts an angle measured counter-clockwise from the top into a GDI+ arc angle: 1.5*PI - f.
+        /// For example, 0 gives 270 degrees, which is straight up.
         /// </summary>
         protected float ComputeDrawArcAngle (float f) {
             return (float)(Math.PI * 1.5 - f);

@@ -29,7 +29,7 @@ namespace MIROZO.WinForms {
         private bool m_bDrawWhiteHotSpot = false;
         private bool m_bDrawArrow = false;
         private bool m_bDrawGrid = true;
-        private int m_FlagSize;
+        private int m_FlagSize = 5;
         private NumericUpDown m_NumericUpDownAzimuthBuddy;
         private NumericUpDown m_NumericUpDownWidthAngleBuddy;
         private bool m_bUpdateAzimuthBuddy = true;
@@ -270,7 +270,7 @@ namespace MIROZO.WinForms {
                     unVector.Rotate(Math.PI * .5);
                     unVector.Unitize();
                     pt1 = (unVector * HotSpotRadius).PlusPoint(ptArrow);
-                    pt2 = ((-unVector)).PlusPoint(ptArrow);
+                    pt2 = ((-unVector) * HotSpotRadius).PlusPoint(ptArrow);
 
                     using (System.Drawing.Drawing2D.GraphicsPath graphicsPath = new System.Drawing.Drawing2D.GraphicsPath())
                     {

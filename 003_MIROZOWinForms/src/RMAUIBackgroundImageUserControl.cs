@@ -251,7 +251,8 @@ namespace MIROZO.WinForms
 				g.DrawImage(m_Data.DisplayBitmap, m_rDrawDestination, 
 							m_rDrawImageSource, GraphicsUnit.Pixel);
 			
-			if(this.TileImage)
+			// A picture with no width or height has no tiles, and the loops below would never end.
+			if(this.TileImage && this.ImageRectangle.Width>0 && this.ImageRectangle.Height>0)
 			{
 				using(Pen gray = new Pen(Color.FromArgb(128, this.Enabled?Color.Red:SystemColors.GrayText))) 
 				{
@@ -461,12 +462,9 @@ namespace MIROZO.WinForms
 				// The offset is multiplied by the scale. For example, an XOffset of 0.5 at XScale
 				// 2 shifts the picture by one full scene width.
 				m_rImage.X += this.SceneRectangle.Width*(m_Data.XOffset*m_Data.XScale);
-				// Vertically the picture is anchored to the scene's bottom, so a larger YScale
-				// makes it grow upward. For example, with the scene at top 100 and height 100,
-				// YScale 2 gives Y = 200 - 200 = 0.
-				m_rImage.Y = this.SceneRectangle.Bottom - 
-					         this.SceneRectangle.Height*m_Data.YScale +
-							 this.SceneRectangle.Height*(m_Data.YOffset*m_Data.YScale);
+				// Vertically likewise, from the scene's top, so a larger YScale makes the picture
+				// grow downward, as dragging its bottom border does.
+				m_rImage.Y += this.SceneRectangle.Height*(m_Data.YOffset*m_Data.YScale);
 			}
 
 			m_Data.RecalcDisplayImage(m_rImage);
@@ -483,9 +481,10 @@ namespace MIROZO.WinForms
 					float y = m_Data.DisplayBitmap.Height;
 					// Selects the part of the display bitmap that lies inside the scene. A
 					// negative XOffset starts the picture left of the scene, so its first x *
-					// -XOffset columns are skipped. A negative YOffset takes the bottom rows.
+					// -XOffset columns are skipped; a negative YOffset likewise skips its first
+					// y * -YOffset rows.
 					m_rDrawImageSource = new Rectangle(m_Data.XOffset<0?(int)(x*-m_Data.XOffset):0,
-						m_Data.YOffset<0?(int)(y - m_rDrawDestination.Height):(int)(m_rDrawDestination.Top - ImageRectangle.Top),
+						m_Data.YOffset<0?(int)(y*-m_Data.YOffset):(int)(m_rDrawDestination.Top - ImageRectangle.Top),
 						(int)m_rDrawDestination.Width,
 						(int)m_rDrawDestination.Height);
 				}
@@ -535,7 +534,7 @@ namespace MIROZO.WinForms
 			set
 			{
 				m_Data.BitmapToPlace = value;
-				m_Data.RecalcDisplayImage(this.ImageRectangle);
+				RecalcLayout(false);
 
 				if(this.Handle!= IntPtr.Zero && this.Visible)
 					this.Refresh();

@@ -256,6 +256,12 @@ namespace MIROZO.WinForms
 
         protected bool CreateWheelBitmap()
         {
+            // A bitmap cannot have no width or height; the old one is kept until the wheel has an area.
+            if (ClientRectangle.Width < 1 || ClientRectangle.Height < 1)
+            {
+                return false;
+            }
+
             //	delete existing bitmap first
             if (WheelBitmap != null)
             {
@@ -980,6 +986,11 @@ namespace MIROZO.WinForms
             if (disposing && (this.components != null))
             {
                 this.components.Dispose();
+            }
+            if (disposing && m_Bitmap != null)
+            {
+                m_Bitmap.Dispose();
+                m_Bitmap = null;
             }
             base.Dispose(disposing);
         }

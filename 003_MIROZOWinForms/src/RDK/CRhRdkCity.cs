@@ -386,7 +386,7 @@ namespace MIROZO.WinForms.RDK
         new CRhRdkCity(  20.4126,  44.7997,  1.0, MIROZO.Localize.MIROZOLocalizeString("Belgrade (Beograd), Serbia / Yugoslavia",269)),
         new CRhRdkCity(  15.3002,  -4.3253,  1.0, MIROZO.Localize.MIROZOLocalizeString("Kinshasa, Zaire",270)),
         new CRhRdkCity(  28.1700, -15.2500,  2.0, MIROZO.Localize.MIROZOLocalizeString("Lusaka, Zambia",271)),
-        new CRhRdkCity(  31.0300, -17.5000,  1.0, MIROZO.Localize.MIROZOLocalizeString("Harare, Zimbabwe",272)),
+        new CRhRdkCity(  31.0300, -17.5000,  2.0, MIROZO.Localize.MIROZOLocalizeString("Harare, Zimbabwe",272)),
         new CRhRdkCity( 162.2500,  11.5000, 12.0, MIROZO.Localize.MIROZOLocalizeString("Eniwetok, Marshall Is.",273)),
         new CRhRdkCity(-175.2460, -21.1309, 13.0, MIROZO.Localize.MIROZOLocalizeString("Nuku'alofa, Tonga",274))
       };
