@@ -172,32 +172,37 @@ public class WinFormsTests
 
     static void KeyUp(Control c, long lParam)
     {
-        var m = Message.Create(c.Handle, 0x0101, IntPtr.Zero, new IntPtr(lParam));
-        typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { m });
+        Protected(c, "WndProc", Message.Create(c.Handle, 0x0101, IntPtr.Zero, new IntPtr(lParam)));
+    }
+
+    /// <summary>Runs the protected Control method named (its override, if any) with one argument.</summary>
+    static void Protected(Control c, string method, object argument)
+    {
+        typeof(Control).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new[] { argument });
+    }
+
+    /// <summary>Presses the left button at (x0, y0), then moves to (x1, y1) or, with no move, releases it there.</summary>
+    static void Mouse(Control c, int x0, int y0, int? x1 = null, int? y1 = null)
+    {
+        Protected(c, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
+        if (x1 == null)
+            Protected(c, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
+        else
+            Protected(c, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, x1.Value, y1.Value, 0));
     }
 
     [Fact]
     public void ExpandablePanelCaptionClickCollapsesAfterAResize()
     {
-        var tab = new ClickableTab { Height = 200 };
+        var tab = new RMAUIExpandableTabCtrlPanelTab { Height = 200 };
         tab.RMAUI_Expanded = false;
         tab.RMAUI_Expanded = true;
         tab.Height = 150;
-        tab.ClickCaption();
+        Mouse(tab, 5, 5);
         Assert.False(tab.RMAUI_Expanded);
         Assert.Equal(tab.TabCaptionRectangle.Height, tab.Height);
-        tab.ClickCaption();
+        Mouse(tab, 5, 5);
         Assert.True(tab.RMAUI_Expanded);
-    }
-
-    class ClickableTab : RMAUIExpandableTabCtrlPanelTab
-    {
-        public void ClickCaption()
-        {
-            var e = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
-            OnMouseDown(e);
-            OnMouseUp(e);
-        }
     }
 
     [Fact]
@@ -242,15 +247,6 @@ public class WinFormsTests
             Assert.True(bmp.GetPixel(79, 21).R > bmp.GetPixel(21, 21).R + 10);
     }
 
-    class DraggedImage : RMAUIBackgroundImageUserControl
-    {
-        public void Drag(int x0, int y0, int x1, int y1)
-        {
-            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
-            OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, y1, 0));
-        }
-    }
-
     [Fact]
     public void BackgroundImageIsPaintedDraggedAndTiled()
     {
@@ -258,11 +254,11 @@ public class WinFormsTests
         var blue = new Bitmap(100, 100);
         using (Graphics g = Graphics.FromImage(blue))
             g.Clear(Color.Blue);
-        var image = new DraggedImage { Size = new Size(301, 301), BitmapToPlace = blue };
+        var image = new RMAUIBackgroundImageUserControl { Size = new Size(301, 301), BitmapToPlace = blue };
         using (Bitmap bmp = Paint(image))
             Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(150, 150).ToArgb());
 
-        image.Drag(150, 200, 150, 230);  // the bottom border, 30 pixels down
+        Mouse(image, 150, 200, 150, 230);  // the bottom border, 30 pixels down
         Assert.Equal(new[] { 100f, 230f }, new[] { image.ImageRectangle.Top, image.ImageRectangle.Bottom });
 
         // A one pixel tall control gives an empty picture; painting its tiles must still end.
@@ -271,22 +267,13 @@ public class WinFormsTests
         Assert.True(tiles.Join(10000));
     }
 
-    class DraggedWidth : ImageWidthButton
-    {
-        public void Drag(int x0, int y0, int x1, int y1)
-        {
-            OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x0, y0, 0));
-            OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, y1, 0));
-        }
-    }
-
     [Fact]
     public void ImageWidthFlagsCanBeDragged()
     {
         // Dial centre (55, 55); the start flag sits half the width angle clockwise from the top,
         // its triangle centred near (80, 13). Dragging it to 1 radian widens the angle to 1.5.
-        var width = new DraggedWidth { Padding = Padding.Empty, Size = new Size(110, 110), WidthAngle = 1.0f };
-        width.Drag(80, 13, 89, 33);
+        var width = new ImageWidthButton { Padding = Padding.Empty, Size = new Size(110, 110), WidthAngle = 1.0f };
+        Mouse(width, 80, 13, 89, 33);
         Assert.InRange(width.WidthAngle, 1.4f, 1.6f);
     }
 
