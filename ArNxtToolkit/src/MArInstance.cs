@@ -14,33 +14,33 @@ namespace ArNxtToolkit
 		public unsafe MArInstance()
 		{	
 			this.m_bDoDelete = true;
-			CArInstance * ptr;
+			CArInstance * pNewInstance;
 			unsafe
 			{
-				CArInstance * ptr2 = (CArInstance *)((void *)OperatorStubs.op_new(4u));
-				bool flag = false;
+				CArInstance * pMemory = (CArInstance *)((void *)OperatorStubs.op_new(4u));
+				bool bConstructed = false;
 				try
 				{
-					if (ptr2 != null)
+					if (pMemory != null)
 					{
-						ptr = CArInstance.COMINT__ctor(ptr2);
+						pNewInstance = CArInstance.COMINT__ctor(pMemory);
 					}
 					else
 					{
-						ptr = null;
+						pNewInstance = null;
 					}
-					flag = true;
+					bConstructed = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)ptr2);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
 					}
 				}
 			}
-			this.m_ptr = ptr;
-			this.m_cptr = ptr;
+			this.m_ptr = pNewInstance;
+			this.m_cptr = pNewInstance;
 		}
 		
 		protected unsafe MArInstance(ValueType s) 

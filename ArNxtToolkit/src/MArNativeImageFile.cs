@@ -14,33 +14,33 @@ namespace ArNxtToolkit
 		public unsafe MArNativeImageFile()
 		{
 			this.m_bDoDelete = true;
-			CArNativeImageFile * ptr;
+			CArNativeImageFile * pNewImageFile;
 			unsafe
 			{
-				CArNativeImageFile * ptr2 = (CArNativeImageFile *)((void *)OperatorStubs.op_new(180u));
-				bool flag = false;
+				CArNativeImageFile * pMemory = (CArNativeImageFile *)((void *)OperatorStubs.op_new(180u));
+				bool bConstructed = false;
 				try
 				{
-					if (ptr2 != null)
+					if (pMemory != null)
 					{
-						ptr = CArNativeImageFile.COMINT__ctor(ptr2);
+						pNewImageFile = CArNativeImageFile.COMINT__ctor(pMemory);
 					}
 					else
 					{
-						ptr = null;
+						pNewImageFile = null;
 					}
-					flag = true;
+					bConstructed = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)ptr2);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
 					}
 				}
 			}
-			this.m_ptr = ptr;
-			this.m_cptr = ptr;
+			this.m_ptr = pNewImageFile;
+			this.m_cptr = pNewImageFile;
 		}
 		
 		/// <summary>

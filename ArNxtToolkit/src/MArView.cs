@@ -12,38 +12,38 @@ namespace ArNxtToolkit
 		public unsafe MArView(MArDoc doc)
 		{	
 			this.m_bDoDelete = true;
-			CNativeArView * ptr;
+			CNativeArView * pNewView;
 			unsafe
 			{
 				// Raw storage is allocated first and then constructed in place. If construction
-				// throws, flag stays false and the finally block releases that storage so it does
+				// throws, bConstructed stays false and the finally block releases that storage so it does
 				// not leak.
-				CNativeArView * ptr2 = (CNativeArView *)((void *)OperatorStubs.op_new(476u));
-				bool flag = false;
+				CNativeArView * pMemory = (CNativeArView *)((void *)OperatorStubs.op_new(476u));
+				bool bConstructed = false;
 				try
 				{
-					if (ptr2 != null)
+					if (pMemory != null)
 					{
-						ptr = CNativeArView.COMINT__ctor(ptr2, doc, this);
+						pNewView = CNativeArView.COMINT__ctor(pMemory, doc, this);
 					}
 					else
 					{
 						// If allocation returns null, both pointers end up null.
-						ptr = null;
+						pNewView = null;
 					}
-					flag = true;
+					bConstructed = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)ptr2);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
 					}
 				}
 			}
 			// Both pointers are set, so this wrapper can both read and write.
-			this.m_ptr = (CArView *)ptr;
-			this.m_cptr = (CArView *)ptr;
+			this.m_ptr = (CArView *)pNewView;
+			this.m_cptr = (CArView *)pNewView;
 		}
 		
 		/// <summary>
