@@ -14,7 +14,7 @@ namespace ArNxtToolkit {
         private MArMaterial m_material = new MArMaterial();
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>

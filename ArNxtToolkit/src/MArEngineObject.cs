@@ -80,7 +80,7 @@ namespace ArNxtToolkit {
         /// </summary>
         internal unsafe void ReleaseNative() {
             if (m_ptr != null && m_bDoDelete) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;

@@ -23,7 +23,7 @@ namespace ArNxtToolkit {
         }
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_cptr); }
+            get { return new System.IntPtr(m_cptr); }
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace ArNxtToolkit
 			CArInstance * pNewInstance;
 			unsafe
 			{
-				CArInstance * pMemory = (CArInstance *)((void *)OperatorStubs.op_new(4u));
+				CArInstance * pMemory = (CArInstance *)OperatorStubs.op_new((uint)sizeof(CArInstance));
 				bool bConstructed = false;
 				try
 				{
@@ -35,7 +35,7 @@ namespace ArNxtToolkit
 				{
 					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, pMemory);
 					}
 				}
 			}
@@ -131,7 +131,7 @@ namespace ArNxtToolkit
 				IntPtr result;
 				unsafe
 				{
-					result = (IntPtr)((void *)this.m_cptr);
+					result = (IntPtr)this.m_cptr;
 				}
 				return result;
 			}
@@ -150,7 +150,7 @@ namespace ArNxtToolkit
 			}
 			if (ptr != null && this.m_bDoDelete)
 			{
-				OperatorStubs.op_delete((void *)ptr);
+				OperatorStubs.op_delete(ptr);
 			}
 			this.m_bDoDelete = false;
 			unsafe
@@ -174,7 +174,7 @@ namespace ArNxtToolkit
 			}
 			if (ptr != null && this.m_bDoDelete)
 			{
-				OperatorStubs.op_delete((void *)ptr);
+				OperatorStubs.op_delete(ptr);
 			}
 			this.m_bDoDelete = false;
 			unsafe
@@ -261,7 +261,7 @@ namespace ArNxtToolkit
 			get
 			{
 				float * c = stackalloc float[4];
-				NativeMethods.ArObj_GetC((void *)this.m_cptr, "Color", c);
+				NativeMethods.ArObj_GetC(this.m_cptr, "Color", c);
 				return new ArNxtColor(c[0], c[1], c[2], c[3]);
 			}
 			set
@@ -270,7 +270,7 @@ namespace ArNxtToolkit
 				if (ptr == null) {
 					throw new ConstException("MArInstance", "setColor");
 				}
-				NativeMethods.ArObj_SetC((void *)ptr, "Color", value.m_r, value.m_g, value.m_b, value.m_a);
+				NativeMethods.ArObj_SetC(ptr, "Color", value.m_r, value.m_g, value.m_b, value.m_a);
 			}
 		}
 

@@ -39,7 +39,7 @@ namespace ArNxtToolkit {
             // Allocate 0x78 raw bytes, then run the native constructor in place. If construction
             // throws, the finally block returns the raw memory. If allocation yields null, the
             // wrapper keeps null pointers and owns nothing to free.
-            pMemory = (CArMapping*)NativeMethods.OperatorNew(0x78u);
+            pMemory = (CArMapping*)NativeMethods.OperatorNew((uint)sizeof(CArMapping));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -52,7 +52,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMapping;
@@ -148,7 +148,7 @@ namespace ArNxtToolkit {
         public unsafe IntPtr InternalPointer {
             get {
                 System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
+                local_temp = new System.IntPtr(m_cptr);
                 return local_temp;
             }
         }
@@ -164,7 +164,7 @@ namespace ArNxtToolkit {
                 if (m_bDoDelete) {
                     local_dptr = m_ptr;
                     NativeMethods.ArMapping__ArMapping(local_dptr);
-                    NativeMethods.OperatorDelete((void*)local_dptr);
+                    NativeMethods.OperatorDelete(local_dptr);
                 }
             }
             m_bDoDelete = false;
@@ -184,7 +184,7 @@ namespace ArNxtToolkit {
                 if (m_bDoDelete) {
                     local_dptr = m_ptr;
                     NativeMethods.ArMapping__ArMapping(local_dptr);
-                    NativeMethods.OperatorDelete((void*)local_dptr);
+                    NativeMethods.OperatorDelete(local_dptr);
                 }
             }
             m_bDoDelete = false;

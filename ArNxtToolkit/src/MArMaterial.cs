@@ -88,7 +88,7 @@ namespace ArNxtToolkit {
             CArMaterial* pNewMaterial;
             CArMaterial* pMemory;
             
-            pMemory = (CArMaterial*)NativeMethods.OperatorNew(0x230u);
+            pMemory = (CArMaterial*)NativeMethods.OperatorNew((uint)sizeof(CArMaterial));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -101,7 +101,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMaterial;
@@ -113,7 +113,7 @@ namespace ArNxtToolkit {
             CArMaterial* pNewMaterial;
             CArMaterial* pMemory;
             
-            pMemory = (CArMaterial*)NativeMethods.OperatorNew(0x230u);
+            pMemory = (CArMaterial*)NativeMethods.OperatorNew((uint)sizeof(CArMaterial));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -126,7 +126,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMaterial;
@@ -217,7 +217,7 @@ namespace ArNxtToolkit {
         public unsafe IntPtr InternalPointer {
             get {
                 System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
+                local_temp = new System.IntPtr(m_cptr);
                 return local_temp;
             }
         }

@@ -180,7 +180,7 @@ namespace ArNxtToolkit {
             if (m_ptr != null && m_bDoDelete) {
                 local_dptr = m_ptr;
                 NativeMethods.ArMaterial__ArMaterial(local_dptr);
-                NativeMethods.OperatorDelete((void*)local_dptr);
+                NativeMethods.OperatorDelete(local_dptr);
             }
             m_bDoDelete = false;
             m_ptr = null;

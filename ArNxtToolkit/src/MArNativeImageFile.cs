@@ -17,7 +17,7 @@ namespace ArNxtToolkit
 			CArNativeImageFile * pNewImageFile;
 			unsafe
 			{
-				CArNativeImageFile * pMemory = (CArNativeImageFile *)((void *)OperatorStubs.op_new(180u));
+				CArNativeImageFile * pMemory = (CArNativeImageFile *)OperatorStubs.op_new(180u);
 				bool bConstructed = false;
 				try
 				{
@@ -35,7 +35,7 @@ namespace ArNxtToolkit
 				{
 					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, pMemory);
 					}
 				}
 			}
@@ -1353,7 +1353,7 @@ namespace ArNxtToolkit
 				IntPtr result;
 				unsafe
 				{
-					result = (IntPtr)((void *)this.m_cptr);
+					result = (IntPtr)this.m_cptr;
 				}
 				return result;
 			}

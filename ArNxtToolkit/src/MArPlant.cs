@@ -19,7 +19,7 @@ namespace ArNxtToolkit {
         }
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_cptr); }
+            get { return new System.IntPtr(m_cptr); }
         }
 
         public string Type() { return GetS("Type"); }
@@ -111,7 +111,7 @@ namespace ArNxtToolkit {
         private MArPlantDef m_def;
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>

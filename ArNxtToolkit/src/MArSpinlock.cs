@@ -96,7 +96,7 @@ namespace ArNxtToolkit {
         public unsafe IntPtr InternalPointer {
             get {
                 System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
+                local_temp = new System.IntPtr(m_cptr);
                 return local_temp;
             }
         }
@@ -121,7 +121,7 @@ namespace ArNxtToolkit {
             // Only an owning, writable wrapper frees the memory. Pointers are cleared afterwards,
             // so repeated disposal does nothing.
             if ((m_ptr != null) && (m_bDoDelete)) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;
@@ -133,7 +133,7 @@ namespace ArNxtToolkit {
         
         private unsafe void FinalizeNative() {
             if ((m_ptr != null) && (m_bDoDelete)) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;

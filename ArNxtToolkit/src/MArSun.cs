@@ -20,7 +20,7 @@ namespace ArNxtToolkit {
         }
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_cptr); }
+            get { return new System.IntPtr(m_cptr); }
         }
 
         public bool On { get { return GetB("On"); } set { SetB("On", value); } }

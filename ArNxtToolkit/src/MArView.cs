@@ -18,7 +18,7 @@ namespace ArNxtToolkit
 				// Raw storage is allocated first and then constructed in place. If construction
 				// throws, bConstructed stays false and the finally block releases that storage so it does
 				// not leak.
-				CNativeArView * pMemory = (CNativeArView *)((void *)OperatorStubs.op_new(476u));
+				CNativeArView * pMemory = (CNativeArView *)OperatorStubs.op_new((uint)sizeof(CNativeArView));
 				bool bConstructed = false;
 				try
 				{
@@ -37,7 +37,7 @@ namespace ArNxtToolkit
 				{
 					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)pMemory);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, pMemory);
 					}
 				}
 			}
@@ -189,7 +189,7 @@ namespace ArNxtToolkit
 				IntPtr result;
 				unsafe
 				{
-					result = (IntPtr)((void *)this.m_cptr);
+					result = (IntPtr)this.m_cptr;
 				}
 				return result;
 			}

@@ -266,7 +266,7 @@ namespace ArNxtToolkit
 			if (ptr != null && this.m_bDoDelete)
 			{
 				NativeMethods.ArView_StopRaytracing((CNativeArView *)ptr);
-				OperatorStubs.op_delete((void *)ptr);
+				OperatorStubs.op_delete(ptr);
 			}
 			this.m_bDoDelete = false;
 			this.m_ptr = null;

@@ -11,7 +11,7 @@ namespace ArNxtToolkit {
     public class MArXmlWriter : MArDisposableObject<CArXmlWriter>
     {
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace ArNxtToolkit {
     public class MArXmlReader : MArDisposableObject<CArXmlReader>
     {
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>
