@@ -147,9 +147,7 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr(m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 
@@ -213,13 +211,11 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Init(int iType) {
             CArMapping* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMapping", "Init");
             }
-            local_return = NativeMethods.ArMapping_Init(local_ptr,iType,0,0,0,0);
-            return local_return;
+            return NativeMethods.ArMapping_Init(local_ptr,iType,0,0,0,0);
         }
 
         
@@ -309,11 +305,7 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Type {
             get {
-                int local_ret;
-                CArMapping* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(int*)(((byte*) local_ptr) + 0x30);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x30);
             }
             set {
                 CArMapping* local_ptr;
@@ -328,13 +320,9 @@ namespace ArNxtToolkit {
         public unsafe bool HasMatrix {
             [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
             get {
-                bool local_ret;
-                CArMapping* local_ptr;
-                local_ptr = m_cptr;
                 // True only when the int at 0x34 is positive. Zero and negative values read as
                 // false.
-                local_ret = *(int*)(((byte*) local_ptr) + 0x34) > 0;
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x34) > 0;
             }
         }
 

@@ -216,9 +216,7 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr(m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 
@@ -238,9 +236,7 @@ namespace ArNxtToolkit {
         
         public unsafe int NodeType {
             get {
-                int local_return;
-                local_return = NativeMethods.ArMaterial_iGetNodeType(m_cptr);
-                return local_return;
+                return NativeMethods.ArMaterial_iGetNodeType(m_cptr);
             }
         }
 
@@ -267,20 +263,17 @@ namespace ArNxtToolkit {
         
         public unsafe int Prune(int iChild) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Prune");
             }
-            local_return = NativeMethods.ArMaterial_Prune(local_ptr,iChild);
-            return local_return;
+            return NativeMethods.ArMaterial_Prune(local_ptr,iChild);
         }
 
         
         public unsafe int Replace(MArMaterial pArMat) {
             CArMaterial* local_ptr;
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Replace");
@@ -292,14 +285,12 @@ namespace ArNxtToolkit {
             } else {
                 local_ptr = null;
             }
-            local_return = NativeMethods.ArMaterial_Replace(local_this_ptr,local_ptr);
-            return local_return;
+            return NativeMethods.ArMaterial_Replace(local_this_ptr,local_ptr);
         }
 
         
         public unsafe int Read(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
             CArXmlNode* local_ptr_0;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
@@ -313,8 +304,7 @@ namespace ArNxtToolkit {
                 } else {
                     local_ptr_0 = null;
                 }
-                local_return = NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_ptr_0);
             }
             return 0;
         }
@@ -322,7 +312,6 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadI(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
             CArXmlNode* local_ptr_0;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
@@ -334,8 +323,7 @@ namespace ArNxtToolkit {
                 } else {
                     local_ptr_0 = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_ptr_0);
             }
             return 0;
         }
@@ -343,7 +331,6 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadLeaf(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
             CArXmlNode* local_ptr_0;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
@@ -355,8 +342,7 @@ namespace ArNxtToolkit {
                 } else {
                     local_ptr_0 = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_ptr_0);
             }
             return 0;
         }
@@ -364,7 +350,6 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadNode(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
             CArXmlNode* local_ptr_0;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
@@ -376,8 +361,7 @@ namespace ArNxtToolkit {
                 } else {
                     local_ptr_0 = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_ptr_0);
             }
             return 0;
         }
@@ -386,7 +370,6 @@ namespace ArNxtToolkit {
         public unsafe int Write(MArXmlWriter pWriter,
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bRoot) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Write");
@@ -394,8 +377,7 @@ namespace ArNxtToolkit {
             // A null writer returns 0 without calling native code. bRoot is passed as 1 or 0.
             // WriteLeaf and WriteNode behave the same way.
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_Write(local_this_ptr,pWriter.m_ptr,bRoot ? 1 : 0);
-                return local_return;
+                return NativeMethods.ArMaterial_Write(local_this_ptr,pWriter.m_ptr,bRoot ? 1 : 0);
             }
             return 0;
         }
@@ -403,14 +385,12 @@ namespace ArNxtToolkit {
         
         public unsafe int WriteLeaf(MArXmlWriter pWriter) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "WriteLeaf");
             }
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_WriteLeaf(local_this_ptr,pWriter.m_ptr);
-                return local_return;
+                return NativeMethods.ArMaterial_WriteLeaf(local_this_ptr,pWriter.m_ptr);
             }
             return 0;
         }
@@ -418,14 +398,12 @@ namespace ArNxtToolkit {
         
         public unsafe int WriteNode(MArXmlWriter pWriter) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "WriteNode");
             }
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_WriteNode(local_this_ptr,pWriter.m_ptr);
-                return local_return;
+                return NativeMethods.ArMaterial_WriteNode(local_this_ptr,pWriter.m_ptr);
             }
             return 0;
         }
@@ -448,49 +426,37 @@ namespace ArNxtToolkit {
         
         public unsafe int ThumbnailSize {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // Int at offset 0x22c.
-                local_ret = *(int*)(((byte*) local_ptr) + 0x22c);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x22c);
             }
         }
 
         public unsafe int SetMaterialTreePtr(uint iLevel, uint iPath) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "SetMaterialTreePtr");
             }
-            local_return = NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,iLevel,iPath);
-            return local_return;
+            return NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,iLevel,iPath);
         }
 
         public unsafe int SetMaterialTreePtr(MArMaterial.kPtrPos kWhere) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "SetMaterialTreePtr");
             }
             // The cast relies on kPtrPos having the same numeric values as CArMaterial.PtrPos.
-            local_return = NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,(CArMaterial.PtrPos)kWhere);
-            return local_return;
+            return NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,(CArMaterial.PtrPos)kWhere);
         }
 
         
         
         public unsafe uint PtrPath {
             get {
-                uint local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // 16-bit unsigned value at 0x224 widened to uint, so results stay in 0..65535.
                 // PtrLevel reads the neighbouring value at 0x226.
-                local_ret = *(ushort*)(((byte*) local_ptr) + 0x224);
-                return local_ret;
+                return *(ushort*)(((byte*) m_cptr) + 0x224);
             }
         }
 
@@ -498,11 +464,7 @@ namespace ArNxtToolkit {
         
         public unsafe uint PtrLevel {
             get {
-                uint local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(ushort*)(((byte*) local_ptr) + 0x226);
-                return local_ret;
+                return *(ushort*)(((byte*) m_cptr) + 0x226);
             }
         }
 
@@ -510,13 +472,9 @@ namespace ArNxtToolkit {
         
         public unsafe int PreviewGeometry {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // Int at offset 4. Setters name their exceptions with a "set" prefix, such as
                 // "setPreviewGeometry".
-                local_ret = *(int*)(((byte*) local_ptr) + 4);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 4);
             }
             set {
                 CArMaterial* local_ptr;
@@ -532,11 +490,7 @@ namespace ArNxtToolkit {
         
         public unsafe float PreviewScale {
             get {
-                float local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(float*)(((byte*) local_ptr) + 8);
-                return local_ret;
+                return *(float*)(((byte*) m_cptr) + 8);
             }
             set {
                 CArMaterial* local_ptr;
@@ -555,11 +509,7 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Template {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(int*)(((byte*) local_ptr) + 0xc);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0xc);
             }
             set {
                 CArMaterial* local_ptr;
@@ -573,9 +523,7 @@ namespace ArNxtToolkit {
 
         
         public string ToXMLString() {
-            string local_return;
-            local_return = ToXMLString(true);
-            return local_return;
+            return ToXMLString(true);
         }
 
         /// <summary>

@@ -1350,12 +1350,7 @@ namespace ArNxtToolkit
 			
 			get
 			{
-				IntPtr result;
-				unsafe
-				{
-					result = (IntPtr)this.m_cptr;
-				}
-				return result;
+				return (IntPtr)this.m_cptr;
 			}
 		}
 	

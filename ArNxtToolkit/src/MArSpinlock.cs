@@ -95,9 +95,7 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr(m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 

@@ -186,12 +186,7 @@ namespace ArNxtToolkit
 			
 			get
 			{
-				IntPtr result;
-				unsafe
-				{
-					result = (IntPtr)this.m_cptr;
-				}
-				return result;
+				return (IntPtr)this.m_cptr;
 			}
 		}
 
