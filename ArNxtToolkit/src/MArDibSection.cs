@@ -54,7 +54,7 @@ namespace ArNxtToolkit {
 
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         ~MArDibSection() {

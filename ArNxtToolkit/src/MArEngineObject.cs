@@ -110,7 +110,7 @@ namespace ArNxtToolkit {
 
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         ~MArDisposableObject() {

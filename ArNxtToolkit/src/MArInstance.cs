@@ -185,9 +185,9 @@ namespace ArNxtToolkit
 				return null;
 			}
 			if (isConst) {
-				return new MArInstance((CArInstance *)ptr.ToPointer(), (object)null);
+				return new MArInstance((CArInstance *)ptr.ToPointer(), null);
 			}
-			return new MArInstance((CArInstance *)ptr.ToPointer(), doDelete, (object)null);
+			return new MArInstance((CArInstance *)ptr.ToPointer(), doDelete, null);
 		}
 
 		[SpecialName]
@@ -223,7 +223,7 @@ namespace ArNxtToolkit
 	
 			get
 			{
-				return (int)this.m_cptr->getAlternateMaterial();
+				return this.m_cptr->getAlternateMaterial();
 			}
 		}
 

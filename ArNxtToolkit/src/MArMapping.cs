@@ -87,7 +87,7 @@ namespace ArNxtToolkit {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
@@ -168,7 +168,7 @@ namespace ArNxtToolkit {
             m_bDoDelete = false;
             m_ptr = null;
             m_cptr = null;
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         
@@ -195,13 +195,13 @@ namespace ArNxtToolkit {
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
             // Zero gives null rather than an empty wrapper.
             if (ptr == System.IntPtr.Zero) {
-                return (MArMapping)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArMapping((CArMapping*)ptr.ToPointer(), (object)null);
+                return new MArMapping((CArMapping*)ptr.ToPointer(), null);
             }
-            return new MArMapping((CArMapping*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArMapping((CArMapping*)ptr.ToPointer(), doDelete, null);
         }
 
         
@@ -342,7 +342,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -161,7 +161,7 @@ namespace ArNxtToolkit {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
@@ -224,13 +224,13 @@ namespace ArNxtToolkit {
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
             if (ptr == System.IntPtr.Zero) {
-                return (MArMaterial)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArMaterial((CArMaterial*)ptr.ToPointer(), (object)null);
+                return new MArMaterial((CArMaterial*)ptr.ToPointer(), null);
             }
-            return new MArMaterial((CArMaterial*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArMaterial((CArMaterial*)ptr.ToPointer(), doDelete, null);
         }
 
         
@@ -541,7 +541,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

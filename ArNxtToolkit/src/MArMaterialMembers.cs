@@ -171,7 +171,7 @@ namespace ArNxtToolkit {
 
         private unsafe void DisposeNative() {
             FinalizeNative();
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         private unsafe void FinalizeNative() {

@@ -1368,10 +1368,10 @@ namespace ArNxtToolkit
 			}
 			if (isConst) {
 				
-				return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), (object)null);
+				return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), null);
 			}
 			
-			return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), doDelete, (object)null);
+			return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), doDelete, null);
 		}
 
 

@@ -40,7 +40,7 @@ namespace ArNxtToolkit {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
@@ -124,7 +124,7 @@ namespace ArNxtToolkit {
             m_bDoDelete = false;
             m_ptr = null;
             m_cptr = null;
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         
@@ -142,13 +142,13 @@ namespace ArNxtToolkit {
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
             [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
             if (ptr == System.IntPtr.Zero) {
-                return (MArSpinlock)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), (object)null);
+                return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), null);
             }
-            return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), doDelete, null);
         }
 
         protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
@@ -163,7 +163,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         ~MArSpinlock() {

@@ -202,9 +202,9 @@ namespace ArNxtToolkit
 			}
 			if (isConst) {
 				
-				return new MArView((CArView *)ptr.ToPointer(), (object)null);
+				return new MArView((CArView *)ptr.ToPointer(), null);
 			}
-			return new MArView((CArView *)ptr.ToPointer(), doDelete, (object)null);
+			return new MArView((CArView *)ptr.ToPointer(), doDelete, null);
 		}
 		
 		[return: MarshalAs(UnmanagedType.U1)]
