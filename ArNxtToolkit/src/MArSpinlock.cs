@@ -1,7 +1,5 @@
 using System;
-using scmex = System.Runtime.CompilerServices;
 using sinter = System.Runtime.InteropServices;
-using sio = System.IO;
 using MIROZO;
 
 // Native name   : ArSpinlock
