@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArDecal
@@ -20,7 +20,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// Loads the decal's image file; false when it cannot be read (Name is set either way).
         /// </summary>
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Init(string path) {
             return NativeMethods.ArImage_Init(m_ptr, path) != 0;
         }
@@ -71,7 +71,7 @@ namespace ArNxtToolkit {
             m_material = copy;
         }
 
-        protected override void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing && m_material != null) {
                 m_material.Dispose();
             }

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 namespace ArNxtToolkit {
     
@@ -45,7 +45,7 @@ namespace ArNxtToolkit {
 
         public MAR_DIB_INFO DibInfo { get { return m_info; } }
 
-        protected virtual unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             NativeMethods.OperatorDelete((void*)m_bits);
             NativeMethods.OperatorDelete((void*)m_info.m_header);
             m_bits = IntPtr.Zero;

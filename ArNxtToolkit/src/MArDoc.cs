@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArDoc
@@ -91,7 +91,7 @@ namespace ArNxtToolkit {
         public float GetBgHdrIntensity(int iWhich) { return GetF("BgHdrIntensity" + iWhich); }
         public float GetBgHdrSaturation(int kWhich) { return GetF("BgHdrSaturation" + kWhich); }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool GetBgHdrMirrored(int iWhich) { return GetB("BgHdrMirrored" + iWhich); }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace ArNxtToolkit {
             NativeMethods.ArDoc_RemoveAllGeometry(WritePtr("RemoveAllGeometry"));
         }
 
-        public unsafe string ToXMLString([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bIncludeHeader) {
+        public unsafe string ToXMLString([MarshalAs(UnmanagedType.U1)] bool bIncludeHeader) {
             return NativeMethods.ArObj_ToXmlString(m_cptr, "doc", bIncludeHeader ? 1 : 0);
         }
 
@@ -186,7 +186,7 @@ namespace ArNxtToolkit {
             return ToXMLString(true);
         }
 
-        protected override unsafe void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (m_ptr != null && m_bDoDelete) {
                 NativeMethods.ArDoc__ArDoc(m_ptr);
             }

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 namespace ArNxtToolkit {
     
@@ -29,7 +29,7 @@ namespace ArNxtToolkit {
             m_pOwnerObject = owner;
         }
 
-        internal unsafe MArEngineObject(T* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
+        internal unsafe MArEngineObject(T* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
@@ -100,11 +100,11 @@ namespace ArNxtToolkit {
         internal unsafe MArDisposableObject(T* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArDisposableObject(T* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArDisposableObject(T* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             ReleaseNative();
         }
 

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 // Native name   : ArFarm
 namespace ArNxtToolkit {
@@ -39,7 +39,7 @@ namespace ArNxtToolkit {
 
         public unsafe int TaskRender(int iPasses) { return NativeMethods.ArFarm_TaskCommand(m_ptr, "render " + iPasses); }
 
-        public unsafe int TaskSavePng(string sFile, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bAlpha) {
+        public unsafe int TaskSavePng(string sFile, [MarshalAs(UnmanagedType.U1)] bool bAlpha) {
             return NativeMethods.ArFarm_TaskCommand(m_ptr, (bAlpha ? "save-png-alpha " : "save-png ") + sFile);
         }
 

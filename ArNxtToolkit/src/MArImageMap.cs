@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArImageMap, ArMaterialImage
@@ -18,7 +18,7 @@ namespace ArNxtToolkit {
         internal unsafe MArImageMap(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArImageMap(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArImageMap(CArObject* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 
@@ -30,7 +30,7 @@ namespace ArNxtToolkit {
         /// Loads the image file at path: Name becomes the path and MapName its file name. False when
         /// the file cannot be read as an image.
         /// </summary>
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Init(string path) {
             return NativeMethods.ArImage_Init(WritePtr("Init"), path) != 0;
         }
@@ -80,7 +80,7 @@ namespace ArNxtToolkit {
             }
         }
 
-        internal unsafe MArMaterialImage(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArMaterialImage(CArObject* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 

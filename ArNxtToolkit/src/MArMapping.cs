@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArMapping
@@ -81,7 +81,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// Writable wrapper; handleDelete decides whether disposal destroys the native object.
         /// </summary>
-        internal unsafe MArMapping(CArMapping* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete) {
+        internal unsafe MArMapping(CArMapping* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
@@ -90,7 +90,7 @@ namespace ArNxtToolkit {
 
         
         
-        internal unsafe MArMapping(CArMapping* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete,
+        internal unsafe MArMapping(CArMapping* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete,
             object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
@@ -116,13 +116,13 @@ namespace ArNxtToolkit {
 
         
         
-        protected void SetDoDeleteFlag([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool on) {
+        protected void SetDoDeleteFlag([MarshalAs(UnmanagedType.U1)] bool on) {
             m_bDoDelete = on;
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         
-        protected unsafe bool SetNativePointers(System.IntPtr ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bConstOnly) {
+        protected unsafe bool SetNativePointers(System.IntPtr ptr, [MarshalAs(UnmanagedType.U1)] bool bConstOnly) {
             // Attaches only once: fails if either pointer is already set or ptr is zero.
             if ((((null != m_cptr) || (null != m_ptr)) || (ptr == System.IntPtr.Zero))) {
                 return false;
@@ -189,8 +189,8 @@ namespace ArNxtToolkit {
         }
 
         public static unsafe MArMapping WrapNativePointer(System.IntPtr ptr,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
+            [MarshalAs(UnmanagedType.U1)] bool isConst,
+            [MarshalAs(UnmanagedType.U1)] bool doDelete) {
             // Zero gives null rather than an empty wrapper.
             if (ptr == System.IntPtr.Zero) {
                 return null;
@@ -316,7 +316,7 @@ namespace ArNxtToolkit {
         }
         
         public unsafe bool HasMatrix {
-            [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
                 // True only when the int at 0x34 is positive. Zero and negative values read as
                 // false.
@@ -328,7 +328,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// disposing true takes the DisposeNative path, and false the finalizer path.
         /// </summary>
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 this.DisposeNative();
             }

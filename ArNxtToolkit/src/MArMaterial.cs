@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArMaterial
@@ -155,7 +155,7 @@ namespace ArNxtToolkit {
 
         
         
-        internal unsafe MArMaterial(CArMaterial* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete) {
+        internal unsafe MArMaterial(CArMaterial* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
@@ -164,7 +164,7 @@ namespace ArNxtToolkit {
 
         
         
-        internal unsafe MArMaterial(CArMaterial* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete,
+        internal unsafe MArMaterial(CArMaterial* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete,
             object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
@@ -186,13 +186,13 @@ namespace ArNxtToolkit {
 
         
         
-        protected void SetDoDeleteFlag([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool on) {
+        protected void SetDoDeleteFlag([MarshalAs(UnmanagedType.U1)] bool on) {
             m_bDoDelete = on;
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         
-        protected unsafe bool SetNativePointers(System.IntPtr ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bConstOnly) {
+        protected unsafe bool SetNativePointers(System.IntPtr ptr, [MarshalAs(UnmanagedType.U1)] bool bConstOnly) {
             // Attaches only once: fails if either pointer is already set or ptr is zero.
             if ((((null != m_cptr) || (null != m_ptr)) || (ptr == System.IntPtr.Zero))) {
                 return false;
@@ -219,8 +219,8 @@ namespace ArNxtToolkit {
         }
 
         public static unsafe MArMaterial WrapNativePointer(System.IntPtr ptr,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
+            [MarshalAs(UnmanagedType.U1)] bool isConst,
+            [MarshalAs(UnmanagedType.U1)] bool doDelete) {
             if (ptr == System.IntPtr.Zero) {
                 return null;
             }
@@ -366,7 +366,7 @@ namespace ArNxtToolkit {
 
         
         public unsafe int Write(MArXmlWriter pWriter,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bRoot) {
+            [MarshalAs(UnmanagedType.U1)] bool bRoot) {
             CArMaterial* local_this_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
@@ -527,7 +527,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// disposing true takes the DisposeNative path, and false the finalizer path.
         /// </summary>
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 this.DisposeNative();
             }

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArMaterial
@@ -41,7 +41,7 @@ namespace ArNxtToolkit {
         }
 
         public unsafe bool IsLeaf {
-            [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get { return NativeMethods.ArMaterial_iGetNodeType(m_cptr) < 0; }
         }
 
@@ -114,7 +114,7 @@ namespace ArNxtToolkit {
             return new MArMaterialImage(local_ptr, true, null);
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool ImageExists(int iIndex) {
             return NativeMethods.ArMaterial_ImageValue(m_cptr, iIndex, "Name") != null;
         }
@@ -126,7 +126,7 @@ namespace ArNxtToolkit {
         public float TileX(int iIndex) { using (MArMaterialImage i = GetImage(iIndex)) return i == null ? 0f : i.TileX; }
         public float TileY(int iIndex) { using (MArMaterialImage i = GetImage(iIndex)) return i == null ? 0f : i.TileY; }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool MirrorTilesOn(int iIndex) { using (MArMaterialImage i = GetImage(iIndex)) return i != null && i.MirrorTilesOn; }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace ArNxtToolkit {
             return local_return;
         }
 
-        public unsafe string ToXMLString([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bIncludeHeader) {
+        public unsafe string ToXMLString([MarshalAs(UnmanagedType.U1)] bool bIncludeHeader) {
             using (MArXmlWriter local_writer = new MArXmlWriter()) {
                 local_writer.Init("");
                 NativeMethods.ArMaterial_Write(m_cptr, local_writer.m_ptr, 1);

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArPlant, ArPlantDef
@@ -14,7 +14,7 @@ namespace ArNxtToolkit {
         public MArPlantDef() {
         }
 
-        internal unsafe MArPlantDef(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArPlantDef(CArObject* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 
@@ -94,7 +94,7 @@ namespace ArNxtToolkit {
             return NativeMethods.ArObj_Read(local_ptr, pReader.m_ptr, pParent == null ? null : pParent.m_ptr, "plantdef");
         }
 
-        public unsafe string ToXMLString([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bIncludeHeader) {
+        public unsafe string ToXMLString([MarshalAs(UnmanagedType.U1)] bool bIncludeHeader) {
             return NativeMethods.ArObj_ToXmlString(m_cptr, "plantdef", bIncludeHeader ? 1 : 0);
         }
 
@@ -154,9 +154,9 @@ namespace ArNxtToolkit {
         public int Age { get { return GetI("Age"); } set { SetI("Age", value); } }
 
         public bool Topiary {
-            [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get { return GetB("Topiary"); }
-            [param: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set { SetB("Topiary", value); }
         }
 
@@ -180,7 +180,7 @@ namespace ArNxtToolkit {
             NativeMethods.ArPlant_Generate(m_ptr, m_def.m_cptr, out verts, out faces);
         }
 
-        public unsafe string ToXMLString([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bIncludeHeader) {
+        public unsafe string ToXMLString([MarshalAs(UnmanagedType.U1)] bool bIncludeHeader) {
             using (MArXmlWriter local_writer = new MArXmlWriter()) {
                 local_writer.Init("");
                 NativeMethods.ArObj_WriteWithChild(m_ptr, local_writer.m_ptr, "plant", m_def == null ? null : m_def.m_cptr, "plantdef");
@@ -192,7 +192,7 @@ namespace ArNxtToolkit {
             return ToXMLString(true);
         }
 
-        protected override void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (m_def != null && disposing) {
                 m_def.Dispose();
             }

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArSun
@@ -15,7 +15,7 @@ namespace ArNxtToolkit {
         internal unsafe MArSun(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArSun(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArSun(CArObject* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 

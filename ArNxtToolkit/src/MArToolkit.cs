@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 // Native name   : ArToolkit
 namespace ArNxtToolkit {
@@ -13,9 +13,9 @@ namespace ArNxtToolkit {
         /// On while the plug-in builds render meshes and materials for a render.
         /// </summary>
         public bool Archiving {
-            [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get { return NativeMethods.ToolkitSettings.I("Archiving") != 0; }
-            [param: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [param: MarshalAs(UnmanagedType.U1)]
             set { NativeMethods.ToolkitSettings.Set("Archiving", value ? 1 : 0); }
         }
 
@@ -38,7 +38,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// A material name must have text, no leading or trailing blanks, and none of \ / : * ? " &lt; &gt; |.
         /// </summary>
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsValidMaterialName(string sName) {
             return !String.IsNullOrEmpty(sName) && sName.Trim() == sName && sName.IndexOfAny("\\/:*?\"<>|".ToCharArray()) < 0;
         }
