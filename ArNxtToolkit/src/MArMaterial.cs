@@ -289,7 +289,7 @@ namespace ArNxtToolkit {
         
         public unsafe int Read(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Read");
@@ -298,11 +298,11 @@ namespace ArNxtToolkit {
             // null. ReadI, ReadLeaf and ReadNode follow the same rules.
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                return NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_ptr_0);
+                return NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -310,18 +310,18 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadI(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadI");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                return NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_ptr_0);
+                return NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -329,18 +329,18 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadLeaf(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadLeaf");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                return NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_ptr_0);
+                return NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -348,18 +348,18 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadNode(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadNode");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                return NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_ptr_0);
+                return NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }

@@ -65,17 +65,17 @@ namespace ArNxtToolkit
 				{
 					ptr = this.m_cptr;
 				}
-				uint val;
+				uint dibSection;
 				unsafe
 				{
-					val = (uint)ptr->DibSection;
+					dibSection = (uint)ptr->DibSection;
 				}
 
-				if (val == 0)
+				if (dibSection == 0)
 				{
 					return null;
 				}
-				return new MArDibSection(val, false, this);
+				return new MArDibSection(dibSection, false, this);
 			}
 		}
 
