@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 namespace ArNxtToolkit {
     
@@ -29,7 +29,7 @@ namespace ArNxtToolkit {
             m_pOwnerObject = owner;
         }
 
-        internal unsafe MArEngineObject(T* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner) {
+        internal unsafe MArEngineObject(T* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
@@ -80,7 +80,7 @@ namespace ArNxtToolkit {
         /// </summary>
         internal unsafe void ReleaseNative() {
             if (m_ptr != null && m_bDoDelete) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;
@@ -100,17 +100,17 @@ namespace ArNxtToolkit {
         internal unsafe MArDisposableObject(T* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArDisposableObject(T* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArDisposableObject(T* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             ReleaseNative();
         }
 
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         ~MArDisposableObject() {

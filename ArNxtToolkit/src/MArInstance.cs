@@ -14,33 +14,33 @@ namespace ArNxtToolkit
 		public unsafe MArInstance()
 		{	
 			this.m_bDoDelete = true;
-			CArInstance * ptr;
+			CArInstance * pNewInstance;
 			unsafe
 			{
-				CArInstance * ptr2 = (CArInstance *)((void *)OperatorStubs.op_new(4u));
-				bool flag = false;
+				CArInstance * pMemory = (CArInstance *)OperatorStubs.op_new((uint)sizeof(CArInstance));
+				bool bConstructed = false;
 				try
 				{
-					if (ptr2 != null)
+					if (pMemory != null)
 					{
-						ptr = CArInstance.COMINT__ctor(ptr2);
+						pNewInstance = CArInstance.COMINT__ctor(pMemory);
 					}
 					else
 					{
-						ptr = null;
+						pNewInstance = null;
 					}
-					flag = true;
+					bConstructed = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)ptr2);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, pMemory);
 					}
 				}
 			}
-			this.m_ptr = ptr;
-			this.m_cptr = ptr;
+			this.m_ptr = pNewInstance;
+			this.m_cptr = pNewInstance;
 		}
 		
 		protected unsafe MArInstance(ValueType s) 
@@ -128,12 +128,7 @@ namespace ArNxtToolkit
 			
 			get
 			{
-				IntPtr result;
-				unsafe
-				{
-					result = (IntPtr)((void *)this.m_cptr);
-				}
-				return result;
+				return (IntPtr)this.m_cptr;
 			}
 		}
 
@@ -150,7 +145,7 @@ namespace ArNxtToolkit
 			}
 			if (ptr != null && this.m_bDoDelete)
 			{
-				OperatorStubs.op_delete((void *)ptr);
+				OperatorStubs.op_delete(ptr);
 			}
 			this.m_bDoDelete = false;
 			unsafe
@@ -174,7 +169,7 @@ namespace ArNxtToolkit
 			}
 			if (ptr != null && this.m_bDoDelete)
 			{
-				OperatorStubs.op_delete((void *)ptr);
+				OperatorStubs.op_delete(ptr);
 			}
 			this.m_bDoDelete = false;
 			unsafe
@@ -190,9 +185,9 @@ namespace ArNxtToolkit
 				return null;
 			}
 			if (isConst) {
-				return new MArInstance((CArInstance *)ptr.ToPointer(), (object)null);
+				return new MArInstance((CArInstance *)ptr.ToPointer(), null);
 			}
-			return new MArInstance((CArInstance *)ptr.ToPointer(), doDelete, (object)null);
+			return new MArInstance((CArInstance *)ptr.ToPointer(), doDelete, null);
 		}
 
 		[SpecialName]
@@ -228,7 +223,7 @@ namespace ArNxtToolkit
 	
 			get
 			{
-				return (int)this.m_cptr->getAlternateMaterial();
+				return this.m_cptr->getAlternateMaterial();
 			}
 		}
 
@@ -261,7 +256,7 @@ namespace ArNxtToolkit
 			get
 			{
 				float * c = stackalloc float[4];
-				NativeMethods.ArObj_GetC((void *)this.m_cptr, "Color", c);
+				NativeMethods.ArObj_GetC(this.m_cptr, "Color", c);
 				return new ArNxtColor(c[0], c[1], c[2], c[3]);
 			}
 			set
@@ -270,7 +265,7 @@ namespace ArNxtToolkit
 				if (ptr == null) {
 					throw new ConstException("MArInstance", "setColor");
 				}
-				NativeMethods.ArObj_SetC((void *)ptr, "Color", value.m_r, value.m_g, value.m_b, value.m_a);
+				NativeMethods.ArObj_SetC(ptr, "Color", value.m_r, value.m_g, value.m_b, value.m_a);
 			}
 		}
 

@@ -1,7 +1,5 @@
 using System;
-using scmex = System.Runtime.CompilerServices;
-using sinter = System.Runtime.InteropServices;
-using sio = System.IO;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArMapping
@@ -39,7 +37,7 @@ namespace ArNxtToolkit {
             // Allocate 0x78 raw bytes, then run the native constructor in place. If construction
             // throws, the finally block returns the raw memory. If allocation yields null, the
             // wrapper keeps null pointers and owns nothing to free.
-            pMemory = (CArMapping*)NativeMethods.OperatorNew(0x78u);
+            pMemory = (CArMapping*)NativeMethods.OperatorNew((uint)sizeof(CArMapping));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -52,7 +50,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMapping;
@@ -83,16 +81,16 @@ namespace ArNxtToolkit {
         /// <summary>
         /// Writable wrapper; handleDelete decides whether disposal destroys the native object.
         /// </summary>
-        internal unsafe MArMapping(CArMapping* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete) {
+        internal unsafe MArMapping(CArMapping* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
         
-        internal unsafe MArMapping(CArMapping* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete,
+        internal unsafe MArMapping(CArMapping* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete,
             object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
@@ -118,13 +116,13 @@ namespace ArNxtToolkit {
 
         
         
-        protected void SetDoDeleteFlag([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool on) {
+        protected void SetDoDeleteFlag([MarshalAs(UnmanagedType.U1)] bool on) {
             m_bDoDelete = on;
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         
-        protected unsafe bool SetNativePointers(System.IntPtr ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bConstOnly) {
+        protected unsafe bool SetNativePointers(System.IntPtr ptr, [MarshalAs(UnmanagedType.U1)] bool bConstOnly) {
             // Attaches only once: fails if either pointer is already set or ptr is zero.
             if ((((null != m_cptr) || (null != m_ptr)) || (ptr == System.IntPtr.Zero))) {
                 return false;
@@ -147,9 +145,7 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 
@@ -164,13 +160,13 @@ namespace ArNxtToolkit {
                 if (m_bDoDelete) {
                     local_dptr = m_ptr;
                     NativeMethods.ArMapping__ArMapping(local_dptr);
-                    NativeMethods.OperatorDelete((void*)local_dptr);
+                    NativeMethods.OperatorDelete(local_dptr);
                 }
             }
             m_bDoDelete = false;
             m_ptr = null;
             m_cptr = null;
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         
@@ -184,7 +180,7 @@ namespace ArNxtToolkit {
                 if (m_bDoDelete) {
                     local_dptr = m_ptr;
                     NativeMethods.ArMapping__ArMapping(local_dptr);
-                    NativeMethods.OperatorDelete((void*)local_dptr);
+                    NativeMethods.OperatorDelete(local_dptr);
                 }
             }
             m_bDoDelete = false;
@@ -193,17 +189,17 @@ namespace ArNxtToolkit {
         }
 
         public static unsafe MArMapping WrapNativePointer(System.IntPtr ptr,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
+            [MarshalAs(UnmanagedType.U1)] bool isConst,
+            [MarshalAs(UnmanagedType.U1)] bool doDelete) {
             // Zero gives null rather than an empty wrapper.
             if (ptr == System.IntPtr.Zero) {
-                return (MArMapping)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArMapping((CArMapping*)ptr.ToPointer(), (object)null);
+                return new MArMapping((CArMapping*)ptr.ToPointer(), null);
             }
-            return new MArMapping((CArMapping*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArMapping((CArMapping*)ptr.ToPointer(), doDelete, null);
         }
 
         
@@ -213,13 +209,11 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Init(int iType) {
             CArMapping* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMapping", "Init");
             }
-            local_return = NativeMethods.ArMapping_Init(local_ptr,iType,0,0,0,0);
-            return local_return;
+            return NativeMethods.ArMapping_Init(local_ptr,iType,0,0,0,0);
         }
 
         
@@ -309,11 +303,7 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Type {
             get {
-                int local_ret;
-                CArMapping* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(int*)(((byte*) local_ptr) + 0x30);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x30);
             }
             set {
                 CArMapping* local_ptr;
@@ -326,15 +316,11 @@ namespace ArNxtToolkit {
         }
         
         public unsafe bool HasMatrix {
-            [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+            [return: MarshalAs(UnmanagedType.U1)]
             get {
-                bool local_ret;
-                CArMapping* local_ptr;
-                local_ptr = m_cptr;
                 // True only when the int at 0x34 is positive. Zero and negative values read as
                 // false.
-                local_ret = *(int*)(((byte*) local_ptr) + 0x34) > 0;
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x34) > 0;
             }
         }
 
@@ -342,7 +328,7 @@ namespace ArNxtToolkit {
         /// <summary>
         /// disposing true takes the DisposeNative path, and false the finalizer path.
         /// </summary>
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 this.DisposeNative();
             }
@@ -354,7 +340,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
-using scmex = System.Runtime.CompilerServices;
-using sinter = System.Runtime.InteropServices;
-using sio = System.IO;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArMaterial
@@ -88,7 +86,7 @@ namespace ArNxtToolkit {
             CArMaterial* pNewMaterial;
             CArMaterial* pMemory;
             
-            pMemory = (CArMaterial*)NativeMethods.OperatorNew(0x230u);
+            pMemory = (CArMaterial*)NativeMethods.OperatorNew((uint)sizeof(CArMaterial));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -101,7 +99,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMaterial;
@@ -113,7 +111,7 @@ namespace ArNxtToolkit {
             CArMaterial* pNewMaterial;
             CArMaterial* pMemory;
             
-            pMemory = (CArMaterial*)NativeMethods.OperatorNew(0x230u);
+            pMemory = (CArMaterial*)NativeMethods.OperatorNew((uint)sizeof(CArMaterial));
             bool bConstructed = false;
             try {
               if (pMemory == null) {
@@ -126,7 +124,7 @@ namespace ArNxtToolkit {
             }
             finally {
               if (!bConstructed) {
-                NativeMethods.OperatorDelete((void*)pMemory);
+                NativeMethods.OperatorDelete(pMemory);
               }
             }
             m_ptr = pNewMaterial;
@@ -157,16 +155,16 @@ namespace ArNxtToolkit {
 
         
         
-        internal unsafe MArMaterial(CArMaterial* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete) {
+        internal unsafe MArMaterial(CArMaterial* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
         
-        internal unsafe MArMaterial(CArMaterial* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete,
+        internal unsafe MArMaterial(CArMaterial* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete,
             object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
@@ -188,13 +186,13 @@ namespace ArNxtToolkit {
 
         
         
-        protected void SetDoDeleteFlag([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool on) {
+        protected void SetDoDeleteFlag([MarshalAs(UnmanagedType.U1)] bool on) {
             m_bDoDelete = on;
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         
-        protected unsafe bool SetNativePointers(System.IntPtr ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bConstOnly) {
+        protected unsafe bool SetNativePointers(System.IntPtr ptr, [MarshalAs(UnmanagedType.U1)] bool bConstOnly) {
             // Attaches only once: fails if either pointer is already set or ptr is zero.
             if ((((null != m_cptr) || (null != m_ptr)) || (ptr == System.IntPtr.Zero))) {
                 return false;
@@ -216,31 +214,27 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 
         public static unsafe MArMaterial WrapNativePointer(System.IntPtr ptr,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
+            [MarshalAs(UnmanagedType.U1)] bool isConst,
+            [MarshalAs(UnmanagedType.U1)] bool doDelete) {
             if (ptr == System.IntPtr.Zero) {
-                return (MArMaterial)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArMaterial((CArMaterial*)ptr.ToPointer(), (object)null);
+                return new MArMaterial((CArMaterial*)ptr.ToPointer(), null);
             }
-            return new MArMaterial((CArMaterial*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArMaterial((CArMaterial*)ptr.ToPointer(), doDelete, null);
         }
 
         
         public unsafe int NodeType {
             get {
-                int local_return;
-                local_return = NativeMethods.ArMaterial_iGetNodeType(m_cptr);
-                return local_return;
+                return NativeMethods.ArMaterial_iGetNodeType(m_cptr);
             }
         }
 
@@ -267,20 +261,17 @@ namespace ArNxtToolkit {
         
         public unsafe int Prune(int iChild) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Prune");
             }
-            local_return = NativeMethods.ArMaterial_Prune(local_ptr,iChild);
-            return local_return;
+            return NativeMethods.ArMaterial_Prune(local_ptr,iChild);
         }
 
         
         public unsafe int Replace(MArMaterial pArMat) {
             CArMaterial* local_ptr;
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Replace");
@@ -292,15 +283,13 @@ namespace ArNxtToolkit {
             } else {
                 local_ptr = null;
             }
-            local_return = NativeMethods.ArMaterial_Replace(local_this_ptr,local_ptr);
-            return local_return;
+            return NativeMethods.ArMaterial_Replace(local_this_ptr,local_ptr);
         }
 
         
         public unsafe int Read(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Read");
@@ -309,12 +298,11 @@ namespace ArNxtToolkit {
             // null. ReadI, ReadLeaf and ReadNode follow the same rules.
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                local_return = NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_Read(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -322,20 +310,18 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadI(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadI");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadI(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -343,20 +329,18 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadLeaf(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadLeaf");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadLeaf(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
@@ -364,29 +348,26 @@ namespace ArNxtToolkit {
         
         public unsafe int ReadNode(MArXmlReader pReader, MArXmlNode pParent) {
             CArMaterial* local_this_ptr;
-            int local_return;
-            CArXmlNode* local_ptr_0;
+            CArXmlNode* local_parent_ptr;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "ReadNode");
             }
             if (pReader != null) {
                 if (pParent != null) {
-                    local_ptr_0 = pParent.m_ptr;
+                    local_parent_ptr = pParent.m_ptr;
                 } else {
-                    local_ptr_0 = null;
+                    local_parent_ptr = null;
                 }
-                local_return = NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_ptr_0);
-                return local_return;
+                return NativeMethods.ArMaterial_ReadNode(local_this_ptr,pReader.m_ptr,local_parent_ptr);
             }
             return 0;
         }
 
         
         public unsafe int Write(MArXmlWriter pWriter,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bRoot) {
+            [MarshalAs(UnmanagedType.U1)] bool bRoot) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "Write");
@@ -394,8 +375,7 @@ namespace ArNxtToolkit {
             // A null writer returns 0 without calling native code. bRoot is passed as 1 or 0.
             // WriteLeaf and WriteNode behave the same way.
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_Write(local_this_ptr,pWriter.m_ptr,bRoot ? 1 : 0);
-                return local_return;
+                return NativeMethods.ArMaterial_Write(local_this_ptr,pWriter.m_ptr,bRoot ? 1 : 0);
             }
             return 0;
         }
@@ -403,14 +383,12 @@ namespace ArNxtToolkit {
         
         public unsafe int WriteLeaf(MArXmlWriter pWriter) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "WriteLeaf");
             }
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_WriteLeaf(local_this_ptr,pWriter.m_ptr);
-                return local_return;
+                return NativeMethods.ArMaterial_WriteLeaf(local_this_ptr,pWriter.m_ptr);
             }
             return 0;
         }
@@ -418,14 +396,12 @@ namespace ArNxtToolkit {
         
         public unsafe int WriteNode(MArXmlWriter pWriter) {
             CArMaterial* local_this_ptr;
-            int local_return;
             local_this_ptr = m_ptr;
             if (null == local_this_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "WriteNode");
             }
             if (pWriter != null) {
-                local_return = NativeMethods.ArMaterial_WriteNode(local_this_ptr,pWriter.m_ptr);
-                return local_return;
+                return NativeMethods.ArMaterial_WriteNode(local_this_ptr,pWriter.m_ptr);
             }
             return 0;
         }
@@ -448,49 +424,37 @@ namespace ArNxtToolkit {
         
         public unsafe int ThumbnailSize {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // Int at offset 0x22c.
-                local_ret = *(int*)(((byte*) local_ptr) + 0x22c);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0x22c);
             }
         }
 
         public unsafe int SetMaterialTreePtr(uint iLevel, uint iPath) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "SetMaterialTreePtr");
             }
-            local_return = NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,iLevel,iPath);
-            return local_return;
+            return NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,iLevel,iPath);
         }
 
         public unsafe int SetMaterialTreePtr(MArMaterial.kPtrPos kWhere) {
             CArMaterial* local_ptr;
-            int local_return;
             local_ptr = m_ptr;
             if (null == local_ptr) {
                 throw new MIROZO.ConstException("MArMaterial", "SetMaterialTreePtr");
             }
             // The cast relies on kPtrPos having the same numeric values as CArMaterial.PtrPos.
-            local_return = NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,(CArMaterial.PtrPos)kWhere);
-            return local_return;
+            return NativeMethods.ArMaterial_SetMaterialTreePtr(local_ptr,(CArMaterial.PtrPos)kWhere);
         }
 
         
         
         public unsafe uint PtrPath {
             get {
-                uint local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // 16-bit unsigned value at 0x224 widened to uint, so results stay in 0..65535.
                 // PtrLevel reads the neighbouring value at 0x226.
-                local_ret = *(ushort*)(((byte*) local_ptr) + 0x224);
-                return local_ret;
+                return *(ushort*)(((byte*) m_cptr) + 0x224);
             }
         }
 
@@ -498,11 +462,7 @@ namespace ArNxtToolkit {
         
         public unsafe uint PtrLevel {
             get {
-                uint local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(ushort*)(((byte*) local_ptr) + 0x226);
-                return local_ret;
+                return *(ushort*)(((byte*) m_cptr) + 0x226);
             }
         }
 
@@ -510,13 +470,9 @@ namespace ArNxtToolkit {
         
         public unsafe int PreviewGeometry {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
                 // Int at offset 4. Setters name their exceptions with a "set" prefix, such as
                 // "setPreviewGeometry".
-                local_ret = *(int*)(((byte*) local_ptr) + 4);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 4);
             }
             set {
                 CArMaterial* local_ptr;
@@ -532,11 +488,7 @@ namespace ArNxtToolkit {
         
         public unsafe float PreviewScale {
             get {
-                float local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(float*)(((byte*) local_ptr) + 8);
-                return local_ret;
+                return *(float*)(((byte*) m_cptr) + 8);
             }
             set {
                 CArMaterial* local_ptr;
@@ -555,11 +507,7 @@ namespace ArNxtToolkit {
         /// </summary>
         public unsafe int Template {
             get {
-                int local_ret;
-                CArMaterial* local_ptr;
-                local_ptr = m_cptr;
-                local_ret = *(int*)(((byte*) local_ptr) + 0xc);
-                return local_ret;
+                return *(int*)(((byte*) m_cptr) + 0xc);
             }
             set {
                 CArMaterial* local_ptr;
@@ -573,15 +521,13 @@ namespace ArNxtToolkit {
 
         
         public string ToXMLString() {
-            string local_return;
-            local_return = ToXMLString(true);
-            return local_return;
+            return ToXMLString(true);
         }
 
         /// <summary>
         /// disposing true takes the DisposeNative path, and false the finalizer path.
         /// </summary>
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 this.DisposeNative();
             }
@@ -593,7 +539,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
     }
 }

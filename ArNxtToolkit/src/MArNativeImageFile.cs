@@ -14,33 +14,33 @@ namespace ArNxtToolkit
 		public unsafe MArNativeImageFile()
 		{
 			this.m_bDoDelete = true;
-			CArNativeImageFile * ptr;
+			CArNativeImageFile * pNewImageFile;
 			unsafe
 			{
-				CArNativeImageFile * ptr2 = (CArNativeImageFile *)((void *)OperatorStubs.op_new(180u));
-				bool flag = false;
+				CArNativeImageFile * pMemory = (CArNativeImageFile *)OperatorStubs.op_new(180u);
+				bool bConstructed = false;
 				try
 				{
-					if (ptr2 != null)
+					if (pMemory != null)
 					{
-						ptr = CArNativeImageFile.COMINT__ctor(ptr2);
+						pNewImageFile = CArNativeImageFile.COMINT__ctor(pMemory);
 					}
 					else
 					{
-						ptr = null;
+						pNewImageFile = null;
 					}
-					flag = true;
+					bConstructed = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!bConstructed)
 					{
-						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, (void *)ptr2);
+						OperatorStubs.___CxxCallUnwindDelDtor(&OperatorStubs.op_delete, pMemory);
 					}
 				}
 			}
-			this.m_ptr = ptr;
-			this.m_cptr = ptr;
+			this.m_ptr = pNewImageFile;
+			this.m_cptr = pNewImageFile;
 		}
 		
 		/// <summary>
@@ -65,17 +65,17 @@ namespace ArNxtToolkit
 				{
 					ptr = this.m_cptr;
 				}
-				uint val;
+				uint dibSection;
 				unsafe
 				{
-					val = (uint)ptr->DibSection;
+					dibSection = (uint)ptr->DibSection;
 				}
 
-				if (val == 0)
+				if (dibSection == 0)
 				{
 					return null;
 				}
-				return new MArDibSection(val, false, this);
+				return new MArDibSection(dibSection, false, this);
 			}
 		}
 
@@ -1350,12 +1350,7 @@ namespace ArNxtToolkit
 			
 			get
 			{
-				IntPtr result;
-				unsafe
-				{
-					result = (IntPtr)((void *)this.m_cptr);
-				}
-				return result;
+				return (IntPtr)this.m_cptr;
 			}
 		}
 	
@@ -1373,10 +1368,10 @@ namespace ArNxtToolkit
 			}
 			if (isConst) {
 				
-				return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), (object)null);
+				return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), null);
 			}
 			
-			return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), doDelete, (object)null);
+			return new MArNativeImageFile((CArNativeImageFile *)ptr.ToPointer(), doDelete, null);
 		}
 
 

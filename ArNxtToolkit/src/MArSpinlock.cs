@@ -1,7 +1,5 @@
 using System;
-using scmex = System.Runtime.CompilerServices;
-using sinter = System.Runtime.InteropServices;
-using sio = System.IO;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArSpinlock
@@ -36,16 +34,16 @@ namespace ArNxtToolkit {
 
         
         
-        internal unsafe MArSpinlock(CArSpinlock* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete) {
+        internal unsafe MArSpinlock(CArSpinlock* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
             m_cptr = ptr;
-            m_pOwnerObject = (object)null;
+            m_pOwnerObject = null;
         }
 
         
         
-        internal unsafe MArSpinlock(CArSpinlock* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete,
+        internal unsafe MArSpinlock(CArSpinlock* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete,
             object owner) {
             m_bDoDelete = handleDelete;
             m_ptr = ptr;
@@ -67,13 +65,13 @@ namespace ArNxtToolkit {
 
         
         
-        protected void SetDoDeleteFlag([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool on) {
+        protected void SetDoDeleteFlag([MarshalAs(UnmanagedType.U1)] bool on) {
             m_bDoDelete = on;
         }
 
-        [return: sinter::MarshalAs(sinter::UnmanagedType.U1)]
+        [return: MarshalAs(UnmanagedType.U1)]
         
-        protected unsafe bool SetNativePointers(System.IntPtr ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool bConstOnly) {
+        protected unsafe bool SetNativePointers(System.IntPtr ptr, [MarshalAs(UnmanagedType.U1)] bool bConstOnly) {
             // Attaches only once: fails if either pointer is already set or ptr is zero.
             if ((((null != m_cptr) || (null != m_ptr)) || (ptr == System.IntPtr.Zero))) {
                 return false;
@@ -95,9 +93,7 @@ namespace ArNxtToolkit {
         
         public unsafe IntPtr InternalPointer {
             get {
-                System.IntPtr local_temp;
-                local_temp = new System.IntPtr((void*)m_cptr);
-                return local_temp;
+                return new System.IntPtr(m_cptr);
             }
         }
 
@@ -121,19 +117,19 @@ namespace ArNxtToolkit {
             // Only an owning, writable wrapper frees the memory. Pointers are cleared afterwards,
             // so repeated disposal does nothing.
             if ((m_ptr != null) && (m_bDoDelete)) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;
             m_cptr = null;
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         
         
         private unsafe void FinalizeNative() {
             if ((m_ptr != null) && (m_bDoDelete)) {
-                NativeMethods.OperatorDelete((void*)m_ptr);
+                NativeMethods.OperatorDelete(m_ptr);
             }
             m_bDoDelete = false;
             m_ptr = null;
@@ -141,19 +137,19 @@ namespace ArNxtToolkit {
         }
 
         public static unsafe MArSpinlock WrapNativePointer(System.IntPtr ptr,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool isConst,
-            [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool doDelete) {
+            [MarshalAs(UnmanagedType.U1)] bool isConst,
+            [MarshalAs(UnmanagedType.U1)] bool doDelete) {
             if (ptr == System.IntPtr.Zero) {
-                return (MArSpinlock)null;
+                return null;
             }
             // A const wrapper ignores doDelete and never frees the native object.
             if (isConst) {
-                return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), (object)null);
+                return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), null);
             }
-            return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), doDelete, (object)null);
+            return new MArSpinlock((CArSpinlock*)ptr.ToPointer(), doDelete, null);
         }
 
-        protected virtual void Dispose([sinter::MarshalAs(sinter::UnmanagedType.U1)] bool disposing) {
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             if (disposing) {
                 this.DisposeNative();
             }
@@ -165,7 +161,7 @@ namespace ArNxtToolkit {
         
         public void Dispose() {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         ~MArSpinlock() {

@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArSun
@@ -15,12 +15,12 @@ namespace ArNxtToolkit {
         internal unsafe MArSun(CArObject* ptr, object owner) : base(ptr, owner) {
         }
 
-        internal unsafe MArSun(CArObject* ptr, [sinter::MarshalAs(sinter::UnmanagedType.U1)] bool handleDelete, object owner)
+        internal unsafe MArSun(CArObject* ptr, [MarshalAs(UnmanagedType.U1)] bool handleDelete, object owner)
             : base(ptr, handleDelete, owner) {
         }
 
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_cptr); }
+            get { return new System.IntPtr(m_cptr); }
         }
 
         public bool On { get { return GetB("On"); } set { SetB("On", value); } }

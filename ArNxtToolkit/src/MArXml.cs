@@ -1,5 +1,5 @@
 using System;
-using sinter = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 using MIROZO;
 
 // Native name   : ArXmlWriter, ArXmlReader, ArXmlNode
@@ -11,7 +11,7 @@ namespace ArNxtToolkit {
     public class MArXmlWriter : MArDisposableObject<CArXmlWriter>
     {
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace ArNxtToolkit {
     public class MArXmlReader : MArDisposableObject<CArXmlReader>
     {
         public unsafe IntPtr InternalPointer {
-            get { return new System.IntPtr((void*)m_ptr); }
+            get { return new System.IntPtr(m_ptr); }
         }
 
         /// <summary>
