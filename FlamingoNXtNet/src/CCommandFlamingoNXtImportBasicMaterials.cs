@@ -170,9 +170,9 @@ namespace FlamingoNXtNet
 
                 if (mat != null)
                 {
-                    // Template 0 with the advanced editor marks the result as an advanced
+                    // No template with the advanced editor marks the result as an advanced
                     // material.
-                    mat.Template = 0;
+                    mat.Template = (int)MArMaterial.kEditorTemplate.kTemplateNone;
                     mat.UseAdvancedEditor = true;
 
                     Util.ArMaterialFromIOnMaterial(ref mat, rhmat, doc);
@@ -276,12 +276,12 @@ namespace FlamingoNXtNet
                                         udNew.CopyFrom(udOld);
 
                                     MArMapping mapping = new MArMapping();
-                                    // The type is switched to 7 only if a mapping of that type can
+                                    // The type is switched to UV only if a mapping of that type can
                                     // be initialised; otherwise the object's mapping data is left
                                     // untouched.
-                                    if (mapping != null && mapping.Init(7) > 0)
+                                    if (mapping != null && mapping.Init((int)MArMapping.kType.kUV) > 0)
                                     {
-                                        udNew.m_iType = 7;
+                                        udNew.m_iType = (int)MArMapping.kType.kUV;
                                         // The old user data is removed before the new one is
                                         // attached, so the object holds a single mapping record.
                                         if (udOld != null)

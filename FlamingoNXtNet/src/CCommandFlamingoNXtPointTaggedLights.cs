@@ -90,9 +90,9 @@ namespace FlamingoNXtNet
               rc = gp.CommandResult();
               if (gp.CommandResult() == IRhinoCommand.result.success)
               {
-                // Only a light with Distribution 2 and a circle from GetLightPoints goes on to the
+                // Only a spot light with a circle from GetLightPoints goes on to the
                 // beam-angle step. Every other light changes direction only.
-                if (null != DefaultCircle && 2 == FlamingoNXtArLight.Distribution)
+                if (null != DefaultCircle && CFlamingoNXtArLight.kSpot == FlamingoNXtArLight.Distribution)
                 {
                   // Align circle to light direction
                   DefaultCircle = new OnCircle(new OnPlane(DefaultPoints[0] + gp.Direction, gp.Direction), DefaultCircle.radius);

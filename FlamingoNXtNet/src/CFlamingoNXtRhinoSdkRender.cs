@@ -198,10 +198,10 @@ namespace FlamingoNXtNet
 				if (0 == CFlamingoNXtArView.RenderConstraint ||
 				    (1 > CFlamingoNXtArView.RenderConstraintPasses && 0 == CFlamingoNXtArView.RenderConstraintTime))	
 				{
-					// Constraint mode 4 is used with a pass count of 4 when no pass count was set,
+					// The pass constraint is used with a pass count of 4 when no pass count was set,
 					// so an automated render stops on its own instead of waiting in the modal
 					// loop.
-					CFlamingoNXtArView.RenderConstraint = 4;
+					CFlamingoNXtArView.RenderConstraint = CFlamingoNXtArView.kPassConstraint;
 					if (1 > CFlamingoNXtArView.RenderConstraintPasses)
 						CFlamingoNXtArView.RenderConstraintPasses = 4;
 				}
