@@ -74,16 +74,16 @@ namespace FlamingoNXtNet
       // still want to save it as our default.
       m_sDefaultPlantFile = fn_plant;
 
-      string orange = ".ArPlant";
-      string purple = ".ArGroundCover";
+      string sPlantExtension = ".ArPlant";
+      string sGroundCoverExtension = ".ArGroundCover";
 
       // The extension test ignores case, so "tree.arplant" matches. A name shorter than the
       // extension makes Substring throw.
-      if (string.Compare(orange, fn_plant.Substring(fn_plant.Length - orange.Length), true) == 0)
+      if (string.Compare(sPlantExtension, fn_plant.Substring(fn_plant.Length - sPlantExtension.Length), true) == 0)
       {
           return InsertStandardPlant(context);
       }
-      else if (string.Compare(purple, fn_plant.Substring(fn_plant.Length - purple.Length), true) == 0)
+      else if (string.Compare(sGroundCoverExtension, fn_plant.Substring(fn_plant.Length - sGroundCoverExtension.Length), true) == 0)
       {
           return InsertGroundCover(context, guidGroundCover);
       }
