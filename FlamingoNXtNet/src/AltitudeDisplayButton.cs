@@ -208,9 +208,9 @@ namespace FlamingoNXtNet
 
       // Despite the name this is the radius, e.g. a 40-pixel circle gives 20.
       float RadiusSquared = AltitudeRectangle.Width / 2.0f;
-      float ArrowHeadX = (float)System.Math.Cos((double)Altitude) * RadiusSquared;
+      float ArrowHeadX = (float)System.Math.Cos(Altitude) * RadiusSquared;
       // Negated because screen Y grows downward, so positive altitude points up.
-      float ArrowHeadY = (float)-System.Math.Sin((double)Altitude) * RadiusSquared;
+      float ArrowHeadY = (float)-System.Math.Sin(Altitude) * RadiusSquared;
 
       // Center offset from the control edge, assuming the square starts at 0,0; a 44-pixel square
       // with border 2 gives 20 + 2 = 22.
@@ -244,7 +244,7 @@ namespace FlamingoNXtNet
     {
       if (MouseButtons.Left == e.Button)
       {
-        Rectangle ClientCircle = (Rectangle)ClientRectangle;
+        Rectangle ClientCircle = ClientRectangle;
         MakeClientRectSquare(ref ClientCircle);
         int X_center = ClientCircle.Width >> 1;
         int Y_center = ClientCircle.Height >> 1;

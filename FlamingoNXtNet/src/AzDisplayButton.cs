@@ -135,8 +135,8 @@ namespace FlamingoNXtNet
       float RadiusSquared = AzimuthRectangle.Width / 2.0f;
       // Rotates so azimuth 0 points up and positive angles go clockwise, e.g. PI/2 gives the angle
       // 0, pointing right.
-      float ArrowHeadX = (float)System.Math.Cos((double)(-Azimuth + (float)(System.Math.PI / 2.0))) * RadiusSquared;
-      float ArrowHeadY = (float)-System.Math.Sin((double)(-Azimuth + (float)(System.Math.PI / 2.0))) * RadiusSquared;
+      float ArrowHeadX = (float)System.Math.Cos(-Azimuth + (float)(System.Math.PI / 2.0)) * RadiusSquared;
+      float ArrowHeadY = (float)-System.Math.Sin(-Azimuth + (float)(System.Math.PI / 2.0)) * RadiusSquared;
 
       // Center measured from the control origin, valid because the square always starts at 0,0.
       float Center2Button = (AzimuthRectangle.Width / 2.0f) + AzBorder;
@@ -199,7 +199,7 @@ namespace FlamingoNXtNet
     {
       if (MouseButtons.Left == e.Button)
       {
-        Rectangle ClientCircle = (Rectangle)ClientRectangle;
+        Rectangle ClientCircle = ClientRectangle;
         MakeClientRectSquare(ref ClientCircle);
         int X_center = ClientCircle.Width >> 1;
         // Width is used for both centers; it equals the height after squaring.

@@ -64,13 +64,13 @@ namespace FlamingoNXtNet
 			  {
 				// Materials with an empty name are skipped silently, since they would give a file
 				// named only ".ArMaterial".
-				if(!string.IsNullOrEmpty(((IArMaterial)pMaterial).Name))
+				if(!string.IsNullOrEmpty(pMaterial.Name))
 				{
 				  // One file per material, named after it, e.g. folder C:\Out and material Glass
 				  // give C:\Out\Glass.ArMaterial; two materials with the same name map to the same
 				  // file. Characters a file name cannot hold, "\" and "/" among them, become "_", so
 				  // the file stays in the chosen folder.
-				  string sName = ((IArMaterial)pMaterial).Name.Replace('\\', '_');
+				  string sName = pMaterial.Name.Replace('\\', '_');
 				  foreach(char c in System.IO.Path.GetInvalidFileNameChars())
 					sName = sName.Replace(c, '_');
 				  string sPath = m_sFolder + @"\" + sName + ".ArMaterial";

@@ -805,8 +805,7 @@ namespace FlamingoNXtNet
 		{
 			// Objects with no plant user data are ignored by the SDK; plants are added through
 			// AddObjectToScene.
-			bool isPassed = null == FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(obj.Object());
-			return isPassed;
+			return null == FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(obj.Object());
 		}
 
 		/// <param name="iobj">The instance object.</param>

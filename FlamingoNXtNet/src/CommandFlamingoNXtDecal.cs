@@ -24,8 +24,7 @@ namespace FlamingoNXtNet
 		public override System.Guid CommandUUID()
 		{
 			// {915B0D8A-26C5-4c0f-9DCD-3C48BC964507}
-            System.Guid uuid = new Guid(0x915b0d8a, 0x26c5, 0x4c0f, 0x9d, 0xcd, 0x3c, 0x48, 0xbc, 0x96, 0x45, 0x7);
-            return uuid;
+            return new Guid(0x915b0d8a, 0x26c5, 0x4c0f, 0x9d, 0xcd, 0x3c, 0x48, 0xbc, 0x96, 0x45, 0x7);
 		}
 		// required
 		public override string EnglishCommandName()
@@ -373,11 +372,11 @@ namespace FlamingoNXtNet
 					cur_decal_data = FlamingoNXtOnUserData<CFlamingoNXtDecalOnUserData>.GetAttributeUserData(rh_object);
 					if ( cur_decal_data == null )
 					{
-						cur_decal_data = (CFlamingoNXtDecalOnUserData)decal_data.Duplicate();
+						cur_decal_data = decal_data.Duplicate();
 					}
 					else
 					{
-						cur_decal_data = (CFlamingoNXtDecalOnUserData)cur_decal_data.Duplicate();
+						cur_decal_data = cur_decal_data.Duplicate();
 						if (cur_decal_data != null)
 						{
 							FlamingoNXtArDecal replaced_decal = cur_decal_data.FindMachingDecal(replace_decal);
@@ -479,7 +478,7 @@ namespace FlamingoNXtNet
 			}
 
 			double c_w = width.Length();
-			double c_h = c_w * (float)( decal.Height/(float)decal.Width );
+			double c_h = c_w * ( decal.Height/(float)decal.Width );
 
 			FlamingoNXtGetPlanarDecalHeight getHeight = new FlamingoNXtGetPlanarDecalHeight();
 			getHeight.GetHeight( origin, width, c_h, decal.MapName );

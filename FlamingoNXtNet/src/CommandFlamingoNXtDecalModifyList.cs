@@ -21,8 +21,7 @@ base(false, true){}
  public override System.Guid CommandUUID()
 			{
 				// {A3170B13-9DD2-4679-9BBF-820489171864}
-				System.Guid uuid = new Guid( 0xa3170b13, 0x9dd2, 0x4679, 0x9b, 0xbf, 0x82, 0x4, 0x89, 0x17, 0x18, 0x64 );
-				return uuid;
+				return new Guid( 0xa3170b13, 0x9dd2, 0x4679, 0x9b, 0xbf, 0x82, 0x4, 0x89, 0x17, 0x18, 0x64 );
 			}
 // required
  public override string EnglishCommandName()
@@ -122,7 +121,7 @@ base(false, true){}
 										}
 										if (bProceed )
 										{
-											CFlamingoNXtDecalOnUserData edit_decal_data = (CFlamingoNXtDecalOnUserData)decal_data.Duplicate();
+											CFlamingoNXtDecalOnUserData edit_decal_data = decal_data.Duplicate();
 											FlamingoNXtArDecal flamingoNXtArDecalCopy = (emode == kEditMode.kDelete) ? null : new FlamingoNXtArDecal(edit_decal_data.Decals[decal_index]);
 											if (edit_decal_data != null)
 											{
