@@ -206,11 +206,11 @@ namespace FlamingoNXtNet
       pe.Graphics.DrawEllipse(OutlinePen, AltitudeRectangle);
       pe.Graphics.DrawArc(ArrowPen, AltitudeRectangle, -90f, 180f);
 
-      // Despite the name this is the radius, e.g. a 40-pixel circle gives 20.
-      float RadiusSquared = AltitudeRectangle.Width / 2.0f;
-      float ArrowHeadX = (float)System.Math.Cos(Altitude) * RadiusSquared;
+      // The radius, e.g. a 40-pixel circle gives 20.
+      float Radius = AltitudeRectangle.Width / 2.0f;
+      float ArrowHeadX = (float)System.Math.Cos(Altitude) * Radius;
       // Negated because screen Y grows downward, so positive altitude points up.
-      float ArrowHeadY = (float)-System.Math.Sin(Altitude) * RadiusSquared;
+      float ArrowHeadY = (float)-System.Math.Sin(Altitude) * Radius;
 
       // Center offset from the control edge, assuming the square starts at 0,0; a 44-pixel square
       // with border 2 gives 20 + 2 = 22.

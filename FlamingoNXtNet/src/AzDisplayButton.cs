@@ -132,11 +132,11 @@ namespace FlamingoNXtNet
 
       pe.Graphics.DrawEllipse(ArrowPen, AzimuthRectangle);
       
-      float RadiusSquared = AzimuthRectangle.Width / 2.0f;
+      float Radius = AzimuthRectangle.Width / 2.0f;
       // Rotates so azimuth 0 points up and positive angles go clockwise, e.g. PI/2 gives the angle
       // 0, pointing right.
-      float ArrowHeadX = (float)System.Math.Cos(-Azimuth + (float)(System.Math.PI / 2.0)) * RadiusSquared;
-      float ArrowHeadY = (float)-System.Math.Sin(-Azimuth + (float)(System.Math.PI / 2.0)) * RadiusSquared;
+      float ArrowHeadX = (float)System.Math.Cos(-Azimuth + (float)(System.Math.PI / 2.0)) * Radius;
+      float ArrowHeadY = (float)-System.Math.Sin(-Azimuth + (float)(System.Math.PI / 2.0)) * Radius;
 
       // Center measured from the control origin, valid because the square always starts at 0,0.
       float Center2Button = (AzimuthRectangle.Width / 2.0f) + AzBorder;
