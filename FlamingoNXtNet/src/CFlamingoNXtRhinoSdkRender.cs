@@ -979,22 +979,22 @@ namespace FlamingoNXtNet
 							def.GetObjects(out objects);
 							if (null != objects)
 							{
-								OnXform iribracket = null;
+								OnXform xinstance = null;
 								// A null or invalid incoming transform is replaced by the
 								// identity, so the chain of nested transforms always starts from a
 								// valid matrix.
 								if (null == xform || !xform.IsValid())
 								{
-									iribracket = new OnXform(MIROZO.OpenNURBS.ValueTypes.Xform.Identity);
+									xinstance = new OnXform(MIROZO.OpenNURBS.ValueTypes.Xform.Identity);
 								}
 								else
 								{
-									iribracket = new OnXform(xform);
+									xinstance = new OnXform(xform);
 								}
 								
 								// The transform is applied as parent × instance, so deeper nesting
 								// composes outward in.
-								iribracket *= iobj.InstanceXform();
+								xinstance *= iobj.InstanceXform();
 
 								// A reference that supplies its own material becomes the new
 								// parent; one set to take its material from its parent keeps the
@@ -1009,7 +1009,7 @@ namespace FlamingoNXtNet
 								{
 									if (c.IsVisible())
 									{
-										AddObjectToScene(c, topobj, parentobj, iribracket);
+										AddObjectToScene(c, topobj, parentobj, xinstance);
 									}
 								}
 							}
