@@ -215,7 +215,6 @@ namespace FlamingoNXtNet
 
               //Set the Plant Definition Onto the UserData so that the renderer doesn't need to figure it out.
 
-              ArNxtToolkit.MArXmlWriter writer = new ArNxtToolkit.MArXmlWriter();
               ArNxtToolkit.MArXmlWriter xmlwrite = new ArNxtToolkit.MArXmlWriter();
               // If writing fails, the data is attached without a stored definition.
               if (null != xmlwrite && xmlwrite.Init("") > 0)

@@ -102,8 +102,6 @@ namespace FlamingoNXtNet
 
                   // Default center of spot cone
                   On3dPoint center_point = gp.BasePoint();
-                  On3dPoint pt = gp.BasePoint() + gp.Direction;
-                  OnCircle DefaultVIewCircle = new OnCircle(new OnPlane(pt, gp.Direction), DefaultCircle.radius);
                   CGetSpotCircle gpSpot = new CGetSpotCircle(center_point, DefaultCircle, ud, onud);
                   if (null == gpSpot)
                       rc = IRhinoCommand.result.cancel;
