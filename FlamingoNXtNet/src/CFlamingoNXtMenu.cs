@@ -19,13 +19,13 @@ namespace FlamingoNXtNet
 
             // AppendSubMenu may return null. The submenu's items are then skipped, but the rest of
             // the menu is still built.
-            IRhinoPlugInMenu pMenu = AppendSubMenu(Localization.LocalizeString("Constraints", 446));
+            IRhinoPlugInMenu pConstraintsMenu = AppendSubMenu(Localization.LocalizeString("Constraints", 446));
 
-            if (pMenu != null)
+            if (pConstraintsMenu != null)
             {
-                pMenu.AppendString(Localization.LocalizeString("Render Constraints", 571), new EventHandler(HandleRenderConstraints));
-                pMenu.AppendString(Localization.LocalizeString("Render Window Constraints", 575), new EventHandler(HandleRenderWindowConstraints));
-                pMenu.AppendString(Localization.LocalizeString("Render Script Constraints...", 670), new EventHandler(HandleScriptConstraints));
+                pConstraintsMenu.AppendString(Localization.LocalizeString("Render Constraints", 571), new EventHandler(HandleRenderConstraints));
+                pConstraintsMenu.AppendString(Localization.LocalizeString("Render Window Constraints", 575), new EventHandler(HandleRenderWindowConstraints));
+                pConstraintsMenu.AppendString(Localization.LocalizeString("Render Script Constraints...", 670), new EventHandler(HandleScriptConstraints));
             }
 
             AppendSeparator();
