@@ -210,18 +210,18 @@ namespace FlamingoNXtNet
                                         // The tile size is the longest edge of the object's tight
                                         // box. For a 2 x 5 x 1 box at scale 1, TileX and
                                         // PreviewScale become 5.
-                                        double lenx = (bp - bpx).Length();
-                                        lenx = Math.Max(lenx, (bp - bpy).Length());
-                                        lenx = Math.Max(lenx, (bp - bpz).Length());
+                                        double dimension = (bp - bpx).Length();
+                                        dimension = Math.Max(dimension, (bp - bpy).Length());
+                                        dimension = Math.Max(dimension, (bp - bpz).Length());
 
                                         float propHW = (float)texture.Height / texture.Width;
 
-                                        texture.TileX = (float)(lenx * scale);
+                                        texture.TileX = (float)(dimension * scale);
                                         // TileY follows the image's height-to-width ratio so the
                                         // texture keeps its proportions on the object.
-                                        texture.TileY = (float)(lenx * scale * propHW);
+                                        texture.TileY = (float)(dimension * scale * propHW);
 
-                                        mat.PreviewScale = (float)(lenx * scale);
+                                        mat.PreviewScale = (float)(dimension * scale);
                                         bAppliedScaling = true;
                                     }
                                     // The image is attached even when no scaling was applied, as
