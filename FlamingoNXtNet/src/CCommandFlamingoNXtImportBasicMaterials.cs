@@ -170,9 +170,9 @@ namespace FlamingoNXtNet
 
                 if (mat != null)
                 {
-                    // Template 0 with the advanced editor marks the result as an advanced
+                    // No template with the advanced editor marks the result as an advanced
                     // material.
-                    mat.Template = 0;
+                    mat.Template = (int)MArMaterial.kEditorTemplate.kTemplateNone;
                     mat.UseAdvancedEditor = true;
 
                     Util.ArMaterialFromIOnMaterial(ref mat, rhmat, doc);
@@ -210,18 +210,18 @@ namespace FlamingoNXtNet
                                         // The tile size is the longest edge of the object's tight
                                         // box. For a 2 x 5 x 1 box at scale 1, TileX and
                                         // PreviewScale become 5.
-                                        double lenx = (bp - bpx).Length();
-                                        lenx = Math.Max(lenx, (bp - bpy).Length());
-                                        lenx = Math.Max(lenx, (bp - bpz).Length());
+                                        double dimension = (bp - bpx).Length();
+                                        dimension = Math.Max(dimension, (bp - bpy).Length());
+                                        dimension = Math.Max(dimension, (bp - bpz).Length());
 
                                         float propHW = (float)texture.Height / texture.Width;
 
-                                        texture.TileX = (float)(lenx * scale);
+                                        texture.TileX = (float)(dimension * scale);
                                         // TileY follows the image's height-to-width ratio so the
                                         // texture keeps its proportions on the object.
-                                        texture.TileY = (float)(lenx * scale * propHW);
+                                        texture.TileY = (float)(dimension * scale * propHW);
 
-                                        mat.PreviewScale = (float)(lenx * scale);
+                                        mat.PreviewScale = (float)(dimension * scale);
                                         bAppliedScaling = true;
                                     }
                                     // The image is attached even when no scaling was applied, as
@@ -276,12 +276,12 @@ namespace FlamingoNXtNet
                                         udNew.CopyFrom(udOld);
 
                                     MArMapping mapping = new MArMapping();
-                                    // The type is switched to 7 only if a mapping of that type can
+                                    // The type is switched to UV only if a mapping of that type can
                                     // be initialised; otherwise the object's mapping data is left
                                     // untouched.
-                                    if (mapping != null && mapping.Init(7) > 0)
+                                    if (mapping != null && mapping.Init((int)MArMapping.kType.kUV) > 0)
                                     {
-                                        udNew.m_iType = 7;
+                                        udNew.m_iType = (int)MArMapping.kType.kUV;
                                         // The old user data is removed before the new one is
                                         // attached, so the object holds a single mapping record.
                                         if (udOld != null)

@@ -198,10 +198,10 @@ namespace FlamingoNXtNet
 				if (0 == CFlamingoNXtArView.RenderConstraint ||
 				    (1 > CFlamingoNXtArView.RenderConstraintPasses && 0 == CFlamingoNXtArView.RenderConstraintTime))	
 				{
-					// Constraint mode 4 is used with a pass count of 4 when no pass count was set,
+					// The pass constraint is used with a pass count of 4 when no pass count was set,
 					// so an automated render stops on its own instead of waiting in the modal
 					// loop.
-					CFlamingoNXtArView.RenderConstraint = 4;
+					CFlamingoNXtArView.RenderConstraint = CFlamingoNXtArView.kPassConstraint;
 					if (1 > CFlamingoNXtArView.RenderConstraintPasses)
 						CFlamingoNXtArView.RenderConstraintPasses = 4;
 				}
@@ -805,8 +805,7 @@ namespace FlamingoNXtNet
 		{
 			// Objects with no plant user data are ignored by the SDK; plants are added through
 			// AddObjectToScene.
-			bool isPassed = null == FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(obj.Object());
-			return isPassed;
+			return null == FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(obj.Object());
 		}
 
 		/// <param name="iobj">The instance object.</param>
@@ -980,22 +979,22 @@ namespace FlamingoNXtNet
 							def.GetObjects(out objects);
 							if (null != objects)
 							{
-								OnXform iribracket = null;
+								OnXform xinstance = null;
 								// A null or invalid incoming transform is replaced by the
 								// identity, so the chain of nested transforms always starts from a
 								// valid matrix.
 								if (null == xform || !xform.IsValid())
 								{
-									iribracket = new OnXform(MIROZO.OpenNURBS.ValueTypes.Xform.Identity);
+									xinstance = new OnXform(MIROZO.OpenNURBS.ValueTypes.Xform.Identity);
 								}
 								else
 								{
-									iribracket = new OnXform(xform);
+									xinstance = new OnXform(xform);
 								}
 								
 								// The transform is applied as parent × instance, so deeper nesting
 								// composes outward in.
-								iribracket *= iobj.InstanceXform();
+								xinstance *= iobj.InstanceXform();
 
 								// A reference that supplies its own material becomes the new
 								// parent; one set to take its material from its parent keeps the
@@ -1010,7 +1009,7 @@ namespace FlamingoNXtNet
 								{
 									if (c.IsVisible())
 									{
-										AddObjectToScene(c, topobj, parentobj, iribracket);
+										AddObjectToScene(c, topobj, parentobj, xinstance);
 									}
 								}
 							}
