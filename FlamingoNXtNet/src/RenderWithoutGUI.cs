@@ -25,7 +25,7 @@ namespace FlamingoNXtNet
             CloseStatusForm();
             if (m_RenderParams != null) m_RenderParams.ZeroOut();
             m_RenderParams = null;
-            dt = null;
+            m_RaytraceNotify = null;
             m_StatusForm = null;
 
             if (m_PostProcessList != null)
@@ -106,7 +106,7 @@ namespace FlamingoNXtNet
                         // The status form is shown only when no one subscribed to RaytraceNotify
                         // and no form is already open; script callers that subscribe get no
                         // window.
-                        if (dt == null && m_StatusForm == null)
+                        if (m_RaytraceNotify == null && m_StatusForm == null)
                         {
                             {
                                 m_StatusForm = new FlamingoNXtRenderWindowStatusForm(null, RenderParams);
@@ -129,7 +129,7 @@ namespace FlamingoNXtNet
                         {
                             RhUtil.RhinoApp().Wait(500);
 
-                            if (dt == null && m_StatusForm != null && !m_StatusForm.Visible)
+                            if (m_RaytraceNotify == null && m_StatusForm != null && !m_StatusForm.Visible)
                             {
                                 StopRendering();
                             }
@@ -245,9 +245,9 @@ namespace FlamingoNXtNet
             }
             else
             {
-                if (dt != null)
+                if (m_RaytraceNotify != null)
                 {
-                    dt(pNotify);
+                    m_RaytraceNotify(pNotify);
                 }
                 if (m_StatusForm != null)
                 {
@@ -461,10 +461,10 @@ namespace FlamingoNXtNet
             {
                 for (int x = 0; x < output_dib.Width(); x++)
                 {
-                    float ax = 0, ay = 0, az = 0, dummy_alpha = 0;
+                    float ax = 0, ay = 0, az = 0, average_alpha = 0;
                     alpha_dib.GetPixel(x, y, ref ax, ref ay, ref az);
-                    dummy_alpha = (ax + ay + az) / 3;
-                    if (dummy_alpha != 0)
+                    average_alpha = (ax + ay + az) / 3;
+                    if (average_alpha != 0)
                     {
                         float tr = 0,tg = 0,tb = 0,wr = 0,wg = 0,wb = 0;
                         output_dib.GetPixel(x, y, ref tr, ref tg, ref tb);
@@ -505,35 +505,35 @@ namespace FlamingoNXtNet
 
 
 
-        private CFlamingoNXtArView.RatraceNotifyEvent dt; // declare a delegate instance
+        private CFlamingoNXtArView.RatraceNotifyEvent m_RaytraceNotify; // declare a delegate instance
         /// <summary>
         /// Lock-free add/remove: Combine or Remove is retried with CompareExchange until no other
-        /// thread changed dt in between, so concurrent subscribers are not lost.
+        /// thread changed m_RaytraceNotify in between, so concurrent subscribers are not lost.
         /// </summary>
         public event CFlamingoNXtArView.RatraceNotifyEvent RaytraceNotify 
         {
             add
             {
-                CFlamingoNXtArView.RatraceNotifyEvent handler = dt;
+                CFlamingoNXtArView.RatraceNotifyEvent handler = m_RaytraceNotify;
                 CFlamingoNXtArView.RatraceNotifyEvent assumed;
 
                 do
                 {
                     assumed = handler;
-                    CFlamingoNXtArView.RatraceNotifyEvent someHandler = (CFlamingoNXtArView.RatraceNotifyEvent)System.Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref dt, someHandler, assumed);
+                    CFlamingoNXtArView.RatraceNotifyEvent updated = (CFlamingoNXtArView.RatraceNotifyEvent)System.Delegate.Combine(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_RaytraceNotify, updated, assumed);
                 } while (handler != assumed);
             }
             remove
             {
-                CFlamingoNXtArView.RatraceNotifyEvent handler = dt;
+                CFlamingoNXtArView.RatraceNotifyEvent handler = m_RaytraceNotify;
                 CFlamingoNXtArView.RatraceNotifyEvent assumed;
 
                 do
                 {
                     assumed = handler;
-                    CFlamingoNXtArView.RatraceNotifyEvent someHandler = (CFlamingoNXtArView.RatraceNotifyEvent)System.Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref dt, someHandler, assumed);
+                    CFlamingoNXtArView.RatraceNotifyEvent updated = (CFlamingoNXtArView.RatraceNotifyEvent)System.Delegate.Remove(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref m_RaytraceNotify, updated, assumed);
                 } while (handler != assumed);
             }
         }
