@@ -221,7 +221,7 @@ namespace FlamingoNXtNet
                         {
                             if (increment > 0 && 0 == ii % increment)
                             {
-                                DisplayMessage(generatingRenderMeshes, (int)((float)ii / (float)(renderObjects.Count) * 100.0));
+                                DisplayMessage(generatingRenderMeshes, (int)((float)ii / renderObjects.Count * 100.0));
                             }
                             MRhinoObject obj = renderObjects[ii];
                             if (obj.IsMeshable(IOn.mesh_type.render_mesh))

@@ -293,8 +293,7 @@ namespace FlamingoNXtNet
             {
                 m_DibSection = dibSection;
                 PixelSize = m_DibSection.Linelen / m_DibSection.Width;
-                IntPtr bits = m_DibSection.Bits;
-                m_dib_section_bits = (byte*)bits.ToPointer();
+                m_dib_section_bits = (byte*)m_DibSection.Bits.ToPointer();
                 m_l = rWindow.Left;
                 m_r = rWindow.Right;
                 // Top and bottom are flipped because the viewport buffer rows run bottom-up; e.g.
@@ -304,10 +303,10 @@ namespace FlamingoNXtNet
             }
             private unsafe bool GetDibSectionPixel(int x, int y, out byte r, out byte g, out byte b, out byte a)
             {
-                b = (byte)0;
-                g = (byte)0;
-                r = (byte)0;
-                a = (byte)255;
+                b = 0;
+                g = 0;
+                r = 0;
+                a = 255;
 
                 if (x < 0 || x >= m_DibSection.Width || y < 0 || y >= m_DibSection.Height)
                 {
@@ -316,7 +315,7 @@ namespace FlamingoNXtNet
 
                 // Pixels are stored as blue, green, red, with PixelSize bytes per pixel taken from
                 // line length over width.
-                byte *pDspPixel = (byte*)((long)m_dib_section_bits + y * m_DibSection.Linelen + x * PixelSize);
+                byte *pDspPixel = m_dib_section_bits + y * m_DibSection.Linelen + x * PixelSize;
                 r = *(pDspPixel + 2);
                 g = *(pDspPixel + 1);
                 b = *pDspPixel;

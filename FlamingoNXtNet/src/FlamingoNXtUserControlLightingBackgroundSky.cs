@@ -578,8 +578,8 @@ namespace FlamingoNXtNet
       // city over the typed position.
       bool bEnableOnChange = m_bEnableOnChange;
       m_bEnableOnChange = false;
-      comboBoxMap.SelectedCity = CRhRdkCity.FindNearest((double)m_Latitude, (double)m_Longitude);
-      mapCtrl.SetLocation((double)m_Latitude, (double)m_Longitude, true);
+      comboBoxMap.SelectedCity = CRhRdkCity.FindNearest(m_Latitude, m_Longitude);
+      mapCtrl.SetLocation(m_Latitude, m_Longitude, true);
       m_bEnableOnChange = bEnableOnChange;
     }
 

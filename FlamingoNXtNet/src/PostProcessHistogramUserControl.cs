@@ -108,7 +108,7 @@ namespace FlamingoNXtNet
 
             // The scale is taken after the strip is removed, so the tallest bar fills the height
             // left above it. Example: 100 pixels left and max count 50 give 2 pixels per count.
-            double dScale = (double)iMaxHeight / (double)GetMaxValue;
+            double dScale = (double)iMaxHeight / GetMaxValue;
 
             for (int i = 0; i < m_aValues.Count; i++)
             {
@@ -120,7 +120,7 @@ namespace FlamingoNXtNet
                 {
                     // Grey level for this bin: bin 100 of 200 bins gives 127. The bin count, not
                     // the present width, is used, as the control may have been resized since.
-                    int iValue = (int)((double)i / (double)m_aValues.Count * 255.0);
+                    int iValue = (int)((double)i / m_aValues.Count * 255.0);
 
                     using (Brush sb = new SolidBrush(Color.FromArgb(255, iValue, iValue, iValue)))
                     {
@@ -161,7 +161,7 @@ namespace FlamingoNXtNet
                 {
                     // Stores the click as a fraction of the inner width, the same scale OnPaint
                     // uses to draw the line.
-                    m_dWhitePoint = (double)e.X / (double)rClient.Width;
+                    m_dWhitePoint = (double)e.X / rClient.Width;
 
                     // Refresh repaints at once, so the new line is visible before handlers run.
                     this.Refresh();
@@ -192,7 +192,7 @@ namespace FlamingoNXtNet
 
             // Each bin covers 1/width of the normalised range. Example: width 200 makes each bin
             // 0.005 wide.
-            double dBinWidth = 1.0 / (double)rClient.Width;
+            double dBinWidth = 1.0 / rClient.Width;
 
             // Generate Bins
             m_aValues.Clear();

@@ -367,7 +367,7 @@ namespace FlamingoNXtNet
                                 }
                                 if (dib != null)
                                 {
-                                    ((MIROZO.UI.MRhinoUiDib)dib).SaveBmp(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\dib.png");
+                                    dib.SaveBmp(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + "\\dib.png");
                                 }
                             }
                             catch { }
@@ -400,7 +400,7 @@ namespace FlamingoNXtNet
             {
                 if (dib != null)
                 {
-                    ((MIROZO.UI.MRhinoUiDib)dib).Dispose();
+                    dib.Dispose();
 
                 }
                 dib = null;
@@ -495,7 +495,7 @@ namespace FlamingoNXtNet
                     bDibCreated = RenderParams.FlamingoNXtArView.MakeRhinoDib(ref dib, b32BitDib);
                     if (!bDibCreated)
                     {
-                        ((MIROZO.UI.MRhinoUiDib)dib).Dispose();
+                        dib.Dispose();
                         dib = null;
                     }
                 }
