@@ -70,13 +70,13 @@ namespace FlamingoNXtNet
             int nConstraint = m_bRenderWindow ? CFlamingoNXtArView.RenderWindowConstraint : CFlamingoNXtArView.RenderConstraint;
             // The constraint value is a bit set. Bit 2 is time and bit 4 is passes, so each toggle
             // must change only its own bit and keep the other.
-            bool bUseTimeConstraint = 0 != (nConstraint & 2);
+            bool bUseTimeConstraint = 0 != (nConstraint & CFlamingoNXtArView.kTimeConstraint);
 
             MRhinoGetOption go = new MRhinoGetOption();
             go.AcceptNothing(true);
             go.SetCommandPrompt(Rhino.UI.Localize.MIROZOLocalizeString("Constrain by render time", 98));
 
-            int passes        = go.AddCommandOptionToggle(Rhino.UI.Localize.MIROZOLocalizeCON("Enabled", 106), Rhino.UI.Localize.MIROZOLocalizeCOV("No", 112), Rhino.UI.Localize.MIROZOLocalizeCOV("Yes", 113), bUseTimeConstraint);
+            int enabled       = go.AddCommandOptionToggle(Rhino.UI.Localize.MIROZOLocalizeCON("Enabled", 106), Rhino.UI.Localize.MIROZOLocalizeCOV("No", 112), Rhino.UI.Localize.MIROZOLocalizeCOV("Yes", 113), bUseTimeConstraint);
             MRhinoGet.IntegerOption h_option = new MRhinoGet.IntegerOption((int)nTotalHrs);
             int hrs           = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Hours", 107), h_option, Rhino.UI.Localize.MIROZOLocalizeString("Hours", 99), 0.0f, 10000.0f);
 
@@ -95,13 +95,13 @@ namespace FlamingoNXtNet
                 if (go.CommandResult() != IRhinoCommand.result.success) return go.CommandResult();
                 if (IRhinoGet.result.option == go.GetResult() && null != go.Option())
                 {
-                    if (go.Option().m_option_index == passes)
+                    if (go.Option().m_option_index == enabled)
                     {
                         bUseTimeConstraint = 0 < go.Option().m_toggle_option_value;
                         // The flag is written back as soon as the toggle changes, not on exit. A
                         // later cancel therefore does not undo it.
-                        if (bUseTimeConstraint) nConstraint |= 2;
-                        else nConstraint &= ~2;
+                        if (bUseTimeConstraint) nConstraint |= CFlamingoNXtArView.kTimeConstraint;
+                        else nConstraint &= ~CFlamingoNXtArView.kTimeConstraint;
                         if (m_bRenderWindow)
                             CFlamingoNXtArView.RenderWindowConstraint = nConstraint;
                         else
@@ -148,15 +148,15 @@ namespace FlamingoNXtNet
         protected IRhinoCommand.result ScriptPasses(IRhinoCommandContext context)
         {
             int nConstraint = m_bRenderWindow ? CFlamingoNXtArView.RenderWindowConstraint : CFlamingoNXtArView.RenderConstraint;
-            bool bUseConstraint = 0 != (nConstraint & 4);
+            bool bUseConstraint = 0 != (nConstraint & CFlamingoNXtArView.kPassConstraint);
 
             MRhinoGetOption go = new MRhinoGetOption();
             go.AcceptNothing(true);
             go.SetCommandPrompt(Rhino.UI.Localize.MIROZOLocalizeString("Constrain by render pass count", 102));
 
             int option           = go.AddCommandOptionToggle(Rhino.UI.Localize.MIROZOLocalizeCON("Enabled", 110), Rhino.UI.Localize.MIROZOLocalizeCOV("No", 114), Rhino.UI.Localize.MIROZOLocalizeCOV("Yes", 115), bUseConstraint);
-            MRhinoGet.IntegerOption h_option = new MRhinoGet.IntegerOption((int)(m_bRenderWindow?CFlamingoNXtArView.RenderWindowConstraintPasses : CFlamingoNXtArView.RenderConstraintPasses));
-            int passes           = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Passes", 111), h_option, Rhino.UI.Localize.MIROZOLocalizeString("Number of passes", 103), 0.0f, 10000.0f);
+            MRhinoGet.IntegerOption p_option = new MRhinoGet.IntegerOption((int)(m_bRenderWindow?CFlamingoNXtArView.RenderWindowConstraintPasses : CFlamingoNXtArView.RenderConstraintPasses));
+            int passes           = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Passes", 111), p_option, Rhino.UI.Localize.MIROZOLocalizeString("Number of passes", 103), 0.0f, 10000.0f);
 
             bool bQuitCmd = false;
             while (!bQuitCmd)
@@ -169,8 +169,8 @@ namespace FlamingoNXtNet
                     {
                         bUseConstraint = 0 < go.Option().m_toggle_option_value;
                         // Only bit 4 is changed, so any time-constraint bit stays as it was.
-                        if (bUseConstraint) nConstraint |= 4;
-                        else nConstraint &= ~4;
+                        if (bUseConstraint) nConstraint |= CFlamingoNXtArView.kPassConstraint;
+                        else nConstraint &= ~CFlamingoNXtArView.kPassConstraint;
                         if (m_bRenderWindow)
                             CFlamingoNXtArView.RenderWindowConstraint = nConstraint;
                         else
