@@ -38,7 +38,7 @@ namespace FlamingoNXtNet
       bool bfound = false;
       if (go.GetResult() == IRhinoGet.result.Object)
       {
-        if ((MRhinoObjRef)null != (IRhinoObjRef)go.Object(0) &&
+        if (null != go.Object(0) &&
              go.Object(0).Object() != null)
         {
           string[] userStringKeys = null;
