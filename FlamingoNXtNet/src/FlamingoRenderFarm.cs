@@ -647,7 +647,7 @@ namespace FlamingoNXtNet
             if (pRenderParams.FlamingoNXtArDoc.Engine != 0)
             {
               // get number for passes [1, 100,000]
-              int nPasses = Math.Max(1, Passes);
+              int nPasses = Math.Max(MinimumPasses, Passes);
               // This is a ceiling of nPasses/10. For 25 passes: 25/10 = 2, and since 2*10 = 20 <
               // 25 it becomes 3 tasks. For 10 or fewer passes there is 1 task.
               int nMaxTaskCount = nPasses > 10 ? (nPasses / 10) : 1;
@@ -714,10 +714,10 @@ namespace FlamingoNXtNet
             else
             {
               // for Flamingo, get the number of tasks
-              int trash = 0;
+              int nWidth = 0;
               int nHeight = 0;
               // Only the image height matters for slicing; the width is read and ignored.
-              pRenderParams.FlamingoNXtArView.Resolution(ref trash, ref nHeight);
+              pRenderParams.FlamingoNXtArView.Resolution(ref nWidth, ref nHeight);
               // check for faux task...
               int nNumTasks = 1;
               // PNG output is never sliced, so it is rendered as one task covering the full
@@ -885,9 +885,9 @@ namespace FlamingoNXtNet
         Cursor.Current = Cursors.WaitCursor;
         SetCommandPromptUpdateMessage(pUpdate, bInteractive, null, Localization.LocalizeString("Creating job folder", 941));
         // CreateJobFolder returns a positive number on success; the later steps only run while
-        // nError stays positive.
-        int nError = Farm.CreateJobFolder(sJobName);
-        if (nError > 0)
+        // nRet stays positive.
+        int nRet = Farm.CreateJobFolder(sJobName);
+        if (nRet > 0)
         {
           SetCommandPromptUpdateMessage(pUpdate, bInteractive, null, Localization.LocalizeString("Creating render meshes and materials", 942));
           Util.Toolkit().Archiving = true;
@@ -896,17 +896,17 @@ namespace FlamingoNXtNet
             context, false, null, Rectangle.Empty, false, ref pRenderParams);
           Util.Toolkit().Archiving = false;
           Cursor.Current = Cursors.WaitCursor;
-          nError = pRenderParams!=null ? 1 : 0;
+          nRet = pRenderParams!=null ? 1 : 0;
           // write the job model...
-          if (nError > 0)
+          if (nRet > 0)
           {
             SetCommandPromptUpdateMessage(pUpdate, bInteractive, null, Localization.LocalizeString("Creating job model file", 943));
             string sModel = "0.nXtModel";
             // The shared model is written without a view; each batch item writes its own view
             // file, which its task reads after the model.
-            nError = Farm.WriteModelFile(sModel, pRenderParams.FlamingoNXtArDoc);
+            nRet = Farm.WriteModelFile(sModel, pRenderParams.FlamingoNXtArDoc);
             // write each task...
-            if (nError > 0)
+            if (nRet > 0)
             {
               string sStatusStr = Localization.LocalizeString("Batch item {0} of {1}", 944);
               Size docImageSize = pRenderParams.RenderImageSize;
@@ -915,14 +915,14 @@ namespace FlamingoNXtNet
               // Each batch item is one task, with the task index equal to its position in the
               // list. The loop stops at the first failing step; i then counts the tasks that were
               // attempted.
-              for (i = 0; (nError > 0) && (i < batch_list.Count); i++)
+              for (i = 0; (nRet > 0) && (i < batch_list.Count); i++)
               {
                 FlamingoNXtBatchRenderItem pBatch = batch_list[i];
                 SetCommandPromptUpdateMessage(pUpdate, bInteractive, pBatch, string.Format(sStatusStr, i + 1, batch_list.Count));
                 MIROZO.Rhino.RhUtil.RhinoApp().Wait(0);
-                nError = Farm.OpenTask(i);
+                nRet = Farm.OpenTask(i);
                 // begin task
-                if (nError > 0)
+                if (nRet > 0)
                 {
                   // the Flamingo nxt views get goofy stuff if we don't set the doc's current view first
                   MIROZO.OpenNURBS.On3dmView viewToRender = pBatch.GetView(rhDoc);
@@ -937,22 +937,22 @@ namespace FlamingoNXtNet
                     viewToRender, pRenderParams.RenderImageSize, false, pRenderParams.RenderRhinoView,
                     pRenderParams.FlamingoNXtArDoc.PerspectiveProjection);
                   // check for failure...
-                  nError = pRenderParams.FlamingoNXtArView == null ? 0 : 1;
+                  nRet = pRenderParams.FlamingoNXtArView == null ? 0 : 1;
                   // build task here...
-                  if (nError > 0)
-                    nError = Farm.TaskReadDataFile(sModel);
+                  if (nRet > 0)
+                    nRet = Farm.TaskReadDataFile(sModel);
                   // Each item's view file name is derived from its index, and the task then reads
                   // that same name.
                   string sView = string.Format("{0:n6}.nXtView", i);
-                  if (nError > 0)
-                    nError = Farm.WriteViewFile(sView, pRenderParams.FlamingoNXtArView);
-                  if (nError > 0)
-                    nError = Farm.TaskReadDataFile(sView);
+                  if (nRet > 0)
+                    nRet = Farm.WriteViewFile(sView, pRenderParams.FlamingoNXtArView);
+                  if (nRet > 0)
+                    nRet = Farm.TaskReadDataFile(sView);
                   // render...
-                  if (nError > 0)
-                    nError = Farm.TaskRender(pBatch.Passes);
+                  if (nRet > 0)
+                    nRet = Farm.TaskRender(pBatch.Passes);
                   // save the file...
-                  if (nError > 0)
+                  if (nRet > 0)
                   {
                     // save the png file if requested...the Farmer client _doesn't_ currently support multiple pass images...(i.e.: name00001_00002.nXtImage)
                     string sPngFile = pBatch.FarmPngFile;
@@ -964,20 +964,20 @@ namespace FlamingoNXtNet
                       if (string.IsNullOrEmpty(sExt) || (string.Compare(".png", sExt, true) != 0))
                         sPngFile += ".png";
                       // The result of the PNG save is not checked; only the native save below sets
-                      // nError.
+                      // nRet.
                       Farm.TaskSavePng(sPngFile, pBatch.FarmPngFileAlpha);
                     }
                     // always save the native image...
-                    nError = Farm.TaskSaveNative(string.Format("{0:n6}.nXtImage", i));
+                    nRet = Farm.TaskSaveNative(string.Format("{0:n6}.nXtImage", i));
                   }
                   // close it...be VERY sure you call this for every OpenTask
                   if (Farm.CloseTask() < 1)
-                    nError = 0;
+                    nRet = 0;
                 }
               }
               PrintUpdateMessage(pUpdate, bInteractive, null, string.Format(Localization.LocalizeString("Processed {0} of {1} tasks\n", 945), i, batch_list.Count));
               // start things....
-              if (nError > 0)
+              if (nRet > 0)
               {
                 string sStartMsg = string.Empty;
                 // In manual mode StartJob is not called; the user only gets a message.
@@ -986,15 +986,15 @@ namespace FlamingoNXtNet
                 if (StartMode == StartModeFlag.StartTimer)
                 {
                   sStartMsg = Localization.LocalizeString("Job will start at the requested time, use Render Farmer application to monitor", 947);
-                  nError = Farm.StartJob(StartTime.Year, StartTime.Month, StartTime.Day, StartTime.Hour, StartTime.Minute);
+                  nRet = Farm.StartJob(StartTime.Year, StartTime.Month, StartTime.Day, StartTime.Hour, StartTime.Minute);
                 }
                 else if (StartMode == StartModeFlag.StartNow)
                 {
                   sStartMsg = Localization.LocalizeString("Job started, use Render Farmer application to monitor job progress", 948);
-                  nError = Farm.StartJob();
+                  nRet = Farm.StartJob();
                 }
                 // let's let the user know the job was started...
-                if ((nError > 0) && (!string.IsNullOrEmpty(sStartMsg)))
+                if ((nRet > 0) && (!string.IsNullOrEmpty(sStartMsg)))
                 {
                   PrintUpdateMessage(pUpdate, bInteractive, null, sStartMsg);
                   if (bInteractive)
@@ -1016,7 +1016,7 @@ namespace FlamingoNXtNet
         // The cursor saved before the job is restored here.
         Cursor.Current = cWasCursor;
         MIROZO.Rhino.RhUtil.RhinoApp().SetCommandPrompt(string.Empty);
-        if (nError < 1)
+        if (nRet < 1)
           rResult = IRhinoCommand.result.failure;
       }
       catch (Exception exc)
