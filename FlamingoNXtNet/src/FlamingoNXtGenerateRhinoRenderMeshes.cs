@@ -320,12 +320,12 @@ namespace FlamingoNXtNet
         /// </summary>
         public void DisplayMessage(string sMsg, int iPos)
         {
-            string recbuf = String.Format("{0} {1}%", sMsg, iPos);
-            RhUtil.RhinoApp().SetCommandPrompt(iPos < 1 ? sMsg : recbuf);
+            string sMsgWithPercent = String.Format("{0} {1}%", sMsg, iPos);
+            RhUtil.RhinoApp().SetCommandPrompt(iPos < 1 ? sMsg : sMsgWithPercent);
 
             if (null != m_CancelForm)
             {
-                m_CancelForm.SetProgress(iPos < 1 ? sMsg : recbuf, iPos);
+                m_CancelForm.SetProgress(iPos < 1 ? sMsg : sMsgWithPercent, iPos);
             }
         }
         #endregion
