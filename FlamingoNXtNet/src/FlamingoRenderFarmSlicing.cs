@@ -9,14 +9,14 @@ namespace FlamingoNXtNet
   /// </summary>
   public class FlamingoRenderFarmSlicing : IDisposable
   {
-    private readonly bool m_bOld;
+    private readonly bool m_bOldDisplayRenderFrame;
     private readonly bool m_bOldArchiving;
 
     public static bool DisplayRenderFrame { get; private set; }
 
     public FlamingoRenderFarmSlicing(bool bDisplayRenderFrame)
     {
-      m_bOld = DisplayRenderFrame;
+      m_bOldDisplayRenderFrame = DisplayRenderFrame;
       m_bOldArchiving = Util.Toolkit().Archiving;
       DisplayRenderFrame = bDisplayRenderFrame;
       Util.Toolkit().Archiving = true;
@@ -24,7 +24,7 @@ namespace FlamingoNXtNet
 
     public void Dispose()
     {
-      DisplayRenderFrame = m_bOld;
+      DisplayRenderFrame = m_bOldDisplayRenderFrame;
       Util.Toolkit().Archiving = m_bOldArchiving;
     }
   }

@@ -89,10 +89,10 @@ namespace FlamingoNXtNet
                         if (m_RenderParams != null)
                         {
                             m_PostProcessList = new PostProcess.PostProcessList();
-                            PostProcess.PostProcessList fpp = RenderParams.FlamingoNXtArDoc.PostProcessListTable.Current;
-                            if (fpp != null)
+                            PostProcess.PostProcessList currentList = RenderParams.FlamingoNXtArDoc.PostProcessListTable.Current;
+                            if (currentList != null)
                             {
-                                m_PostProcessList.CopyFrom(fpp);
+                                m_PostProcessList.CopyFrom(currentList);
                             }
                         }
                         // Zero keeps the existing pass limit; the value is set on the class, so it
