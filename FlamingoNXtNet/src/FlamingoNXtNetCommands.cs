@@ -236,9 +236,9 @@ namespace FlamingoNXtNet
     public override MIROZO.Rhino.IRhinoCommand.result RunCommand(MIROZO.Rhino.IRhinoCommandContext context)
     {
       bool rc = false;
-      var obj = new FlamingoRenderFarm();
-      if (null != obj)
-        rc = obj.WriteDebugFileToDesktop(context.m_doc);
+      var farm = new FlamingoRenderFarm();
+      if (null != farm)
+        rc = farm.WriteDebugFileToDesktop(context.m_doc);
 
       // Failure is reported only when the debug file could not be written.
       return (rc ? MIROZO.Rhino.IRhinoCommand.result.success : MIROZO.Rhino.IRhinoCommand.result.failure);
