@@ -80,10 +80,10 @@ namespace FlamingoNXtNet
             MRhinoGet.IntegerOption h_option = new MRhinoGet.IntegerOption((int)nTotalHrs);
             int hrs           = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Hours", 107), h_option, Rhino.UI.Localize.MIROZOLocalizeString("Hours", 99), 0.0f, 10000.0f);
 
-            MRhinoGet.IntegerOption m_option = new MRhinoGet.IntegerOption((int)nTotalMinutes);
+            MRhinoGet.IntegerOption min_option = new MRhinoGet.IntegerOption((int)nTotalMinutes);
             // Minutes and seconds accept 0 through 60, so 60 is allowed and is simply added into
             // the total.
-            int minutes       = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Minutes", 108), m_option, Rhino.UI.Localize.MIROZOLocalizeString("Minutes", 100), 0f, 60f);
+            int minutes       = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Minutes", 108), min_option, Rhino.UI.Localize.MIROZOLocalizeString("Minutes", 100), 0f, 60f);
 
             MRhinoGet.IntegerOption s_option = new MRhinoGet.IntegerOption((int)nTotalSeconds);
             int seconds       = go.AddCommandOptionInteger(Rhino.UI.Localize.MIROZOLocalizeCON("Seconds", 109), s_option, Rhino.UI.Localize.MIROZOLocalizeString("Seconds", 101), 0.0f, 60.0f);
