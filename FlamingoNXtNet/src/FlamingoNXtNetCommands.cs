@@ -291,7 +291,7 @@ namespace FlamingoNXtNet
 
       // generate render meshes
       MIROZO.Rhino.RhUtil.RhinoApp().Print(Rhino.UI.Localize.MIROZOLocalizeString("Generating Rhino render meshes...\n", 851));
-      int num_skipped_objects = 0;
+      int num_zero_face_objects = 0;
       var rhino_mesh_parameters = context.m_doc.Properties().RenderMeshSettings();
 
       #region zero face mesh check
@@ -335,7 +335,7 @@ namespace FlamingoNXtNet
                 // command ends. The selection is cleared beforehand so that only matches stay
                 // selected.
                 RhinoObj.Select(true, true, true, true, true, true);
-                num_skipped_objects++;
+                num_zero_face_objects++;
               }
             }
           }
@@ -347,9 +347,9 @@ namespace FlamingoNXtNet
       }
       #endregion
 
-      if (num_skipped_objects > 0)
+      if (num_zero_face_objects > 0)
       {
-        MIROZO.Rhino.RhUtil.RhinoApp().Print(string.Format(Rhino.UI.Localize.MIROZOLocalizeString("{0} objects found with zero faces\n", 853), num_skipped_objects));
+        MIROZO.Rhino.RhUtil.RhinoApp().Print(string.Format(Rhino.UI.Localize.MIROZOLocalizeString("{0} objects found with zero faces\n", 853), num_zero_face_objects));
         context.m_doc.Redraw();
       }
       else
