@@ -237,9 +237,9 @@ namespace FlamingoNXtNet.Commands
                   ArNxtToolkit.MArMapping mapping = new ArNxtToolkit.MArMapping();
                   // Mapping data is attached only once the mapping initialises. Any older mapping
                   // data is copied into it first, then removed before the replacement is attached.
-                  if ( mapping != null && mapping.Init(7) > 0)
+                  if ( mapping != null && mapping.Init((int)ArNxtToolkit.MArMapping.kType.kUV) > 0)
                   {
-                    map.m_iType = 7;
+                    map.m_iType = (int)ArNxtToolkit.MArMapping.kType.kUV;
                     if (oldmap != null)
                     {
                       CFlamingoNXtMappingOnUserData.RemoveAttributeUserData(obj);

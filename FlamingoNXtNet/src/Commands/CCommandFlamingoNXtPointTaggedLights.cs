@@ -121,7 +121,7 @@ namespace FlamingoNXtNet.Commands
               {
                 // The beam angle is only asked for when there is a drawn circle and Distribution
                 // is 2; otherwise beam_angle stays 0 and only the direction is saved.
-                if(null != drawing && null != drawing.Circle && 2 == nxt_light.Distribution)
+                if(null != drawing && null != drawing.Circle && CFlamingoNXtArLight.kSpot == nxt_light.Distribution)
                 {
                   // The circle is moved onto a plane through the first light point plus the new
                   // direction, with that direction as its normal, so the beam prompt constrains to

@@ -115,7 +115,7 @@ namespace FlamingoNXtNet.Commands
             int constraint = m_bRenderWindow ? CFlamingoNXtArView.RenderWindowConstraint : CFlamingoNXtArView.RenderConstraint;
             // Bit value 2 of the constraint flags enables the time limit; bit value 4 enables the
             // pass limit. Each prompt changes only its own bit.
-            bool bEnabled = (0 != (2 & constraint));
+            bool bEnabled = (0 != (CFlamingoNXtArView.kTimeConstraint & constraint));
 
             MRhinoGetOption getOption = new MRhinoGetOption();
 
@@ -155,9 +155,9 @@ namespace FlamingoNXtNet.Commands
                     {
                         bEnabled = (getOption.Option().m_toggle_option_value > 0);
                         if (bEnabled)
-                            constraint |= 2;
+                            constraint |= CFlamingoNXtArView.kTimeConstraint;
                         else
-                            constraint &= ~2;
+                            constraint &= ~CFlamingoNXtArView.kTimeConstraint;
                         // Each change is written to the view settings at once, so edits made
                         // before a later cancel are kept.
                         if (m_bRenderWindow)
@@ -206,7 +206,7 @@ namespace FlamingoNXtNet.Commands
         protected IRhinoCommand.result ScriptPasses(IRhinoCommandContext context)
         {
             int constraint = m_bRenderWindow ? CFlamingoNXtArView.RenderWindowConstraint : CFlamingoNXtArView.RenderConstraint;
-            bool bEnabled = (0 != (4 & constraint));
+            bool bEnabled = (0 != (CFlamingoNXtArView.kPassConstraint & constraint));
 
             MRhinoGetOption getOption = new MRhinoGetOption();
 
@@ -237,9 +237,9 @@ namespace FlamingoNXtNet.Commands
                     {
                         bEnabled = (getOption.Option().m_toggle_option_value > 0);
                         if (bEnabled)
-                            constraint |= 4;
+                            constraint |= CFlamingoNXtArView.kPassConstraint;
                         else
-                            constraint &= ~4;
+                            constraint &= ~CFlamingoNXtArView.kPassConstraint;
                         if (m_bRenderWindow)
                             CFlamingoNXtArView.RenderWindowConstraint = constraint;
                         else
