@@ -7,7 +7,7 @@ using MIROZO.OpenNURBS;
 
 namespace FlamingoNXtNet.Commands
 {
-	#region CCommand4ertThumbNails
+	#region CCommandFlamingoNXtCreateThumbNails
 	/// <summary>
 	/// Renders a preview thumbnail for each .ArMaterial in one folder (no subfolders) and saves it
 	/// back into the file.

@@ -235,23 +235,23 @@ namespace FlamingoNXtNet.Commands
                       {
                         // If the image's own folder cannot be written to, the copy goes into a
                         // folder under common application data.
-                        string ieorfolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-                        ieorfolder += Path.DirectorySeparatorChar + "TelteRa";
-                        if (false == Directory.Exists(ieorfolder))
+                        string bitmapFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
+                        bitmapFolder += Path.DirectorySeparatorChar + "TelteRa";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        ieorfolder += Path.DirectorySeparatorChar + "Flamingo nXt";
-                        if (false == Directory.Exists(ieorfolder))
+                        bitmapFolder += Path.DirectorySeparatorChar + "Flamingo nXt";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        ieorfolder += Path.DirectorySeparatorChar + "Bitmaps";
-                        if (false == Directory.Exists(ieorfolder))
+                        bitmapFolder += Path.DirectorySeparatorChar + "Bitmaps";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        newname = ieorfolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                        newname = bitmapFolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
                         newBitmap.Save(newname, format);
                         name = newname;
                       }

@@ -238,30 +238,30 @@ namespace FlamingoNXtNet.Commands
 		{
 			if(imap!=null)
 			{
-				string リソースファイルの名前 = String.Empty;
-				string 新しいリソースファイルの名前 = String.Empty;
+				string sourceFileName = String.Empty;
+				string newFileName = String.Empty;
 
 				try
 				{
 					// Only embedded maps are copied; linked maps are left as they are.
 					if(imap.Embedded)
 					{
-						リソースファイルの名前 = Util.FindFile(imap.MapName);
+						sourceFileName = Util.FindFile(imap.MapName);
 						//1.1.5 - only version that has map name is checked out in v1, try and get map from name for 1.0 version docs
-						if(String.IsNullOrEmpty(リソースファイルの名前))
-							リソースファイルの名前 = Util.FindFile(imap.Name);
+						if(String.IsNullOrEmpty(sourceFileName))
+							sourceFileName = Util.FindFile(imap.Name);
 
-						if(!String.IsNullOrEmpty(リソースファイルの名前))
+						if(!String.IsNullOrEmpty(sourceFileName))
 						{
 							// Files with the same name from different materials overwrite each
 							// other in the output folder, because Copy overwrites.
-							新しいリソースファイルの名前 = m_OutputFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(リソースファイルの名前);
-							System.IO.File.Copy(リソースファイルの名前, 新しいリソースファイルの名前, true);
+							newFileName = m_OutputFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(sourceFileName);
+							System.IO.File.Copy(sourceFileName, newFileName, true);
 							// Marks the map linked before Init so that it points at the copied
 							// file.
 							imap.Linked = true;
 							imap.Embedded = false;
-							imap.Init(新しいリソースファイルの名前);
+							imap.Init(newFileName);
 							return true;
 						}
 						else
@@ -272,7 +272,7 @@ namespace FlamingoNXtNet.Commands
 				}
 				catch(Exception ex)
 				{
-					RhUtil.RhinoApp().Print("Exception coping file: \"" + リソースファイルの名前 + "\" to \"" + 新しいリソースファイルの名前 + "\" :: " + ex.Message + "\n");
+					RhUtil.RhinoApp().Print("Exception coping file: \"" + sourceFileName + "\" to \"" + newFileName + "\" :: " + ex.Message + "\n");
 				}
 			}
 			return false;
