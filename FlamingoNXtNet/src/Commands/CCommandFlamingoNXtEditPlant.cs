@@ -59,8 +59,8 @@ namespace FlamingoNXtNet.Commands
         string filepath =  Util.FindFile(filename);  
 
         // Reconstruct a plant file from the data on the object
-        ArNxtToolkit.MArPlant g_plant = source.PlantFromUserData(null);
-        if (g_plant == null)
+        ArNxtToolkit.MArPlant plant = source.PlantFromUserData(null);
+        if (plant == null)
         {
           MIROZO.Rhino.RhUtil.RhinoApp().Print(UI.Localization.LocalizeString("Unable to extract plant definition from Rhino object\n", 59));
           return result;
@@ -75,7 +75,7 @@ namespace FlamingoNXtNet.Commands
           using (ArNxtToolkit.MArXmlWriter writer = new ArNxtToolkit.MArXmlWriter())
           {
             writer.Init(path);
-            g_plant.PlantDef.Write(writer);
+            plant.PlantDef.Write(writer);
             writer.Close();
           }
           // Set only after the writer closes without throwing; a partly written file is never
@@ -108,11 +108,11 @@ namespace FlamingoNXtNet.Commands
 
               // Placed at the stored location and axes so the re-read definition matches the
               // object's existing placement.
-              ArNxtToolkit.MArPlant bud = new ArNxtToolkit.MArPlant();
+              ArNxtToolkit.MArPlant newPlant = new ArNxtToolkit.MArPlant();
               MIROZO.OpenNURBS.On3dPoint point = new On3dPoint( source.m_Location );
-              bud.Location = Util.ArNxt3fPointFromOn3dPoint(point);
-              bud.SetAxes(Util.ArNxt3fVectorFromOn3dVector(source.m_Normal), Util.ArNxt3fVectorFromOn3dVector(source.m_Xaxis));
-              if (bud.Init(path) < 1 )
+              newPlant.Location = Util.ArNxt3fPointFromOn3dPoint(point);
+              newPlant.SetAxes(Util.ArNxt3fVectorFromOn3dVector(source.m_Normal), Util.ArNxt3fVectorFromOn3dVector(source.m_Xaxis));
+              if (newPlant.Init(path) < 1 )
               {
                 result = IRhinoCommand.result.failure;
               }
@@ -125,7 +125,7 @@ namespace FlamingoNXtNet.Commands
                   // keeping the old definition but flagged as modified.
                   if (writer.Init("") > 0)
                   {
-                    if (bud.PlantDef.Write(writer) > 0)
+                    if (newPlant.PlantDef.Write(writer) > 0)
                     {
                       newud.m_PlantDefinition = writer.CloseToByteArray();
                     }

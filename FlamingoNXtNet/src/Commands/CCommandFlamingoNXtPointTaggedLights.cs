@@ -545,10 +545,10 @@ namespace FlamingoNXtNet.Commands
           // Finds where the ray from the base point through the cursor meets the circle's plane;
           // that distance from the centre gives the radius of the preview circle.
           OnLine line = new OnLine(BasePoint(), pt);
-          double address = 0.0;
-          if (OnUtil.ON_Intersect(line, m_DefaultCircle.plane, ref address))
+          double line_parameter = 0.0;
+          if (OnUtil.ON_Intersect(line, m_DefaultCircle.plane, ref line_parameter))
           {
-            On3dPoint pt_x = m_DefaultCircle.plane.ClosestPointTo(line.PointAt(address));
+            On3dPoint pt_x = m_DefaultCircle.plane.ClosestPointTo(line.PointAt(line_parameter));
             On3dVector v1 = p1 - pt_x;
 
             // No preview is drawn when the cursor ray meets the plane exactly at the centre, which

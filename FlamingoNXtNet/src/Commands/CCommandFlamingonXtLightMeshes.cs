@@ -17,24 +17,24 @@ namespace FlamingoNXtNet.Commands
     // my_command member functions  actually runs the command when called
     public override MIROZO.Rhino.IRhinoCommand.result FlamingoRunCommand(MIROZO.Rhino.IRhinoCommandContext context)
     {
-      String role = "Flamingo light meshes";
+      String layer_name = "Flamingo light meshes";
 
       // The layer is looked up by name and created only if it is missing, so running the command
       // again reuses the same red layer. New meshes go onto whatever layer is current, which is
       // this layer once it exists.
-      int role_index = context.m_doc.m_layer_table.FindLayer(role);
-      if (role_index < 0)
+      int layer_index = context.m_doc.m_layer_table.FindLayer(layer_name);
+      if (layer_index < 0)
       {
         MIROZO.OpenNURBS.OnLayer layer = new MIROZO.OpenNURBS.OnLayer();
-        layer.SetLayerName(role);
+        layer.SetLayerName(layer_name);
         layer.SetColor(new MIROZO.OpenNURBS.OnColor(255, 0, 0)); // red
 
-        role_index = context.m_doc.m_layer_table.AddLayer(layer);
+        layer_index = context.m_doc.m_layer_table.AddLayer(layer);
       }
 
       // set the current layer
-      if (role_index >= 0)
-        context.m_doc.m_layer_table.SetCurrentLayerIndex(role_index);
+      if (layer_index >= 0)
+        context.m_doc.m_layer_table.SetCurrentLayerIndex(layer_index);
 
 
       int number_of_lights_added = 0;

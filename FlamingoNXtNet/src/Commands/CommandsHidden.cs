@@ -421,20 +421,20 @@ namespace FlamingoNXtNet.Commands
                IRhinoObjectAttributes attrs = go.Object(0).Object().Attributes();
                attrs.GetUserStringKeys(ref keys);
 
-               string strul = null;
+               string userString = null;
                // This loop assumes GetUserStringKeys always fills keys; if it were left null,
                // foreach would throw.
                foreach (string key in keys)
                {
-                  strul = "";
-                  attrs.GetUserString(key, ref strul);
+                  userString = "";
+                  attrs.GetUserString(key, ref userString);
                   // A key with no value is printed as an empty string instead of null.
-                  if (strul == null)
+                  if (userString == null)
                   {
-                     strul = "";
+                     userString = "";
                   }
 
-                  RhUtil.RhinoApp().Print(string.Format("User key:{0}\n\t\"{1}\"\n", key, strul));
+                  RhUtil.RhinoApp().Print(string.Format("User key:{0}\n\t\"{1}\"\n", key, userString));
                }
             }
 
@@ -447,17 +447,17 @@ namespace FlamingoNXtNet.Commands
 
                // Each parser type is tried on its own, so an object can report both object and
                // light user data.
-               foreach (IFlamingoNXtUserData obj in RhNXtUserDataObjects)
+               foreach (IFlamingoNXtUserData userData in RhNXtUserDataObjects)
                {
-                  if (parseString.ParseUserData(go.Object(0), obj))
+                  if (parseString.ParseUserData(go.Object(0), userData))
                   {
                      RhUtil.RhinoApp().Print("==================================================================================================================\n");
                      RhUtil.RhinoApp().Print(">>>>>> VALID Flamingo nXt user string:\n");
-                     RhUtil.RhinoApp().Print(String.Format(">>>>>>\t\tUdata tag: \"{0}\"\n", obj.XMLTag()));
+                     RhUtil.RhinoApp().Print(String.Format(">>>>>>\t\tUdata tag: \"{0}\"\n", userData.XMLTag()));
                      RhUtil.RhinoApp().Print("==================================================================================================================\n");
                      RhUtil.RhinoApp().Print(">>>>>User data XMLString:\n");
                      RhUtil.RhinoApp().Print("------------------------------------------------------------------------------------------------------------------\n");
-                     RhUtil.RhinoApp().Print(String.Format("{0}\n", obj.XMLString()));
+                     RhUtil.RhinoApp().Print(String.Format("{0}\n", userData.XMLString()));
                      gotdata = true;
                   }
                }

@@ -119,8 +119,8 @@ namespace FlamingoNXtNet.Commands
       {
          // The form is shown modeless with the main window as owner, so the command returns at
          // once while the form stays open.
-         TestNewTabForm FTrv = new TestNewTabForm();
-         FTrv.Show(RhUtil.RhinoApp().MainWnd());
+         TestNewTabForm form = new TestNewTabForm();
+         form.Show(RhUtil.RhinoApp().MainWnd());
          return IRhinoCommand.result.success;
       }
    }
@@ -281,19 +281,19 @@ namespace FlamingoNXtNet.Commands
                continue;
             }
 
-            int count1 = 0;
-            int count2 = 0;
+            int vertexCount = 0;
+            int faceCount = 0;
             for (int j = 0; j < renderMeshes.Length; j++)
             {
                IOnMesh mesh = renderMeshes[j];
 
-               count1 += mesh.m_V.Count();
-               count2 += mesh.m_F.Count();
+               vertexCount += mesh.m_V.Count();
+               faceCount += mesh.m_F.Count();
             }
 
             // Totals cover all meshes of the object. It is flagged when the total vertex count or
             // the total face count is zero; an empty array leaves both at zero and flags it too.
-            if (count1 == 0 || count2 == 0)
+            if (vertexCount == 0 || faceCount == 0)
             {
                OnObject.object_type t = rhObj.ObjectType();
 

@@ -22,8 +22,8 @@ namespace FlamingoNXtNet.Commands
         {
             // Util.ActiveDoc takes the document by ref; the local copy keeps context.m_doc from
             // being passed by ref.
-            MRhinoDoc getActiveDoc = context.m_doc;
-            CFlamingoNXtArDoc arDoc = Util.ActiveDoc(ref getActiveDoc);
+            MRhinoDoc rhinoDoc = context.m_doc;
+            CFlamingoNXtArDoc arDoc = Util.ActiveDoc(ref rhinoDoc);
             if(null == arDoc)
                 return IRhinoCommand.result.failure;
 
