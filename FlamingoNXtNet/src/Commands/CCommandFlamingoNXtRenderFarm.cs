@@ -33,28 +33,28 @@ namespace FlamingoNXtNet.Commands
         {
           if (frm_Job.ShowDialog(RhUtil.RhinoApp().MainWnd()) == DialogResult.OK)          
           {
-            var wrapper = new FlamingoRenderFarm();
+            var farm = new FlamingoRenderFarm();
             try
             {
-              if (wrapper.Initialize(context.IsInteractive(), true))
+              if (farm.Initialize(context.IsInteractive(), true))
               {
                 // StartMode and Passes are read from static members of FarmJobForm, and only
                 // StartDateTime and JobName from the dialog instance.
-                wrapper.StartMode = FarmJobForm.StartMode;
-                wrapper.StartTime = frm_Job.StartDateTime;
-                wrapper.Passes = FarmJobForm.Passes;
+                farm.StartMode = FarmJobForm.StartMode;
+                farm.StartTime = frm_Job.StartDateTime;
+                farm.Passes = FarmJobForm.Passes;
 
-                rc = wrapper.SliceAndSendJob
+                rc = farm.SliceAndSendJob
                   (context.m_doc, context.IsInteractive(), frm_Job.JobName);
               }
             }
             finally
             {
-              // The wrapper is disposed even when slicing or sending throws; the outer catch then
+              // The farm is disposed even when slicing or sending throws; the outer catch then
               // prints the error.
-              if (null != wrapper)
+              if (null != farm)
               {
-                ((IDisposable)wrapper).Dispose();
+                farm.Dispose();
               }
             }
           }
