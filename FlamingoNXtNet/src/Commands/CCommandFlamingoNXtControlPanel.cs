@@ -52,8 +52,7 @@ namespace FlamingoNXtNet.Commands
         MethodInfo mi = t.GetMethod("IsDockBarVisible");
         if (null != mi)
         {
-          object[] o = new object[1] { FlamingoNXtDockBar.ID() };
-          bVsible = (bool)mi.Invoke(null,o);
+          bVsible = (bool)mi.Invoke(null, new object[1] { FlamingoNXtDockBar.ID() });
         }
       }
       return bVsible;

@@ -511,7 +511,7 @@ namespace FlamingoNXtNet.Commands
 
         Constrain(m_DefaultCircle.plane);
         // Enter is only accepted when the light has an existing beam to keep.
-        AcceptNothing((bool)(null != light));
+        AcceptNothing(null != light);
         AcceptNumber(true);
       }
       
@@ -555,7 +555,7 @@ namespace FlamingoNXtNet.Commands
             // would give a circle of zero radius.
             if (v1.Length() > 0.0)
             {
-              OnCircle circle = new OnCircle((OnPlane)m_DefaultCircle.plane, v1.Length());
+              OnCircle circle = new OnCircle(m_DefaultCircle.plane, v1.Length());
               viewport.DrawCircle(circle);
               v1 = circle.plane.xaxis;
               v1.Unitize();

@@ -121,10 +121,9 @@ namespace FlamingoNXtNet.Commands
                 CFlamingoNXtPlantOnUserData PlantOnUserData = FlamingoNXtOnUserData<CFlamingoNXtPlantOnUserData>.GetAttributeUserData(RhObj);
                 if (PlantOnUserData != null)
                 {
-                    MRhinoObjRef roor = new MRhinoObjRef(RhObj);
                     // Setting ReplaceObject makes CreatePlant replace this object rather than add
                     // a new one; an object tagged as a plant is kept and only gets new data.
-                    fnxp.ReplaceObject = roor;
+                    fnxp.ReplaceObject = new MRhinoObjRef(RhObj);
 
                     if (fnxp.CreatePlant(FHlpr.m_FoundFileName,
                                          PlantOnUserData.m_Location,

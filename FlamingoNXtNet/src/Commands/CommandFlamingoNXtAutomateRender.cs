@@ -142,8 +142,7 @@ namespace FlamingoNXtNet.Commands
 		/// </summary>
 		private IRhinoCommand.result RunScript(IRhinoCommandContext context)
 		{
-			IRhinoCommand.result res = IRhinoCommand.result.success;
-			return res;
+			return IRhinoCommand.result.success;
 		}
 
 	} //End class CCommandFlamingoNXtAutomateRender

@@ -495,7 +495,7 @@ namespace FlamingoNXtNet.Commands
       double width = tangent.Length();
       // The suggested height keeps the image's aspect ratio; for example a width of 10 with a
       // 200x100 image gives a height of 5.
-      double pheight = width * ((float)decal.Height / (float)decal.Width); // match it with the original's image proportion
+      double pheight = width * ((float)decal.Height / decal.Width); // match it with the original's image proportion
 
       // Get height point
       FlamingoNXtGetPlanarDecalHeight height_gp = new FlamingoNXtGetPlanarDecalHeight();

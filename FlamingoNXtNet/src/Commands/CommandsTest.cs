@@ -295,8 +295,6 @@ namespace FlamingoNXtNet.Commands
             // the total face count is zero; an empty array leaves both at zero and flags it too.
             if (vertexCount == 0 || faceCount == 0)
             {
-               OnObject.object_type t = rhObj.ObjectType();
-
                // The object is selected so that it stands out once the redraw below runs.
                rhObj.Select(true, true, true, true, true, true);
                iZeroFaceCount++;
