@@ -62,9 +62,9 @@ namespace FlamingoNXtNet.Commands
             if (found_mat == null) //Flamingo says the material is missing, which it is since Rhino says so
             {
               found++;
-              var is_repaired = known_materials.ContainsKey(rhino_mat.m_material_name);
+              var is_known = known_materials.ContainsKey(rhino_mat.m_material_name);
               var other_material = 
-                  is_repaired 
+                  is_known 
                     ? known_materials[rhino_mat.m_material_name] 
                     : nxt_doc.Materials.Material(nxt_doc.Materials.MaterialIndex(rhino_mat.m_material_name));
               
@@ -80,7 +80,7 @@ namespace FlamingoNXtNet.Commands
               }
               else
               {
-                if (!is_repaired)
+                if (!is_known)
                 {
                   known_materials.Add(rhino_mat.m_material_name, other_material);
                 }
