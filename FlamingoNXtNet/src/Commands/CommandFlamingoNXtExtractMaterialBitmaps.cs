@@ -193,7 +193,7 @@ namespace FlamingoNXtNet.Commands
 				}
 				
 				//Individual Material Channel Bitmaps
-				for (int i = 0; i < 4; ++i)
+				for (int i = 0; i < (int)MArMaterial.kMapping.kMaxImages; ++i)
 				{
 					if(material.ImageExists(i))
 					{
