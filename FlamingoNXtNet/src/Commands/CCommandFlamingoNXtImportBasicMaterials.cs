@@ -38,13 +38,13 @@ namespace FlamingoNXtNet.Commands
       go.SetCommandPrompt(UI.Localization.LocalizeString("Import options", 68));
       go.AcceptNothing(true);
 
-      MRhinoGet.IntegerOption io1 = new MRhinoGet.IntegerOption(m_iRenderTimeInSeconds);
-      int optionRenderTime = go.AddCommandOptionInteger( UI.Localization.LocalizeCommandOptionName("PreviewRenderTime", 72), io1,
+      MRhinoGet.IntegerOption renderTimeValue = new MRhinoGet.IntegerOption(m_iRenderTimeInSeconds);
+      int optionRenderTime = go.AddCommandOptionInteger( UI.Localization.LocalizeCommandOptionName("PreviewRenderTime", 72), renderTimeValue,
         UI.Localization.LocalizeString("Seconds to render the preview, 0 for no preview", 69), 0);
 
-      MRhinoGet.BooleanOption bo2 = new MRhinoGet.BooleanOption(m_bMakeUVMap);
+      MRhinoGet.BooleanOption makeUVMapValue = new MRhinoGet.BooleanOption(m_bMakeUVMap);
       int optionMakeUVMap = go.AddCommandOptionToggle( UI.Localization.LocalizeCommandOptionName("UVMapTextures",73) , 
-        UI.Localization.LocalizeCommandOptionValue("No",74) , UI.Localization.LocalizeCommandOptionValue("Yes",75) , m_bMakeUVMap , bo2);
+        UI.Localization.LocalizeCommandOptionValue("No",74) , UI.Localization.LocalizeCommandOptionValue("Yes",75) , m_bMakeUVMap , makeUVMapValue);
 
       bool bContinue = true;
 
@@ -66,11 +66,11 @@ namespace FlamingoNXtNet.Commands
             {
               if (optionRenderTime == go.Option().m_option_index)
               {
-                m_iRenderTimeInSeconds = io1.Value; 
+                m_iRenderTimeInSeconds = renderTimeValue.Value; 
               }
               else if (optionMakeUVMap == go.Option().m_option_index)
               {
-                m_bMakeUVMap = bo2.Value;
+                m_bMakeUVMap = makeUVMapValue.Value;
               }
             }
             break;

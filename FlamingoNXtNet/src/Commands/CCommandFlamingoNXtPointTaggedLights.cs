@@ -130,10 +130,10 @@ namespace FlamingoNXtNet.Commands
                     gp.Direction), drawing.Circle.radius);
                 
                   beam_angle = nxt_light.Beam;
-                  On3dPoint jp1 = gp.BasePoint();
+                  On3dPoint base_point = gp.BasePoint();
                 
                   CGetSpotCircle get_spotcircle
-                    = new CGetSpotCircle(jp1, drawing.Circle, nxt_ud, onud);
+                    = new CGetSpotCircle(base_point, drawing.Circle, nxt_ud, onud);
 
                   if (null == get_spotcircle) { rc = IRhinoCommand.result.cancel; }
                   else

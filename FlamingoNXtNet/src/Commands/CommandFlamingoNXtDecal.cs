@@ -207,13 +207,13 @@ namespace FlamingoNXtNet.Commands
                   newBitmapGraphics.Dispose();
                   newBitmapGraphics = null;
 
-                  string s = UI.Localization.LocalizeString ("_ConvertedByFlamingo",1275);
+                  string suffix = UI.Localization.LocalizeString ("_ConvertedByFlamingo",1275);
                   // A GIF holds at most 256 colours, so the copy of a GIF is written as a PNG;
                   // other images keep their format.
                   bool gif = ImageFormat.Gif.Equals(bitmap.RawFormat);
                   ImageFormat format = gif ? ImageFormat.Png : bitmap.RawFormat;
                   string extension = gif ? ".png" : Path.GetExtension(name);
-                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + suffix + extension;
                   // An earlier converted file with the same name is reused as is and not written
                   // again.
                   if (File.Exists(newname))
@@ -251,7 +251,7 @@ namespace FlamingoNXtNet.Commands
                         {
                           Directory.CreateDirectory(bitmapFolder);
                         }
-                        newname = bitmapFolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                        newname = bitmapFolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + suffix + extension;
                         newBitmap.Save(newname, format);
                         name = newname;
                       }
