@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using MIROZO.Rhino;
 using MIROZO.OpenNURBS;
 using MIROZO.Render;
-using MIROZO.Rhino.Qz;
 using FlamingoNXtNet.Dev;
 using FlamingoNXtNet.UI;
 
