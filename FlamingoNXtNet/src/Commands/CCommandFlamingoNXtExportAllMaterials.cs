@@ -33,7 +33,7 @@ namespace FlamingoNXtNet.Commands
         return IRhinoCommand.result.nothing;
       }
 
-      string folder, temp;
+      string folder, path;
       int i;
       using (FolderBrowserDialog dialog = new FolderBrowserDialog())
       {
@@ -66,13 +66,13 @@ namespace FlamingoNXtNet.Commands
         string name = mat.Name.Replace('\\', '_');
         foreach (char c in System.IO.Path.GetInvalidFileNameChars())
           name = name.Replace(c, '_');
-        temp = folder + @"\" + name + @".ArMaterial";
-        if (System.IO.File.Exists(temp))
+        path = folder + @"\" + name + @".ArMaterial";
+        if (System.IO.File.Exists(path))
         {
           // Yes overwrites the file, No skips only this material, and Cancel stops the loop while
           // keeping files already exported.
           switch (FlamingoNXtNet.Util.ShowMessageBox(context, MIROZO.Rhino.RhUtil.RhinoApp().MainWnd(), 
-                  String.Format(UI.Localization.LocalizeString("File {0} exist\n\nDo you want to replace it?", 65), temp), LocalCommandName(),
+                  String.Format(UI.Localization.LocalizeString("File {0} exist\n\nDo you want to replace it?", 65), path), LocalCommandName(),
                   MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question))
           {
             case DialogResult.No:
@@ -82,8 +82,8 @@ namespace FlamingoNXtNet.Commands
           }
         }
 
-        MIROZO.Rhino.RhUtil.RhinoApp().Print(String.Format(UI.Localization.LocalizeString("Exporting material {0}\n", 66), temp));
-        mat.Export(temp);
+        MIROZO.Rhino.RhUtil.RhinoApp().Print(String.Format(UI.Localization.LocalizeString("Exporting material {0}\n", 66), path));
+        mat.Export(path);
       }
 
       return IRhinoCommand.result.success;

@@ -138,9 +138,9 @@ namespace FlamingoNXtNet.Commands
       bool create_decal = true;
 
       FlamingoNXtArDecal new_decal = new FlamingoNXtArDecal();
-      FlamingoNXtArDecal clear_decal = new FlamingoNXtArDecal();
+      FlamingoNXtArDecal original_decal = new FlamingoNXtArDecal();
 
-      if (null == new_decal || null == clear_decal)
+      if (null == new_decal || null == original_decal)
         return result.failure;
 
       if (null != edit_decal)
@@ -165,7 +165,7 @@ namespace FlamingoNXtNet.Commands
 
       // Snapshot taken before any changes; it is later used to find the same decal among each
       // object's existing decals.
-      clear_decal.CopyFrom(new_decal);
+      original_decal.CopyFrom(new_decal);
 
       // Open Image Edit Dialog
       if (add_decal)
@@ -406,7 +406,7 @@ namespace FlamingoNXtNet.Commands
           {
             // An existing matching decal is updated in place; otherwise the decal is appended, so
             // editing does not create duplicates.
-            FlamingoNXtArDecal found_match = dud.FindMachingDecal(clear_decal);
+            FlamingoNXtArDecal found_match = dud.FindMachingDecal(original_decal);
             if (null == found_match)
               dud.Decals.Add(new FlamingoNXtArDecal(new_decal));
             else
