@@ -121,7 +121,7 @@ namespace FlamingoNXtNet.Commands
               {
                 // The beam angle is only asked for when there is a drawn circle and Distribution
                 // is 2; otherwise beam_angle stays 0 and only the direction is saved.
-                if(null != drawing && null != drawing.Circle && 2 == nxt_light.Distribution)
+                if(null != drawing && null != drawing.Circle && CFlamingoNXtArLight.kSpot == nxt_light.Distribution)
                 {
                   // The circle is moved onto a plane through the first light point plus the new
                   // direction, with that direction as its normal, so the beam prompt constrains to
@@ -130,10 +130,10 @@ namespace FlamingoNXtNet.Commands
                     gp.Direction), drawing.Circle.radius);
                 
                   beam_angle = nxt_light.Beam;
-                  On3dPoint jp1 = gp.BasePoint();
+                  On3dPoint base_point = gp.BasePoint();
                 
                   CGetSpotCircle get_spotcircle
-                    = new CGetSpotCircle(jp1, drawing.Circle, nxt_ud, onud);
+                    = new CGetSpotCircle(base_point, drawing.Circle, nxt_ud, onud);
 
                   if (null == get_spotcircle) { rc = IRhinoCommand.result.cancel; }
                   else
@@ -511,7 +511,7 @@ namespace FlamingoNXtNet.Commands
 
         Constrain(m_DefaultCircle.plane);
         // Enter is only accepted when the light has an existing beam to keep.
-        AcceptNothing((bool)(null != light));
+        AcceptNothing(null != light);
         AcceptNumber(true);
       }
       
@@ -545,17 +545,17 @@ namespace FlamingoNXtNet.Commands
           // Finds where the ray from the base point through the cursor meets the circle's plane;
           // that distance from the centre gives the radius of the preview circle.
           OnLine line = new OnLine(BasePoint(), pt);
-          double address = 0.0;
-          if (OnUtil.ON_Intersect(line, m_DefaultCircle.plane, ref address))
+          double line_parameter = 0.0;
+          if (OnUtil.ON_Intersect(line, m_DefaultCircle.plane, ref line_parameter))
           {
-            On3dPoint pt_x = m_DefaultCircle.plane.ClosestPointTo(line.PointAt(address));
+            On3dPoint pt_x = m_DefaultCircle.plane.ClosestPointTo(line.PointAt(line_parameter));
             On3dVector v1 = p1 - pt_x;
 
             // No preview is drawn when the cursor ray meets the plane exactly at the centre, which
             // would give a circle of zero radius.
             if (v1.Length() > 0.0)
             {
-              OnCircle circle = new OnCircle((OnPlane)m_DefaultCircle.plane, v1.Length());
+              OnCircle circle = new OnCircle(m_DefaultCircle.plane, v1.Length());
               viewport.DrawCircle(circle);
               v1 = circle.plane.xaxis;
               v1.Unitize();

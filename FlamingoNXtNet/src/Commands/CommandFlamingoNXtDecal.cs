@@ -138,9 +138,9 @@ namespace FlamingoNXtNet.Commands
       bool create_decal = true;
 
       FlamingoNXtArDecal new_decal = new FlamingoNXtArDecal();
-      FlamingoNXtArDecal clear_decal = new FlamingoNXtArDecal();
+      FlamingoNXtArDecal original_decal = new FlamingoNXtArDecal();
 
-      if (null == new_decal || null == clear_decal)
+      if (null == new_decal || null == original_decal)
         return result.failure;
 
       if (null != edit_decal)
@@ -165,7 +165,7 @@ namespace FlamingoNXtNet.Commands
 
       // Snapshot taken before any changes; it is later used to find the same decal among each
       // object's existing decals.
-      clear_decal.CopyFrom(new_decal);
+      original_decal.CopyFrom(new_decal);
 
       // Open Image Edit Dialog
       if (add_decal)
@@ -207,13 +207,13 @@ namespace FlamingoNXtNet.Commands
                   newBitmapGraphics.Dispose();
                   newBitmapGraphics = null;
 
-                  string s = UI.Localization.LocalizeString ("_ConvertedByFlamingo",1275);
+                  string suffix = UI.Localization.LocalizeString ("_ConvertedByFlamingo",1275);
                   // A GIF holds at most 256 colours, so the copy of a GIF is written as a PNG;
                   // other images keep their format.
                   bool gif = ImageFormat.Gif.Equals(bitmap.RawFormat);
                   ImageFormat format = gif ? ImageFormat.Png : bitmap.RawFormat;
                   string extension = gif ? ".png" : Path.GetExtension(name);
-                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                  string newname = Path.GetDirectoryName(name) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + suffix + extension;
                   // An earlier converted file with the same name is reused as is and not written
                   // again.
                   if (File.Exists(newname))
@@ -235,23 +235,23 @@ namespace FlamingoNXtNet.Commands
                       {
                         // If the image's own folder cannot be written to, the copy goes into a
                         // folder under common application data.
-                        string ieorfolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-                        ieorfolder += Path.DirectorySeparatorChar + "TelteRa";
-                        if (false == Directory.Exists(ieorfolder))
+                        string bitmapFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
+                        bitmapFolder += Path.DirectorySeparatorChar + "TelteRa";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        ieorfolder += Path.DirectorySeparatorChar + "Flamingo nXt";
-                        if (false == Directory.Exists(ieorfolder))
+                        bitmapFolder += Path.DirectorySeparatorChar + "Flamingo nXt";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        ieorfolder += Path.DirectorySeparatorChar + "Bitmaps";
-                        if (false == Directory.Exists(ieorfolder))
+                        bitmapFolder += Path.DirectorySeparatorChar + "Bitmaps";
+                        if (false == Directory.Exists(bitmapFolder))
                         {
-                          Directory.CreateDirectory(ieorfolder);
+                          Directory.CreateDirectory(bitmapFolder);
                         }
-                        newname = ieorfolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + s + extension;
+                        newname = bitmapFolder + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(name) + suffix + extension;
                         newBitmap.Save(newname, format);
                         name = newname;
                       }
@@ -406,7 +406,7 @@ namespace FlamingoNXtNet.Commands
           {
             // An existing matching decal is updated in place; otherwise the decal is appended, so
             // editing does not create duplicates.
-            FlamingoNXtArDecal found_match = dud.FindMachingDecal(clear_decal);
+            FlamingoNXtArDecal found_match = dud.FindMachingDecal(original_decal);
             if (null == found_match)
               dud.Decals.Add(new FlamingoNXtArDecal(new_decal));
             else
@@ -495,7 +495,7 @@ namespace FlamingoNXtNet.Commands
       double width = tangent.Length();
       // The suggested height keeps the image's aspect ratio; for example a width of 10 with a
       // 200x100 image gives a height of 5.
-      double pheight = width * ((float)decal.Height / (float)decal.Width); // match it with the original's image proportion
+      double pheight = width * ((float)decal.Height / decal.Width); // match it with the original's image proportion
 
       // Get height point
       FlamingoNXtGetPlanarDecalHeight height_gp = new FlamingoNXtGetPlanarDecalHeight();
