@@ -8,14 +8,14 @@ namespace MIROZO.WinForms.RDK
   //// A container for common sun calculations.
   public class CLBPSun
   {
-    private System.EventHandler al;    // Collection of all listeners.
+    private System.EventHandler m_listeners;    // Collection of all listeners.
     private double m_azm = 0.0;                  // Computed azimuth in degrees
     private double m_alt = 0.0;                  // Computed altitude in degrees
 
     private double m_lat = 47.6064;            // Latitudes in degrees
     private double m_lon = -122.3308;           // Longitudes in degrees
 
-    private static int[] m_tab = new int[] { 0, 31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };
+    private static int[] m_daysInMonth = new int[] { 0, 31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31 };
     private double m_jd1 = 0.0;                // Local Julian day if time zone hours set to 0.
     private double m_hrs = 0.0;                // Number of hours east of GMT.
     private int m_dstMins = 0;              // Number of minutes east of GMT.
@@ -127,10 +127,9 @@ namespace MIROZO.WinForms.RDK
       if ((dHours < -12.0) || (dHours > 13.0))
         return false;
 
-      double dh = dHours;
-      if (m_hrs != dh)
+      if (m_hrs != dHours)
       {
-        m_hrs = dh;
+        m_hrs = dHours;
         m_modified = true;
         m_firstTime = true;
         FireChangedEvent();
@@ -173,7 +172,7 @@ namespace MIROZO.WinForms.RDK
       if ((2 == month) && CLBPSunHelpers.IsLeapYear(year))
         return 29;
 
-      return m_tab[month];
+      return m_daysInMonth[month];
     }
 
     /// <summary>
@@ -185,10 +184,9 @@ namespace MIROZO.WinForms.RDK
       if (iMinutes < 0 || iMinutes > 120)
         return false;
 
-      int dstm = iMinutes;
-      if (m_dstMins != dstm)
+      if (m_dstMins != iMinutes)
       {
-        m_dstMins = dstm;
+        m_dstMins = iMinutes;
         m_modified = true;
         m_firstTime = true;
         FireChangedEvent();
@@ -317,8 +315,7 @@ namespace MIROZO.WinForms.RDK
         Theta = m_gmst + m_lon - m_ra;
         var sa = CLBPSunHelpers.Cos(Theta);
         var CZ = m_slt * m_sd + m_clt * m_cd * sa;
-        Double Alt = CLBPSunHelpers.ArcSin(CZ);
-        return Alt;
+        return CLBPSunHelpers.ArcSin(CZ);
       }
     }
 
@@ -387,26 +384,26 @@ namespace MIROZO.WinForms.RDK
     {
       add
       {
-        EventHandler handler = al;
+        EventHandler handler = m_listeners;
         EventHandler prev_handler;
         // Lock-free add: retries until no other thread replaced the delegate between the read and
         // the exchange.
         do
         {
           prev_handler = handler;
-          var newAl = (EventHandler)Delegate.Combine(handler, value);
-          handler = System.Threading.Interlocked.CompareExchange(ref al, newAl, handler);
+          var newListeners = (EventHandler)Delegate.Combine(handler, value);
+          handler = System.Threading.Interlocked.CompareExchange(ref m_listeners, newListeners, handler);
         } while (handler != prev_handler);
       }
       remove
       {
-        EventHandler handler = al;
+        EventHandler handler = m_listeners;
         EventHandler prev_handler;
         do
         {
           prev_handler = handler;
-          var newAl = (EventHandler)Delegate.Remove(handler, value);
-          handler = System.Threading.Interlocked.CompareExchange(ref al, newAl, handler);
+          var newListeners = (EventHandler)Delegate.Remove(handler, value);
+          handler = System.Threading.Interlocked.CompareExchange(ref m_listeners, newListeners, handler);
         } while (handler != prev_handler);
       }
     }
@@ -417,8 +414,8 @@ namespace MIROZO.WinForms.RDK
     protected virtual void FireChangedEvent()
     {
       // Only setters call this, and only when a value really changed.
-      if (al != null)
-        al(this, System.EventArgs.Empty);
+      if (m_listeners != null)
+        m_listeners(this, System.EventArgs.Empty);
     }
   }
   #endregion
