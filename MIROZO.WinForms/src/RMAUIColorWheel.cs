@@ -277,7 +277,6 @@ namespace MIROZO.WinForms
                 Graphics graphics = Graphics.FromImage(m_Bitmap);
                 graphics.Clear(Color.Black);
                 graphics.Dispose();
-                graphics = null;
 
                 // SetColorWheel computes the geometry and m_Square that SetColorSquare needs, so
                 // it must run first.
@@ -406,7 +405,7 @@ namespace MIROZO.WinForms
             b_out = oncol.Blue;
         }
 
-        private double SquarMultiplier
+        private double SquareMultiplier
         {
             get
             {
@@ -439,7 +438,7 @@ namespace MIROZO.WinForms
             // Example for a 200 x 200 client: center 100, radius 96, thickness 24 and inner radius
             // 72. The square's half-side is 72 * 0.97 / sqrt2, about 49.4, so the square spans 50
             // to 148.
-            m_nCenter = ((double)(min)) / 2.0;
+            m_nCenter = min / 2.0;
             m_nRadius = m_nCenter - 4.0;
             double radius2 = (m_nRadius * m_nRadius);
             m_nThickness = m_nRadius * 0.25;
@@ -447,7 +446,7 @@ namespace MIROZO.WinForms
             double minradius2 = (m_nMinRadius * m_nMinRadius);
             // Half the side of the inner square. The 0.97 factor puts its corners just inside the
             // inner edge of the ring.
-            m_nSquareInc = (m_nMinRadius * SquarMultiplier) / RMAUI_Util.SQRT2;
+            m_nSquareInc = (m_nMinRadius * SquareMultiplier) / RMAUI_Util.SQRT2;
 
             Point pt;
             pt = new Point();
@@ -475,8 +474,8 @@ namespace MIROZO.WinForms
             {
                 for (int j = Math.Max(0, boxsize - boxsize1); j < Math.Min(width, boxsize + boxsize1); j++)
                 {
-                    dx = ((double)(j)) - m_nCenter;
-                    dy = ((double)(i)) - m_nCenter;
+                    dx = j - m_nCenter;
+                    dy = i - m_nCenter;
 
                     distance2 = (dx * dx) + (dy * dy);
 
@@ -573,12 +572,12 @@ namespace MIROZO.WinForms
 
             double dRi = 0, dGi = 0, dBi = 0;
 
-            int nColEnd = 0;
+            int iRow = 0;
 
             // Value starts at 0 on the square's top row and rises by 1 / (2 * half-side) per row.
             // The mirrored write puts value 0 at the bottom on screen, which is where ColorBlip
             // places Val 0.
-            for (value = 0, nColEnd = t; nColEnd < b; value += incAmt, nColEnd++)
+            for (value = 0, iRow = t; iRow < b; value += incAmt, iRow++)
             {
                 HSVToRGB(h, 1, value, out dRg, out dGg, out dBg);
                 HSVToRGB(h, 0, value, out dRh, out dGh, out dBh);
@@ -597,10 +596,10 @@ namespace MIROZO.WinForms
                 int i = 0;
                 for (i = l; i < r1; i++)
                 {
-                    rgbValues[(height - nColEnd - 1) * stride + i * ncomps + 2] = (byte)(RMAUI_Util.Round(dR));
-                    rgbValues[(height - nColEnd - 1) * stride + i * ncomps + 1] = (byte)(RMAUI_Util.Round(dG));
-                    rgbValues[(height - nColEnd - 1) * stride + i * ncomps] = (byte)(RMAUI_Util.Round(dB));
-                    if (ncomps > 3) { rgbValues[nColEnd * stride + i * ncomps + 3] = 255; }
+                    rgbValues[(height - iRow - 1) * stride + i * ncomps + 2] = (byte)(RMAUI_Util.Round(dR));
+                    rgbValues[(height - iRow - 1) * stride + i * ncomps + 1] = (byte)(RMAUI_Util.Round(dG));
+                    rgbValues[(height - iRow - 1) * stride + i * ncomps] = (byte)(RMAUI_Util.Round(dB));
+                    if (ncomps > 3) { rgbValues[iRow * stride + i * ncomps + 3] = 255; }
                     dR += dRi; dG += dGi; dB += dBi;
                 }
             }
@@ -657,25 +656,25 @@ namespace MIROZO.WinForms
         {
             if (WheelBitmap != null)
             {
-                double y = Hue;
+                double hue = Hue;
                 double r = 0.0;
                 double innerR = 0.0;
-                double x = 0.0;
-                double d = 0.0;
+                double cx = 0.0;
+                double cy = 0.0;
 
-                GetColorRadius(ref r, ref innerR, ref x, ref d);
+                GetColorRadius(ref r, ref innerR, ref cx, ref cy);
 
                 // The hue marker runs along the current hue angle, from the inner radius of the
                 // ring to its midpoint, with screen y negated.
                 double innerRadiusR = LERP(0.5, innerR, r);
-                double dbX = (innerR) * Math.Cos(y) + (x);
-                double dbY = ((innerR) * Math.Sin(y) * (-1) + (d));
+                double dbX = (innerR) * Math.Cos(hue) + (cx);
+                double dbY = ((innerR) * Math.Sin(hue) * (-1) + (cy));
 
                 p0.X = (int)(dbX);
                 p0.Y = (int)(dbY);
 
-                dbX = (innerRadiusR) * Math.Cos(y) + x;
-                dbY = (innerRadiusR) * Math.Sin(y) * (-1) + (d);
+                dbX = (innerRadiusR) * Math.Cos(hue) + cx;
+                dbY = (innerRadiusR) * Math.Sin(hue) * (-1) + (cy);
 
                 p1.X = (int)dbX;
                 p1.Y = (int)dbY;
@@ -686,10 +685,10 @@ namespace MIROZO.WinForms
         {
             double r = 0.0;
             double minR = 0.0;
-            double d = 0.0;
-            double z = 0.0;
-            double adx = 0.0;
-            double ady = 0.0;
+            double dx = 0.0;
+            double dy = 0.0;
+            double cx = 0.0;
+            double cy = 0.0;
             double len = 0.0;
 
             Rectangle b = ColorRect;
@@ -717,11 +716,11 @@ namespace MIROZO.WinForms
                 return (kHitTest.kHitColorSquare);
             }
 
-            GetColorRadius(ref r, ref minR, ref adx, ref ady);
+            GetColorRadius(ref r, ref minR, ref cx, ref cy);
 
-            d = (x - adx);
-            z = (y - ady);
-            len = Math.Sqrt(d * d + z * z);
+            dx = (x - cx);
+            dy = (y - cy);
+            len = Math.Sqrt(dx * dx + dy * dy);
 
             // Anything between the inner and outer radius counts as the ring. The square was
             // tested first.
@@ -928,9 +927,9 @@ namespace MIROZO.WinForms
 
             r *= 255.0; g *= 255.0; b *= 255.0;
 
-            int irgb = RMAUI_Util.Round(r);
-            int ergb = RMAUI_Util.Round(g);
-            int jrgb = RMAUI_Util.Round(b);
+            int iRed = RMAUI_Util.Round(r);
+            int iGreen = RMAUI_Util.Round(g);
+            int iBlue = RMAUI_Util.Round(b);
 
             s *= 255.0;
             v *= 255.0;
@@ -939,9 +938,9 @@ namespace MIROZO.WinForms
             // Saturation and value are shown on a 0 to 255 scale, so 0.2 becomes 51.
             h = h * 180.0 / Math.PI;
 
-            int icol = RMAUI_Util.Round(h);
-            int jcol = RMAUI_Util.Round(s);
-            int kcol = RMAUI_Util.Round(v);
+            int iHue = RMAUI_Util.Round(h);
+            int iSat = RMAUI_Util.Round(s);
+            int iVal = RMAUI_Util.Round(v);
 
             // The field named by m_EditField is skipped so the value being typed is not
             // overwritten. With edit_none every field is set.
@@ -949,32 +948,32 @@ namespace MIROZO.WinForms
             {
                 if (m_EditField != EditField.edit_h)
                 {
-                    SetDlgItemInt(EditField.edit_h, icol);
+                    SetDlgItemInt(EditField.edit_h, iHue);
                 }
 
                 if (m_EditField != EditField.edit_s)
                 {
-                    SetDlgItemInt(EditField.edit_s, jcol);
+                    SetDlgItemInt(EditField.edit_s, iSat);
                 }
 
                 if (m_EditField != EditField.edit_v)
                 {
-                    SetDlgItemInt(EditField.edit_v, kcol);
+                    SetDlgItemInt(EditField.edit_v, iVal);
                 }
 
                 if (m_EditField != EditField.edit_r)
                 {
-                    SetDlgItemInt(EditField.edit_r, irgb);
+                    SetDlgItemInt(EditField.edit_r, iRed);
                 }
 
                 if (m_EditField != EditField.edit_g)
                 {
-                    SetDlgItemInt(EditField.edit_g, ergb);
+                    SetDlgItemInt(EditField.edit_g, iGreen);
                 }
 
                 if (m_EditField != EditField.edit_b)
                 {
-                    SetDlgItemInt(EditField.edit_b, jrgb);
+                    SetDlgItemInt(EditField.edit_b, iBlue);
                 }
             }
 
