@@ -149,9 +149,9 @@ namespace MIROZO.WinForms
 			Color color = colorWheel.GetColor();
 			buttonColor.BackColor = color;
 
-			RMAUI_Util.SetNumericUpDownValue(numericUpDownR, (short) color.R);
-			RMAUI_Util.SetNumericUpDownValue(numericUpDownG, (short) color.G);
-			RMAUI_Util.SetNumericUpDownValue(numericUpDownB, (short) color.B);
+			RMAUI_Util.SetNumericUpDownValue(numericUpDownR, color.R);
+			RMAUI_Util.SetNumericUpDownValue(numericUpDownG, color.G);
+			RMAUI_Util.SetNumericUpDownValue(numericUpDownB, color.B);
 			// The wheel keeps hue in radians while the field shows degrees, so π/2 shows as 90.
 			// Saturation and value are fractions shown on a 0-255 scale, so 1.0 shows as 255.
 			RMAUI_Util.SetNumericUpDownValue(numericUpDownH, RMAUI_Util.Round(colorWheel.Hue * 180.0/ System.Math.PI));
@@ -308,7 +308,7 @@ namespace MIROZO.WinForms
 				else
 				{
 					i = CLAMP(i, 0, 255);
-					d = (double)i / 255.0;
+					d = i / 255.0;
 				}
 
 				int ri = decimal.ToInt32(numericUpDownR.Value);
@@ -319,9 +319,9 @@ namespace MIROZO.WinForms
 				gi = CLAMP(gi, 0, 255);
 				bi = CLAMP(bi, 0, 255);
 
-				double rd =  (double)ri / 255.0;
-				double gd =  (double)gi / 255.0;
-				double bd =  (double)bi / 255.0;
+				double rd =  ri / 255.0;
+				double gd =  gi / 255.0;
+				double bd =  bi / 255.0;
 
 				double H = colorWheel.Hue;
 				double S = colorWheel.Sat;
@@ -366,17 +366,17 @@ namespace MIROZO.WinForms
 		private void colorWheel_SetDlgItemInt(RMAUIColorWheel.EditField field, int i)
 		{
 			if (field == RMAUIColorWheel.EditField.edit_r)
-				numericUpDownR.Value = (decimal) i;
+				numericUpDownR.Value = i;
 			else if (field == RMAUIColorWheel.EditField.edit_g)
-				numericUpDownG.Value = (decimal) i;
+				numericUpDownG.Value = i;
 			else if (field == RMAUIColorWheel.EditField.edit_b)
-				numericUpDownB.Value = (decimal) i;
+				numericUpDownB.Value = i;
 			else if (field == RMAUIColorWheel.EditField.edit_h)
-				numericUpDownH.Value = (decimal) i;
+				numericUpDownH.Value = i;
 			else if (field == RMAUIColorWheel.EditField.edit_s)
-				numericUpDownS.Value = (decimal) i;
+				numericUpDownS.Value = i;
 			else if (field == RMAUIColorWheel.EditField.edit_v)
-				numericUpDownV.Value = (decimal) i;
+				numericUpDownV.Value = i;
 		}
 
 
