@@ -108,7 +108,7 @@ namespace MIROZO.WinForms
 		/// </summary>
 		void RecalcLayout()
 		{
-			m_rGraph = (RectangleF)ClientRectangle;
+			m_rGraph = ClientRectangle;
 
 			if(ShowScale) {
 				// Reserves the grey strip plus one pixel for the separator line drawn at its top
@@ -117,7 +117,7 @@ namespace MIROZO.WinForms
 			}
 
 			// For example, a 512 px wide graph gives 2 px per bar.
-			m_BarWidth = (float)m_rGraph.Width / Histogram.Length;
+			m_BarWidth = m_rGraph.Width / Histogram.Length;
 			if(m_BarWidth <= 0) {
 				m_BarWidth = 1;
 			}
