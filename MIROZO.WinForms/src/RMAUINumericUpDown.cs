@@ -218,9 +218,9 @@ namespace MIROZO.WinForms
 						}
 						break;
 					case 273:
-						uint me_msa = (uint)HIWORD(m.WParam);
+						uint notifyCode = HIWORD(m.WParam);
 						// Uses the same mouse-over-arrows check as the focus-loss case.
-						if(!IsMouseOverUpDownControl() && 0x200 == me_msa && null != RMAUI_Leave)
+						if(!IsMouseOverUpDownControl() && 0x200 == notifyCode && null != RMAUI_Leave)
 							RMAUI_Leave(this, new EventArgs());
 						break;
 				}
