@@ -181,8 +181,7 @@ namespace MIROZO.WinForms.RDK
     {
       get
       {
-        Rectangle rect = ClientRectangle;
-        return rect;
+        return ClientRectangle;
       }
     }
 
@@ -481,12 +480,12 @@ namespace MIROZO.WinForms.RDK
         if (m_bDrawNearest)
         {
           LocationToMap(m_dNearestLatitude, m_dNearestLongitude, out iMapX, out iMapY);
-          DrawLocationMarker(g, iMapX, iMapY, MarkerColor2);
+          DrawLocationMarker(g, iMapX, iMapY, NearestMarkerColor);
         }
 
         // Current location
         LocationToMap(m_dLatitude, m_dLongitude, out iMapX, out iMapY);
-        DrawLocationMarker(g, iMapX, iMapY, MarkerColor1);
+        DrawLocationMarker(g, iMapX, iMapY, LocationMarkerColor);
 
         if (!Enabled)
         {
@@ -496,8 +495,6 @@ namespace MIROZO.WinForms.RDK
           }
         }
       }
-
-      g = null;
     }
     #endregion
 
@@ -532,7 +529,7 @@ namespace MIROZO.WinForms.RDK
       SetPixel(g, iRealMapX, iRealMapY, c);
     }
 
-    private Color MarkerColor1
+    private Color LocationMarkerColor
     {
       get
       {
@@ -540,7 +537,7 @@ namespace MIROZO.WinForms.RDK
       }
     }
 
-    private Color MarkerColor2
+    private Color NearestMarkerColor
     {
       get
       {
