@@ -185,8 +185,6 @@ namespace MIROZO.WinForms {
                         g.DrawArc (arcPen, ptLC.X - radius, ptLC.Y - radius, radius * 2, radius * 2, -90, 180);
                         PaintArrow (g, ptLC, radius, arcPen);
                     }
-
-                    g = null;
                 }
             } catch (Exception) {
             }
@@ -206,15 +204,15 @@ namespace MIROZO.WinForms {
         /// altitude.
         /// </summary>
         protected void PaintArrow (Graphics g, PointF ptLC, float radius, Pen pen) {
-            float ln;
-            float lg;
+            float dx;
+            float dy;
 
             // Screen Y grows downward, so the sine is negated to point up for a positive altitude.
-            ln = (float)Math.Cos (Altitude) * radius;
-            lg = -(float)Math.Sin (Altitude) * radius;
+            dx = (float)Math.Cos (Altitude) * radius;
+            dy = -(float)Math.Sin (Altitude) * radius;
 
             // The tip is placed relative to the pivot ptLC.
-            PointF ptTracking = new PointF (ptLC.X + ln, ptLC.Y + lg);
+            PointF ptTracking = new PointF (ptLC.X + dx, ptLC.Y + dy);
 
             g.DrawLine (pen, ptLC, ptTracking);
 
