@@ -419,9 +419,9 @@ namespace MIROZO.WinForms {
                     RMAUI2dVector zeroVector = new RMAUI2dVector(1, 0);
                     // The filled arc starts at the end flag's angle from the +x axis and sweeps
                     // WidthAngle, which carries it to the start flag.
-                    float a2 = (float)RMAUI2dVector.VectorAngle(zeroVector, vectorEnd, false);
+                    float arcStart = (float)RMAUI2dVector.VectorAngle(zeroVector, vectorEnd, false);
 
-                    graphicsPath.AddArc(r, RMAUI_Util.RadianToDegree(a2), RMAUI_Util.RadianToDegree(WidthAngle));
+                    graphicsPath.AddArc(r, RMAUI_Util.RadianToDegree(arcStart), RMAUI_Util.RadianToDegree(WidthAngle));
                     graphicsPath.AddLine(ptEnd, centerPoint);
                     using (Brush b = new SolidBrush(Color.FromArgb(75, this.Enabled ? Color.Blue : SystemColors.GrayText)))
                     {
@@ -553,20 +553,20 @@ namespace MIROZO.WinForms {
         /// </summary>
         private kWhichAngle HitTest(Point ptTest)
         {
-            kWhichAngle _result = kWhichAngle.kInvalid;
+            kWhichAngle result = kWhichAngle.kInvalid;
             // The start flag is tested first, so where the two triangles overlap a press picks the
             // start flag.
-            for (int i = 0; i < 2 && _result == kWhichAngle.kInvalid; i++)
+            for (int i = 0; i < 2 && result == kWhichAngle.kInvalid; i++)
             {
                 using (var gp = GetFlagPoints((kWhichAngle)i))
                 {
                     if (gp != null && gp.IsVisible(ptTest))
                     {
-                        _result = (kWhichAngle)i;
+                        result = (kWhichAngle)i;
                     }
                 }
             }
-            return _result;
+            return result;
         }
 
         private void MouseHandler(object sender, System.Windows.Forms.MouseEventArgs e, bool bInvalidate)
@@ -574,9 +574,9 @@ namespace MIROZO.WinForms {
             // While the left button is held, the drag target fixed at mouse-down is used rather
             // than a fresh hit test, so the flag being dragged stays selected even when the cursor
             // leaves its triangle.
-            kWhichAngle pt2Check = MouseButtons.Left == e.Button ? m_MouseMode : this.HitTest(e.Location);
+            kWhichAngle activeFlag = MouseButtons.Left == e.Button ? m_MouseMode : this.HitTest(e.Location);
 
-            this.Cursor = pt2Check == kWhichAngle.kInvalid ? this.DefaultCursor :
+            this.Cursor = activeFlag == kWhichAngle.kInvalid ? this.DefaultCursor :
                         System.Windows.Forms.Cursors.Hand;
 
             if (MouseButtons.Left == e.Button)
@@ -595,13 +595,13 @@ namespace MIROZO.WinForms {
 
                     // kStart and kEnd have enum values 0 and 1, below kInvalid, so this branch
                     // runs only while a flag is being dragged.
-                    if ((int)m_MouseMode < (int)kWhichAngle.kInvalid)
+                    if (m_MouseMode < kWhichAngle.kInvalid)
                     {
                         PointF ptOtherPoint;
 
                         unMoveVector.Unitize();
 
-                        ptOtherPoint = GetFlagPoint((int)m_MouseMode == (int)kWhichAngle.kStart ? kWhichAngle.kEnd : kWhichAngle.kStart);
+                        ptOtherPoint = GetFlagPoint(m_MouseMode == kWhichAngle.kStart ? kWhichAngle.kEnd : kWhichAngle.kStart);
 
                         RMAUI2dVector unOtherVector = RMAUI2dVector.SubtractPoints(ptOtherPoint, DrawCenter);
                         unOtherVector.Unitize();
@@ -646,7 +646,7 @@ namespace MIROZO.WinForms {
                     {
                         if (Azimuth != myAzimuth)
                         {
-                            Azimuth = (float)myAzimuth;
+                            Azimuth = myAzimuth;
                             if (AzimuthChanged != null)
                             {
                                 AzimuthChanged(sender, e);
@@ -699,7 +699,7 @@ namespace MIROZO.WinForms {
 
         #endregion
 
-        #region ImageWitdthButton Private Properties
+        #region ImageWidthButton Private Properties
         /// <summary>
         /// the center of the circle we draw
         /// </summary>
@@ -920,7 +920,7 @@ namespace MIROZO.WinForms {
                 if (dCheck != m_WidthAngle)
                 {
                     m_WidthAngle = dCheck;
-                    bool bfState = m_bUpdateWidthAngleBuddy;
+                    bool bSaveUpdateWidthAngleBuddy = m_bUpdateWidthAngleBuddy;
                     m_bUpdateWidthAngleBuddy = false;
 
                     if (this.m_NumericUpDownWidthAngleBuddy != null &&
@@ -932,7 +932,7 @@ namespace MIROZO.WinForms {
                         m_NumericUpDownWidthAngleBuddy.Maximum = 360;
                         this.m_NumericUpDownWidthAngleBuddy.Value = RMAUI_Util.ClampDecimal(RMAUI_Util.RadianToDegree(this.m_WidthAngle));
                     }
-                    m_bUpdateWidthAngleBuddy = bfState;
+                    m_bUpdateWidthAngleBuddy = bSaveUpdateWidthAngleBuddy;
                     if (this.Visible)
                         this.Invalidate();
                 }
