@@ -52,7 +52,7 @@ namespace MIROZO.WinForms
 
 			public void CopyFrom(Data other)
 			{
-				if(other!=null && (object)this!=(object)other)
+				if(other!=null && this!=other)
 				{
 					m_XOffset = other.m_XOffset;
 					m_YOffset = other.m_YOffset;
@@ -321,39 +321,39 @@ namespace MIROZO.WinForms
 
 			if(rClient.IntersectsWith(ImageRectangle))
 			{
-				RectangleF rInner, rOuter;
-				rInner = rOuter = ImageRectangle;
-				rInner.Inflate(HitTestTol, HitTestTol);
-				rOuter.Inflate(-HitTestTol, -HitTestTol);
+				RectangleF rOuter, rInner;
+				rOuter = rInner = ImageRectangle;
+				rOuter.Inflate(HitTestTol, HitTestTol);
+				rInner.Inflate(-HitTestTol, -HitTestTol);
 
 				// The band between the grown and shrunk rectangles is the border. Corners are
 				// tested before plain edges.
-				if(rInner.Contains(pt) && !rOuter.Contains(pt))
+				if(rOuter.Contains(pt) && !rInner.Contains(pt))
 				{
-					if(pt.X>=rInner.X && pt.X<=rOuter.X)
+					if(pt.X>=rOuter.X && pt.X<=rInner.X)
 					{
-						if(pt.Y<=rOuter.Y)
+						if(pt.Y<=rInner.Y)
 							return HitTestResult.TopLeft;
-						else if(pt.Y>=rOuter.Bottom)
+						else if(pt.Y>=rInner.Bottom)
 							return HitTestResult.BottomLeft;
 						else
 							return HitTestResult.Left;
 					}
-					else if(pt.X<=rInner.Right && pt.X>=rOuter.Right)
+					else if(pt.X<=rOuter.Right && pt.X>=rInner.Right)
 					{
-						if(pt.Y<=rOuter.Y)
+						if(pt.Y<=rInner.Y)
 							return HitTestResult.TopRight;
-						else if(pt.Y>=rOuter.Bottom)
+						else if(pt.Y>=rInner.Bottom)
 							return HitTestResult.BottomRight;
 						else
 							return HitTestResult.Right;
 					}
-					else if(pt.Y<=rOuter.Y)
+					else if(pt.Y<=rInner.Y)
 						return HitTestResult.Top;
 					else
 						return HitTestResult.Bottom;
 				}
-				else if(rOuter.Contains(pt))
+				else if(rInner.Contains(pt))
 				{
 					return HitTestResult.ClientArea;
 				}
