@@ -449,23 +449,23 @@ namespace MIROZO.WinForms
             var iYStart = r.Top + ( bUp ? 11 : 4 );
             var iX = 0;
             var iI = bUp ? -1 : 1;
-            var dev = new SolidBrush( c );
-            if( null != dev )
+            var brush = new SolidBrush( c );
+            if( null != brush )
             {
                 for( iX = 0; iX < 3; iX++ )
                 {
-                    g.FillRectangle( dev, iXStart + iX, iYStart + iI * iX, 2, 2 );
-                    g.FillRectangle( dev, iXStart + 5 - iX, iYStart + iI * iX, 2, 2 );
+                    g.FillRectangle( brush, iXStart + iX, iYStart + iI * iX, 2, 2 );
+                    g.FillRectangle( brush, iXStart + 5 - iX, iYStart + iI * iX, 2, 2 );
 
-                    g.FillRectangle( dev, iXStart + iX, iYStart + iI * ( iX + 5 ), 2, 2 );
-                    g.FillRectangle( dev, iXStart + 5 - iX, iYStart + iI * ( iX + 5 ), 2, 2 );
+                    g.FillRectangle( brush, iXStart + iX, iYStart + iI * ( iX + 5 ), 2, 2 );
+                    g.FillRectangle( brush, iXStart + 5 - iX, iYStart + iI * ( iX + 5 ), 2, 2 );
                 }
 
-                g.FillRectangle( dev, iXStart + iX, iYStart + iI * iX, 1, 2 );
-                g.FillRectangle( dev, iXStart + iX, iYStart + iI * ( iX + 5 ), 1, 2 );
-                dev.Dispose();
+                g.FillRectangle( brush, iXStart + iX, iYStart + iI * iX, 1, 2 );
+                g.FillRectangle( brush, iXStart + iX, iYStart + iI * ( iX + 5 ), 1, 2 );
+                brush.Dispose();
             }
-            dev = null;
+            brush = null;
 
             g.SmoothingMode = oldSmoothingMode;
         }
