@@ -126,10 +126,10 @@ namespace MIROZO.WinForms
 		public void SetRGB(float r, float g, float b)
 		{
 			// The guard is cleared so the wheel's own change event adds no second notification.
-			bool bTemp = m_bDoChanged;
+			bool bSaveDoChanged = m_bDoChanged;
 			m_bDoChanged = false;
 			colorWheel.SetRGB(r, g, b);
-			m_bDoChanged = bTemp;
+			m_bDoChanged = bSaveDoChanged;
 			SynchControlsWithColorWheel();
 			FireColorControlColorChangedEvent();
 		}
@@ -142,7 +142,7 @@ namespace MIROZO.WinForms
 		/// </summary>
 		protected void SynchControlsWithColorWheel()
 		{
-			bool bTemp = m_bDoChanged;
+			bool bSaveDoChanged = m_bDoChanged;
 			m_bDoChanged = false;
 
 			// update color swatch
@@ -157,7 +157,7 @@ namespace MIROZO.WinForms
 			RMAUI_Util.SetNumericUpDownValue(numericUpDownH, RMAUI_Util.Round(colorWheel.Hue * 180.0/ System.Math.PI));
 			RMAUI_Util.SetNumericUpDownValue(numericUpDownS, RMAUI_Util.Round(colorWheel.Sat * 255.0));
 			RMAUI_Util.SetNumericUpDownValue(numericUpDownV, RMAUI_Util.Round(colorWheel.Val * 255.0));
-			m_bDoChanged = bTemp;
+			m_bDoChanged = bSaveDoChanged;
 		}
 
 
