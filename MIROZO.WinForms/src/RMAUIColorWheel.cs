@@ -565,8 +565,7 @@ namespace MIROZO.WinForms
             int b = t + m_Square.Height;
 
             double dMul = m_nSquareInc * 2;
-            double invmul = 1 / dMul;
-            double incAmt = invmul;
+            double incAmt = 1 / dMul;
             double value = 0;
             double dRg = 0, dRh = 0, dGg = 0, dGh = 0, dBg = 0, dBh = 0, dR = 0, dG = 0, dB = 0;
 
