@@ -373,12 +373,6 @@ namespace MIROZO.Rhino
   }
 }
 
-namespace MIROZO.Rhino.Qz
-{
-  /// <summary>Placeholder: the namespace is imported but no type of it is used.</summary>
-  public static class QzNamespace { }
-}
-
 namespace MIROZO.Render
 {
   /// <summary>Placeholder: the namespace is imported but no type of it is used.</summary>
